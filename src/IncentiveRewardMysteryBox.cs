@@ -1,0 +1,70 @@
+using System;
+
+using UnityEngine;
+
+/// <summary>
+/// Rewarded handler for doubling the mystery-box gift; listeners of
+/// on_mystery_box_double_earned_event apply the doubling.
+/// </summary>
+public class IncentiveRewardMysteryBox : IncentiveReward 
+{
+	public static event Action on_mystery_box_double_earned_event = null;
+	
+	private static IncentiveRewardMysteryBox s_instance = null;
+	
+	public static IncentiveRewardMysteryBox Instance
+	{
+		get
+		{
+			if(s_instance == null)
+			{
+				return null;
+			}
+			
+			return s_instance;
+		}
+	}
+
+	public override IncentiveRewardType Identifier
+	{
+		get
+		{ 
+			return IncentiveRewardType.MysteryBox;
+		}
+	}
+	
+	public override int DefaultReward
+	{
+		get
+		{ 
+			return 1;
+		}
+	}
+	
+	private void Awake()
+	{
+		s_instance = this;
+	}
+
+	/// <summary>
+	/// Any reward of 1 or more raises the event once; a lower value shows the error popup.
+	/// </summary>
+	public override void on_success(int reward)
+	{
+		if(reward < 1)
+		{
+			on_failure();
+			return;
+		}
+
+		if(on_mystery_box_double_earned_event != null)
+		{
+			on_mystery_box_double_earned_event();
+		}
+	}
+
+	public override void on_failure()
+	{
+		PopUpContainer.get_instance().GenericPopup.show_popup("Unknown Error Occurred", "Please Try\nAgain Later");
+	}
+}
