@@ -33,7 +33,7 @@ public class AchievementPanelMain : MonoBehaviour
             foreach (UIBtnChangePanel btn in panel_buttons)
             {
                 UIPanelManager child_UI_panel_manager = (UIPanelManager)game_ui_manager.GetComponent(typeof(UIPanelManager));
-                btn.panel_manager = child_UI_panel_manager;
+                btn.panelManager = child_UI_panel_manager;
             }
             attach_sound_assets();
 

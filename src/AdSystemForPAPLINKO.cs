@@ -348,7 +348,7 @@ public class AdSystemForPaplinko : MonoBehaviour
 			else
 			{
 				// An expired block starts a new one with this display as the first of it.
-				TimerManager.cancel_timer(FREQUENCY_CAP_TIMER_ID);
+				TimerManager.clear_timer(FREQUENCY_CAP_TIMER_ID);
 				TimerManager.add_date_timer(FREQUENCY_CAP_TIMER_ID, DateTime.Now.Add(s_global_frequency_cap_time_block), true);
 				s_frequency_cap_interstitial_display_count = 1;
 			}

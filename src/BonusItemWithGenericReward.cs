@@ -110,7 +110,7 @@ public class BonusItemWithGenericReward : BonusItem
 	{
 		// The messages appear only for the generic-reward bonus type and only for a tier index
 		// within range.
-		if (MathHelper.within(trade_in_tier, 0, m_reward_tiers.Length) && get_bonus_type() == BonusTypes.BT_GENERIC_REWARD)
+		if (MathHelper.within(trade_in_tier, 0, m_reward_tiers.Length) && get_bonus_type() == BonusManagerBase.BonusTypes.BONUS_GENERIC_REWARDS)
 		{
 			int currency_reward = m_reward_tiers[trade_in_tier].m_currency_amount;
 

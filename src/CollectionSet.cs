@@ -876,7 +876,7 @@ public class CollectionSet : MonoBehaviour, IEnumerable
     private class RarityEnumerator : IEnumerator
     {
         private CollectionSet m_set_instance = null;
-        private CollectionSetManager.RarityTypes m_current_rarity = CollectionSetManager.RarityTypes.Rarity_None;
+        private CollectionSetManager.RarityTypes m_current_rarity = CollectionSetManager.RarityTypes.COMMON - 1;
 
         public RarityEnumerator(CollectionSet set_instance)
         {
@@ -887,14 +887,14 @@ public class CollectionSet : MonoBehaviour, IEnumerable
         {
             m_current_rarity += 1;
 
-            // Relies on the rarity enum values running consecutively from Rarity_None to
-            // Rarity_Legendary.
-            return m_current_rarity <= CollectionSetManager.RarityTypes.Rarity_Legendary;
+            // Relies on the rarity enum values running consecutively from COMMON - 1 to
+            // VERY_RARE.
+            return m_current_rarity <= CollectionSetManager.RarityTypes.VERY_RARE;
         }
 
         public void Reset()
         {
-            m_current_rarity = CollectionSetManager.RarityTypes.Rarity_None;
+            m_current_rarity = CollectionSetManager.RarityTypes.COMMON - 1;
         }
             
         public object Current

@@ -417,7 +417,7 @@ public class CollectionSetManager : MonoBehaviour
         }
 
         //If this is the first collection awarded, provide more context on the enhancement modifier when the prize screen is closed.
-        if (m_prizes_collected_achievements.get_current_amount() == 0)
+        if (m_prizes_collected_achievements.get_current_amount() == 1)
         {
             GameUIManagerPaplinko game_ui_manager_paplinko = GameUIManagerPaplinko.get_instance_paplinko();
             if (game_ui_manager_paplinko != null && game_ui_manager_paplinko.helptips_enabled())

@@ -126,7 +126,7 @@ public class EffectButton : MonoBehaviour
                     {
                         { "Source","Power" },
                         { "Name", m_bonus_item.get_name() ?? string.Empty}
-                    }, m_bonus_item.get_premium_bonus_cost()), MetricsLevel.NORMAL);
+                    }, m_bonus_item.get_premium_bonus_cost()), MetricsLevel.Normal);
 
                 if (m_active_sound)
                 {

@@ -106,7 +106,7 @@ public class GCProfilerScript : MonoBehaviour
 
 			if ( send_event == true )
 			{
-				MetricsManager.Instance.track_event( new MetricEventData( "TimeElapsed", "Profiler", new Dictionary<string, string>() { { "Name", timer_name } }, time_elapsed ), MetricsLevel.HIGH );
+				MetricsManager.Instance.track_event( new MetricEventData( "TimeElapsed", "Profiler", new Dictionary<string, string>() { { "Name", timer_name } }, time_elapsed ), MetricsLevel.High );
 			}
 		}
 	}

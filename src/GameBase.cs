@@ -159,7 +159,7 @@ public abstract class GameBase : MonoBehaviour
     public void increment_number_of_runs()
     {
         ++m_number_of_runs;
-        SaveSystem.SetInt("GameBase::number_of_runs", m_number_of_runs + 1);
+        SaveSystem.SetInt("GameBase::number_of_runs", m_number_of_runs);
     }
 
     public virtual void update(Player player, GameUIManager game_ui_mgr)

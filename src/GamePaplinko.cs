@@ -412,7 +412,7 @@ public class GamePaplinko : GameBase
 		if (m_initial_items_spawned < m_initial_spawns.Length && !m_force_spawned_puzzle_piece && !m_force_spawned_prize_item && m_next_item_to_spawn_list.Count <= 0)
 		{
 			ItemBase itemBase = m_initial_spawns[m_initial_items_spawned];
-			ItemBase result = spawner_paplinko.spawn_item(itemBase.get_item_type(), itemBase.get_collection_identifier(), itemBase.get_item_identifier(), force_spawn: true, use_consumable: true, use_rarity: true);
+			ItemBase result = spawner_paplinko.spawn_item(itemBase.get_item_type(), itemBase.get_collection_identifier(), itemBase.get_item_identifier(), true, true, true);
 			m_initial_items_spawned++;
 			m_spawns_until_next_slime--;
 			return result;
@@ -431,7 +431,7 @@ public class GamePaplinko : GameBase
 			ItemBase.ItemDescription itemDescription = m_next_item_to_spawn_list.Dequeue();
 			// The cast assumes the spawner returns an ItemPaplinko for queued descriptions; a null
 			// result would throw on the next line.
-			ItemPaplinko itemPaplinko = (ItemPaplinko)spawner_paplinko.spawn_item(itemDescription.item_type, itemDescription.collection_identifier, itemDescription.item_identifier, force_spawn: true, use_consumable: true, use_rarity: true);
+			ItemPaplinko itemPaplinko = (ItemPaplinko)spawner_paplinko.spawn_item(itemDescription.item_type, itemDescription.collection_identifier, itemDescription.item_identifier, true, true, true);
 			itemPaplinko.play_particle_effect_in_bucket(m_special_spawn_effect);
 			m_can_spawn_next_item = -1;
 			m_spawns_until_next_slime--;
@@ -502,7 +502,7 @@ public class GamePaplinko : GameBase
 				{
 					if (num4 < m_currency_spawn_percentages[i])
 					{
-						ItemBase itemBase3 = spawner_paplinko.spawn_item(ItemBase.ItemType.ITEM_CURRENCY, m_currency_values[i], force_spawn: true, use_consumable: true, use_rarity: true);
+						ItemBase itemBase3 = spawner_paplinko.spawn_item(ItemBase.ItemType.ITEM_CURRENCY, m_currency_values[i], true, true, true);
 						m_spawns_until_next_slime--;
 						return itemBase3;
 					}
@@ -514,7 +514,7 @@ public class GamePaplinko : GameBase
 			num4 -= m_currency_spawn_chance;
 			if (num4 < m_bonus_spawn_chance)
 			{
-				ItemBase result2 = spawner_paplinko.spawn_random_item_of_type_using_percent_chance(ItemBase.ItemType.ITEM_BONUS, force_spawn: true, use_consumable: true, use_rarity: true);
+				ItemBase result2 = spawner_paplinko.spawn_random_item_of_type_using_percent_chance(ItemBase.ItemType.ITEM_BONUS, true, true, true);
 				m_spawns_until_next_slime--;
 				return result2;
 			}

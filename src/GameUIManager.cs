@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using PlayHaven;
 
 // contains logic and hooks for game ui common used in any of the games.
 

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using GooglePlayGames;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.SceneManagement;
-using Pinnacle.Platform;
 public class GameUIManagerPaplinko : GameUIManager
 {
 	[SerializeField]

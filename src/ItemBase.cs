@@ -12,7 +12,7 @@ public abstract class ItemBase : MonoBehaviour
         ITEM_PRIZE,
         ITEM_BONUS,
         ITEM_PUZZLE,
-        ITEM_SIZE
+        ITEM_TYPE_COUNT
     };
     public class ItemDescription
     {
@@ -88,7 +88,7 @@ public abstract class ItemBase : MonoBehaviour
     [SerializeField] protected int m_limit = 5;
     [SerializeField] protected bool m_does_not_spawn_normally = false;
     [SerializeField] protected bool m_bad_effect_item = false;
-    [SerializeField] protected GameBase.GameVersion m_version_specific_spawn = GameBase.GameVersion.Undefined;
+    [SerializeField] protected GameBase.GameVersion m_version_specific_spawn = GameBase.GameVersion.BOTH;
     protected LinkedListNode<ItemBase> m_node_ref = null;
     #endregion
 

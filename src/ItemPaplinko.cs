@@ -357,7 +357,7 @@ public class ItemPaplinko : ItemBase {
             case ItemType.ITEM_CURRENCY:
 
                 if ( player ) {
-                    player.change_current_bonus_currency( m_item_identifier, wait:true );
+                    player.change_current_bonus_currency( m_item_identifier, false, true, false );
                 }
 
                 break;
@@ -427,7 +427,7 @@ public class ItemPaplinko : ItemBase {
         }
         else {
             if ( m_destruction_behavior != DestroyBehavior.DO_NOTHING ) {
-                SpawnerBase.get_instance().destroy_object( this );
+                SpawnerBase.get_instance().destroy_object( this, false );
             }
 
             if ( m_collection_effect ) {
@@ -488,7 +488,7 @@ public class ItemPaplinko : ItemBase {
         // Hacktastic, but a polish thing.
         if ( m_item_type == ItemType.ITEM_PRIZE || m_item_type == ItemType.ITEM_PUZZLE ) {
             if ( GameUIManagerPaplinko.get_instance_paplinko() != null ) {
-                GameUIManagerPaplinko.get_instance_paplinko().enable_menu_notification( m_item_type == ItemType.ITEM_PRIZE ? PopOutMenu.PopOutMenuButtonType.CHECKLIST : PopOutMenu.PopOutMenuButtonType.PUZZLE );
+                GameUIManagerPaplinko.get_instance_paplinko().enable_menu_notification( m_item_type == ItemType.ITEM_PRIZE ? PopOutMenu.PopOutMenuButtonType.PRIZES : PopOutMenu.PopOutMenuButtonType.PUZZLES );
             }
 
             // Remove the trail.

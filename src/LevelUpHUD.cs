@@ -121,7 +121,7 @@ public class LevelUpHUD : MonoBehaviour
 		m_level_up_delegate(new_level);
 
 		m_next_sprite = level_mgr.get_bonus_icon(new_level);
-		if(!m_next_sprite) { return; }
+		if(!m_next_sprite) { m_leveled_up = false; m_progress_bar.Value = 0.0f; return; }
 
 		//Get the bonus to go to the correct location
 		GameUIManager ui_mgr = GameUIManager.get_instance();

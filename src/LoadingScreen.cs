@@ -268,7 +268,7 @@ public class LoadingScreen : MonoBehaviour
 			++s;
 		}
 
-		if(s + str.Length - index > m_max_line_length)
+		if(s > m_max_line_length)
 		{
 			new_str += '\n';
 			++index;

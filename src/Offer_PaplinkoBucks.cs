@@ -25,7 +25,7 @@ public class Offer_PaplinkoBucks : IAPOfferActionConsumable
 		player.change_current_premium_currency( m_num_bucks, true );
 
 		// Records the earned amount tagged with an IAP source.
-		MetricsManager.Instance.track_event(new MetricEventData( "Earned", "Resources", "PaplinkoBucks", new Dictionary<string, string>() { { "Source", "IAP" }, }, m_num_bucks), MetricsLevel.D);
+		MetricsManager.Instance.track_event(new MetricEventData( "Earned", "Resources", "PaplinkoBucks", new Dictionary<string, string>() { { "Source", "IAP" }, }, m_num_bucks), MetricsLevel.DEFAULT);
 	}
 
 	public override int get_num_consumables()

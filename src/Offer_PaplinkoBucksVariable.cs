@@ -28,7 +28,7 @@ public class Offer_PaplinkoBucksVariable : IAPOfferActionConsumable
 		// match the grant.
 		player.change_current_premium_currency( get_num_consumables(), true );
 		
-		MetricsManager.Instance.track_event(new MetricEventData( "Earned", "Resources", "PaplinkoBucks", new Dictionary<string, string>() { { "Source", "IAP" }, }, get_num_consumables()), MetricsLevel.D);
+		MetricsManager.Instance.track_event(new MetricEventData( "Earned", "Resources", "PaplinkoBucks", new Dictionary<string, string>() { { "Source", "IAP" }, }, get_num_consumables()), MetricsLevel.DEFAULT);
 	}
 
 	public override int get_num_consumables()

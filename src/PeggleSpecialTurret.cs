@@ -184,7 +184,7 @@ public class PeggleSpecialTurret : PeggleSpecialBase
 		GameUIManagerPaplinko gui_manager = GameUIManagerPaplinko.get_instance_paplinko();
 		if (gui_manager != null)
 		{
-			gui_manager.display_text_pop_up(Mathf.FloorToInt(score).ToString(), m_score_font_color, gameObject.transform.position, motion);
+			gui_manager.display_text_pop_up(Mathf.FloorToInt(score).ToString(), m_score_font_color_used, gameObject.transform.position, motion);
 		}
 	}
 
@@ -218,8 +218,8 @@ public class PeggleSpecialTurret : PeggleSpecialBase
 				m_random_timer = 0.0f;
 			}
 			m_random_timer += Time.deltaTime;
-			// Spins around the centre object's local position on the z axis.
-			transform.RotateAround(m_center_object.transform.localPosition, new Vector3(0.0f, 0.0f, 1.0f), m_rotation_degrees_per_second * Time.deltaTime);
+			// Spins around the centre object's position on the z axis.
+			transform.RotateAround(m_center_object.transform.position, new Vector3(0.0f, 0.0f, 1.0f), m_rotation_degrees_per_second * Time.deltaTime);
 		}
 	}
 }

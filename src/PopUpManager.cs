@@ -15,6 +15,7 @@ public class PopUpManager : MonoBehaviour
 		YELLOW,
 		ORANGE,
 		GREEN,
+		BLUE,
 		
 		SIZE
 	}

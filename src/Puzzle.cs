@@ -345,7 +345,7 @@ public class Puzzle : MonoBehaviour
             return m_unlock_reward_sprite;
 
 		// The rank is one-based and the tier index is zero-based: rank 1 maps to tier 0.
-		return m_puzzle_completion_bonus.get_trade_in_icon_prefab( m_completion_rank - 1 );
+		return (PackedSprite)m_puzzle_completion_bonus.get_trade_in_icon_prefab( m_completion_rank - 1 );
 	}
 
 	/// <summary>

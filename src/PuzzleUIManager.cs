@@ -219,7 +219,7 @@ public class PuzzleUIManager : MonoBehaviour
 				return; // don't show if they've already completed this puzzle before
 			}
 
-			if(get_unlock_type_for_reward() == UnlockedShopItem.UnlockTypes.UNLOCK_BACKBOARD)
+			if(get_unlock_type_for_reward() == UnlockedShopItem.UnlockTypes.UNLOCK_BACKGROUND)
 			{
 				m_puzzle_reward_popup.set_description_text("Backboard Reward");
 			}

@@ -10,7 +10,7 @@ public abstract class ShopItemBase : MonoBehaviour
 {
     public enum CurrencyType
     {
-        CURRENCY = 0,
+        BONUS_CURRENCY = 0,
         PREMIUM_CURRENCY
     }
 
@@ -115,7 +115,7 @@ public abstract class ShopItemBase : MonoBehaviour
 
     public virtual CurrencyType get_currency_type()
     {
-        return CurrencyType.CURRENCY;
+        return CurrencyType.BONUS_CURRENCY;
     }
 
     public string get_product_name()

@@ -114,7 +114,7 @@ public abstract class ShopItemGeneric : ShopItemBase
                 if (temp_ui_manager != null && temp_ui_manager.helptips_enabled() && get_unlock_type() != UnlockedShopItem.UnlockTypes.UNLOCK_NONE)
                 {
 
-                    if (get_unlock_type() == UnlockedShopItem.UnlockTypes.UNLOCK_ACHIEVEMENT)
+                    if (get_unlock_type() == UnlockedShopItem.UnlockTypes.UNLOCK_BACKGROUND)
                     {
                         temp_ui_manager.add_star_event(StarManager.HelpItemType.SHOP_TIP);
                         m_helptip_been_shown = true;

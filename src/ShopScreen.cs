@@ -519,7 +519,7 @@ public class ShopScreen : MonoBehaviour
             {
                 if (m_puzzle_lock_screen)
                 {
-                    Glb.TradeInPuzzle puzzle_to_use = shop_item.GetComponent<ShopItemPuzzleLock>().get_puzzle();
+                    Puzzle puzzle_to_use = shop_item.GetComponent<ShopItemPuzzleLock>().get_puzzle();
                     m_puzzle_lock_screen.show_screen(puzzle_to_use);
                 }
             }

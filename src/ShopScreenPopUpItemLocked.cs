@@ -94,6 +94,7 @@ public class ShopScreenPopUpItemLocked : MonoBehaviour {
 			}
 			else {
 				item_locked_strings = m_level_locked_strings;
+				if (m_level_locked_icon) m_level_locked_icon.SetActive(true);
 				if (m_level_locked_text_mesh) {
 					Player player = Player.get_instance();
 					if (player) {
@@ -113,6 +114,7 @@ public class ShopScreenPopUpItemLocked : MonoBehaviour {
 			}
 			else {
 				item_locked_strings = m_prizeline_locked_strings;
+				if (m_prizeline_icon) m_prizeline_icon.SetActive(true);
 				if (m_required_level_text_mesh) {
 					// Prizeline, puzzle and buck locks reuse the required-level text for the
 					// required name.
@@ -127,6 +129,7 @@ public class ShopScreenPopUpItemLocked : MonoBehaviour {
 			}
 			else {
 				item_locked_strings = m_puzzle_locked_strings;
+				if (m_puzzle_piece_icon) m_puzzle_piece_icon.SetActive(true);
 				if (m_required_level_text_mesh) {
 					m_required_level_text_mesh.text = required_name;
 				}
@@ -142,6 +145,8 @@ public class ShopScreenPopUpItemLocked : MonoBehaviour {
 			}
 			else {
 				item_locked_strings = m_paplinko_bucks_locked_strings;
+				if (m_paplinko_bucks_locked_icon) m_paplinko_bucks_locked_icon.SetActive(true);
+				if (m_buy_paplino_bucks_button) m_buy_paplino_bucks_button.gameObject.SetActive(true);
 				if (m_required_level_text_mesh) {
 					m_required_level_text_mesh.text = required_name;
 				}

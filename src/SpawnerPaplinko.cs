@@ -2,15 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using Wellezo.Core.Util;
 
 using UnityEngine;
 using System;
-using Game.Shop;
-using Wellezo.Zdk.Services.Identity;
-using Wellezo.Zdk.Services.Identity.Requests;
-using Wellezo.Zdk.Services.Identity.Auth.Core;
-using Wellezo.Zdk.Services.Rewards;
 
 public class SpawnerPaplinko : SpawnerBase
 {
@@ -437,7 +431,7 @@ public class SpawnerPaplinko : SpawnerBase
 
                 if (item.get_item_type() == ItemBase.ItemType.ITEM_PRIZE)
                 {
-                    if (item.get_item_identifier() == (int)CollectionSetManager.RarityTypes.MYTHICAL)
+                    if (item.get_item_identifier() == (int)CollectionSetManager.RarityTypes.VERY_RARE)
                     {
                         // With fewer than three balls left on the board, the collected callback is
                         // held back five seconds so the prize reveal can play before any last-ball
@@ -446,7 +440,7 @@ public class SpawnerPaplinko : SpawnerBase
                         {
                             fire_last_ball_collide = true;
                         }
-                        // Mythical prizes are resolved with the flag set, and it is passed to
+                        // Very rare prizes are resolved with the flag set, and it is passed to
                         // resolve_object below.
                         decrement_last_ball_score = true;
                     }
@@ -490,7 +484,7 @@ public class SpawnerPaplinko : SpawnerBase
                 else
                 {
                     // clear the bucket of the item
-                    if (item.get_destruction_behavior() < ItemPaplinko.DestructionBehavior.DESTROY_OTHERS_IN_BUCKET)
+                    if (item.get_destruction_behavior() < ItemPaplinko.DestroyBehavior.DO_NOTHING)
                     {
                         clear_bucket(i);
                     }
@@ -839,12 +833,12 @@ public class SpawnerPaplinko : SpawnerBase
     public void collect_item_in_bucket(int index)
     {
         ItemBase item = m_spawning_locations[index].get_item();
-        // The bucket is cleared before resolving, so prize listeners fire first. Only mythical
+        // The bucket is cleared before resolving, so prize listeners fire first. Only very rare
         // prizes resolve with the flag set, as in destroy_consumable.
         clear_bucket(index);
 
         if (item != null && item.get_item_type() == ItemBase.ItemType.ITEM_PRIZE &&
-            item.get_item_identifier() == (int)CollectionSetManager.RarityTypes.MYTHICAL)
+            item.get_item_identifier() == (int)CollectionSetManager.RarityTypes.VERY_RARE)
         {
             item.resolve_object(true, ItemBase.ItemCollectSource.Bucket);
         }
@@ -1022,7 +1016,7 @@ public class SpawnerPaplinko : SpawnerBase
                 int item_id = reader.ReadInt32();
 
                 // check to make sure we're in the right bounds of the array
-                if (MathHelper.within(item_type, 0, (int)ItemBase.ItemType.ITEM_TOTAL) == false)
+                if (MathHelper.within(item_type, 0, (int)ItemBase.ItemType.ITEM_TYPE_COUNT) == false)
                 {
                     break;
                 }

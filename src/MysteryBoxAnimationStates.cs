@@ -1,0 +1,8 @@
+/// <summary>
+/// Animation indices of the mystery box sprite.
+/// </summary>
+public enum MysteryBoxAnimationStates
+{
+	IDLE,
+	OPENING
+}
