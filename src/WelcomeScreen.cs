@@ -61,9 +61,9 @@ public class WelcomeScreen : MonoBehaviour
 	{
 		int consumables_regained = 0;
 		int consumables_left_to_regen = 0;
-		// This returns how many balls were given back and, through the out value, how many are
-		// still waiting to regenerate.
-		consumables_regained = GameBase.regen_consumables(player, 0, out consumables_left_to_regen);
+		// This returns the ball count afterwards and, through the out value, how many balls were
+		// given back.
+		consumables_left_to_regen = GameBase.regen_consumables(player, 0, out consumables_regained);
 		
 		//do we have any consumables left to regen (or the funcion can still cause this to be true)
 		if(consumables_left_to_regen > 0 || show_screen_if_no_regen)

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class PuzzleTests
+public class PuzzleTests : GameTest
 {
 	private static void set_field(object target, string field, object value)
 	{

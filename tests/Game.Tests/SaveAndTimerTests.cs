@@ -4,7 +4,7 @@ using CoreTech;
 using UnityEngine;
 using Xunit;
 
-public class SaveAndTimerTests
+public class SaveAndTimerTests : GameTest
 {
 	// A restart as the game sees it: the engine drops its state and reads PlayerPrefs back from its
 	// file; the loading screen then runs TimerManager.init.

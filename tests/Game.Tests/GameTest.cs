@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and the game keep static state: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test begins as a new launch of the game, with a save folder of its own.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+	protected string m_data_path = Path.Combine(Path.GetTempPath(), "paplinko_test_" + Guid.NewGuid().ToString("N"));
+
+	// The launch values of the statics are recorded before any test runs.
+	[ModuleInitializer]
+	internal static void record_launch()
+	{
+		Program.reset_process();
+	}
+
+	protected GameTest()
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_data_path);
+		Program.reset_process();
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.reset();
+		if (Directory.Exists(m_data_path))
+		{
+			Directory.Delete(m_data_path, true);
+		}
+	}
+}

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class StartTests : GameTest
+{
+	[Fact]
+	public void first_start_goes_from_the_loading_scene_to_the_game_and_shows_the_tutorial()
+	{
+		Program.start();
+
+		Assert.Null(UnityEngine.Object.FindObjectOfType<LoadingScreen>());
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Main>());
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<StartupTutorialPopUp>());
+	}
+
+	[Fact]
+	public void quit_saves_and_a_later_start_restores_it_and_welcomes_back_with_balls_regained()
+	{
+		Program.start();
+		EngineLoop.run_seconds(11f);
+		Program.run_command("tap TutorialCloseButton", TextWriter.Null);
+		Player player = Player.get_instance();
+		player.change_current_bonus_currency(25, false, false, true);
+		player.decrement_current_consumable(5);
+		int coins = player.get_current_bonus_currency();
+		Program.run_command("quit", TextWriter.Null);
+
+		// An hour passes before the next start.
+		long an_hour_ago = DateTime.Now.AddHours(-1).ToBinary();
+		SaveSystem.SetInt("scene0::last_logoff_top", (int)(an_hour_ago >> 32));
+		SaveSystem.SetInt("scene0::last_logoff_bot", (int)(an_hour_ago & 0xFFFFFFFF));
+		SaveSystem.force_save_queue();
+		Program.start();
+
+		player = Player.get_instance();
+		Assert.Equal(coins, player.get_current_bonus_currency());
+		Assert.Equal(player.get_max_consumable_limit(), player.get_current_consumable_count());
+		Assert.NotNull(GameObject.Find("WelcomeScreen"));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<StartupTutorialPopUp>());
+	}
+}
