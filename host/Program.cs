@@ -24,7 +24,7 @@ public static class Program
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
-			if (!run_command(line, Console.Out))
+			if (!run_command(line, Console.Out) || Application.has_quit)
 			{
 				return;
 			}
@@ -71,6 +71,8 @@ public static class Program
 			if (control)
 			{
 				UIInput.tap(control, words.Length >= 4 ? new Vector3(number(words, 2), number(words, 3), control.transform.position.z) : control.transform.position);
+				// A tap is a touch too: the idle-ad timer counts from the last one.
+				Input.add_touch(Vector3.zero, TouchPhase.Began);
 				EngineLoop.step();
 			}
 			break;
@@ -84,6 +86,7 @@ public static class Program
 				Vector3 from = new Vector3(number(words, 2), number(words, 3), z);
 				Vector3 to = new Vector3(number(words, 4), number(words, 5), z);
 				UIInput.send(control, POINTER_INFO.INPUT_EVENT.PRESS, from);
+				Input.add_touch(Vector3.zero, TouchPhase.Began);
 				EngineLoop.step();
 				for (int i = 1; i <= DRAG_STEPS; ++i)
 				{
@@ -108,6 +111,12 @@ public static class Program
 			break;
 		case "show":
 			show(output);
+			break;
+		case "events":
+			foreach (MetricEventData tracked in Metrics.s_tracked_events)
+			{
+				output.WriteLine("event " + tracked);
+			}
 			break;
 		case "quit":
 			EngineLoop.quit();
@@ -167,6 +176,12 @@ public static class Program
 	{
 		EngineLoop.reset();
 		restore_launch_statics();
+		// GAME_RANDOM_SEED, where set, makes each launch draw the same random numbers.
+		string seed = Environment.GetEnvironmentVariable("GAME_RANDOM_SEED");
+		if (!string.IsNullOrEmpty(seed))
+		{
+			UnityEngine.Random.InitState(int.Parse(seed));
+		}
 	}
 
 	/// <summary>

@@ -38,6 +38,7 @@ public class BonusItemTimedBonus : BonusItem
 			if (GameUIManager.get_instance() != null && m_times_to_give_bonus == 1)
 			{
 				GameUIManager.get_instance().register_panel_change_delegate(turn_on_bonus, GameUIManager.PanelChange.PANEL_MAIN);
+				if (GameUIManager.get_instance().is_main_panel_current_and_active()) turn_on_bonus();
 			}
 		}
 	}

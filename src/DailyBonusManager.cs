@@ -481,8 +481,8 @@ public class DailyBonusManager : MonoBehaviour
 			m_video_button_pulse.disable();
 		}
 
-		// Subscribed before showing the ad so a failure re-enables the button; the handler removes
-		// itself.
+		// Subscribed before showing the ad so a failure re-enables the button; the handler and a
+		// granted double remove it.
 		AdSystem.OnIncentivizedFailedEvent += video_failed_to_load;
 		IncentivizedManager.show_incentivized(IncentivizedManager.IncentivizedPlacements.DailyDouble);
 
@@ -531,6 +531,7 @@ public class DailyBonusManager : MonoBehaviour
 	private void on_daily_double_earned_listener()
 	{
 		IncentiveRewardDaily.on_daily_double_earned_event -= on_daily_double_earned_listener;
+		AdSystem.OnIncentivizedFailedEvent -= video_failed_to_load;
 		
 		m_video_double_button.gameObject.SetActive(false);
 		// Doubles the pending amount; give_daily_bonus on dismiss pays the doubled value.

@@ -622,7 +622,7 @@ public class GameUIManagerPaplinko : GameUIManager
 
 		if(m_daily_bonus_manager.gameObject.activeInHierarchy)
 		{
-			m_daily_bonus_manager.hide_daily_bonus_manager(true);
+			m_daily_bonus_manager.dismiss_pressed();
 			popup_closed = true;
 			if(close_top_only)
 			{

@@ -117,8 +117,8 @@ public class LevelManager : MonoBehaviour
 		else if( current_level > m_level_up_info.Length )
 		{
 			// Example with Length 50 and repeat index 39: the tail holds 11 entries. Level 51
-			// gives 39 + (50 % 39 % 11) = 39 + 0 = 39.
-			return m_continuous_repeat_level_index + (current_level - 1) % m_continuous_repeat_level_index % distance_from_max;
+			// gives 39 + (0 % 11) = 39, level 62 gives 39 again.
+			return m_continuous_repeat_level_index + (current_level - 1 - m_level_up_info.Length) % distance_from_max;
 		}
 		else
 		{
@@ -128,7 +128,7 @@ public class LevelManager : MonoBehaviour
 	
 	/// <summary>
 	/// Returns -1 for levels below 1. Past the table, the last entry's cost is raised by the XP
-	/// step multiplied by (level % Length).
+	/// step for each level past the table's end.
 	/// </summary>
 	public float get_xp_to_next( int current_level )
 	{
@@ -140,7 +140,7 @@ public class LevelManager : MonoBehaviour
 		{
 			// Example with Length 50, a last cost of 100 and a step of 1: level 53 needs 100 + 3 =
 			// 103.
-			return m_level_up_info[ m_level_up_info.Length - 1 ].xp_to_next_level + (current_level % m_level_up_info.Length * m_continuous_xp_to_next_increase);
+			return m_level_up_info[ m_level_up_info.Length - 1 ].xp_to_next_level + ((current_level - m_level_up_info.Length) * m_continuous_xp_to_next_increase);
 		}
 		else
 		{

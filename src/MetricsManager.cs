@@ -683,7 +683,7 @@ public class MetricsManager : Singleton<MetricsManager>
 
 			if (collection_set != null)
 			{
-				prize = collection_set.get_prize_script_by_index(item.get_item_identifier());
+				prize = collection_set.find_prize_with_rarity((CollectionSetManager.RarityTypes)item.get_item_identifier());
 			}
 		}
 

@@ -361,8 +361,8 @@ public abstract class MissionSystemBase : MonoBehaviour
 				go_to_next_mission();
 				return;
 			}
-			// Subscribed each time a gimmick mission starts. skip_mission invokes this delegate
-			// and then clears it, so the handler is not stacked.
+			// Subscribed each time a gimmick mission starts; skip_mission clears it and
+			// end_mission removes it, so the handler is not stacked.
 			m_skipped_mission_behavior_delegate += m_gimmick_missions.skip_current_mission;
 		}
 		else
@@ -547,6 +547,8 @@ public abstract class MissionSystemBase : MonoBehaviour
 			m_mission_ended_delegate(m_mission_loop[m_current_mission_index]);
 		}
 
+		// A finished gimmick mission's skip handler must not run on a later skip.
+		m_skipped_mission_behavior_delegate -= m_gimmick_missions.skip_current_mission;
 		// Start the next mission.
 		go_to_next_mission();
 	}

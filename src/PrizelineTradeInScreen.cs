@@ -197,7 +197,7 @@ public class PrizelineTradeInScreen : MonoBehaviour
 			
 			// Clearing the reference hands the icon over to the popup, so dismiss_screen will not
 			// destroy it.
-			m_reward_icon = null;
+			m_reward_icon = collect_prize ? null : m_reward_icon;
 		}
 		
 		

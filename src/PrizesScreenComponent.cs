@@ -406,7 +406,7 @@ public class PrizesScreenComponent : MonoBehaviour
 					{
 						// The prize is looked up by rarity, not by button position, and the icon
 						// must exist or this throws.
-						m_prize_trade_in_screen.show_screen(m_collection_set, m_collection_set.get_prize_script_by_index((int)prize_ui_description.m_prize_rarity), prize_ui_description.m_item_icon.gameObject);
+						m_prize_trade_in_screen.show_screen(m_collection_set, m_collection_set.find_prize_with_rarity(prize_ui_description.m_prize_rarity), prize_ui_description.m_item_icon.gameObject);
 					}
 					else if( m_prizeline_trade_in_locked_screen )
 					{

@@ -639,6 +639,7 @@ public class ShopScreen : MonoBehaviour
         {
             m_iap_removes_ads_text_object.SetActive(false);
         }
+        m_game_ui_manager.set_ads_permanently_disabled();
     }
 
     public void purchase_failed(IAPOffer offer, string error)

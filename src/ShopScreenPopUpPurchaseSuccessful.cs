@@ -14,6 +14,7 @@ public class ShopScreenPopUpPurchaseSuccessful : ShopScreenPopUpBase {
 
 	public void activate_purchase_successful() {
 		// The coroutine runs on this object, so it must already be active or StartCoroutine fails.
+		gameObject.SetActive(true);
 		StartCoroutine(display_purchase_successful());
 	}
 	

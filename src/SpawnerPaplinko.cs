@@ -810,7 +810,7 @@ public class SpawnerPaplinko : SpawnerBase
                 set = collection_set_manager.find_collection_set(item.get_collection_identifier());
                 if (set != null)
                 {
-                    prize = set.get_prize_script_by_index(item.get_item_identifier());
+                    prize = set.find_prize_with_rarity((CollectionSetManager.RarityTypes)item.get_item_identifier());
                 }
             }
 

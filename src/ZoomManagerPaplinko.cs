@@ -30,6 +30,9 @@ public class ZoomManagerPaplinko : MonoBehaviour
     public void init(SpawnerPaplinko spawner, CameraEffectManager cam_effect_mgr, PaplinkoManager paplinko_mgr)
     {
     	m_cam_effect_mgr = cam_effect_mgr;
+		spawner.on_ball_enter_bucket_event += on_ball_enter_bucket;
+		spawner.on_ball_redeemed_event += on_ball_redeemed;
+		spawner.on_ball_exit_bucket_event += on_ball_leave_bucket;
 
 		m_popup_mgr.register_popup_object_destroyed_delegate(on_popup_destroyed);
 		// so when the popup is completly destroyed, we know it is ok to proceed with the 

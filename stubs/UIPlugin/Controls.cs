@@ -39,14 +39,14 @@ public class AutoSpriteControlBase : SpriteBase
 		}
 	}
 
-	// Calls methodToInvoke, a no-argument method of any access, on scriptWithMethodToInvoke.
+	// Calls methodToInvoke, a no-argument method of any access (static too), on scriptWithMethodToInvoke.
 	protected virtual void on_tap()
 	{
 		if (!scriptWithMethodToInvoke || string.IsNullOrEmpty(methodToInvoke))
 		{
 			return;
 		}
-		BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		for (System.Type t = scriptWithMethodToInvoke.GetType(); t != null; t = t.BaseType)
 		{
 			MethodInfo method = t.GetMethod(methodToInvoke, flags, null, System.Type.EmptyTypes, null);
@@ -101,12 +101,6 @@ public class UIBtnChangePanel : UIButton
 {
 	public string panel = "";
 	public UIPanelManager panelManager;
-
-	public UIPanelManager panel_manager
-	{
-		get { return panelManager; }
-		set { panelManager = value; }
-	}
 
 	protected override void on_tap()
 	{

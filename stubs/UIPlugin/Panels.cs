@@ -42,6 +42,15 @@ public class UIPanelManager : MonoBehaviour
 		StartCoroutine(dismiss_others_next_frame());
 	}
 
+	// Back on screen, only the current panel shows (a deactivation stopped the dismissal above).
+	void OnEnable()
+	{
+		if (curPanel)
+		{
+			StartCoroutine(dismiss_others_next_frame());
+		}
+	}
+
 	public void AddChild(GameObject child)
 	{
 		child.transform.parent = transform;

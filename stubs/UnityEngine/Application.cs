@@ -332,17 +332,10 @@ namespace UnityEngine.SceneManagement
 			LoadScene(sceneName, LoadSceneMode.Single);
 		}
 
-		// Outside a frame it loads at once, inside one at the end of that frame.
+		// As in the engine, never at once: at the end of the current (or next) frame.
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
 		{
-			if (EngineLoop.s_in_step)
-			{
-				EngineLoop.s_pending_loads.Add(() => load(sceneName, mode));
-			}
-			else
-			{
-				load(sceneName, mode);
-			}
+			EngineLoop.s_pending_loads.Add(() => load(sceneName, mode));
 		}
 
 		public static AsyncOperation LoadSceneAsync(string sceneName)

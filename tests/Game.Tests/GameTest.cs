@@ -24,6 +24,7 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_data_path);
+		Environment.SetEnvironmentVariable("GAME_RANDOM_SEED", "1");
 		Program.reset_process();
 	}
 
