@@ -118,6 +118,9 @@ public static class Program
 				output.WriteLine("event " + tracked);
 			}
 			break;
+		case "sounds":
+			output.WriteLine("sounds: " + string.Join(", ", AudioSource.played_clips));
+			break;
 		case "quit":
 			EngineLoop.quit();
 			return false;

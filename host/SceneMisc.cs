@@ -82,6 +82,15 @@ public static class SceneMisc
 		}
 		Scenes.set(manager, "m_no_internet_connection_popup_prefab", no_internet);
 
+		// Shown when the score counter stops on a new high score; hidden through its renderers.
+		using (EngineLoop.asset_scope())
+		{
+			GameObject high_score = Scenes.obj("HighScorePopUp");
+			Scenes.add<MeshRenderer>(high_score);
+			Scenes.text("HighScorePopUpText", high_score, "New high score!");
+			Scenes.entry(manager, "m_event_pop_ups", "popup_event", "High_Score", "popup_prefab", high_score);
+		}
+
 		// The exit popup's "Yes" is check_for_quit, which keeps the game paused and the screen dark
 		// while the quit ad shows.
 		GameObject black_out = Scenes.obj("BlackOutScreen", ui);
@@ -106,6 +115,18 @@ public static class SceneMisc
 			Scenes.text("CheatItemText", item.gameObject, "");
 			Scenes.set(cheat_menu, "m_list_item_prefab", item);
 		}
+
+		// One sound item per play event, a blank clip named after it, under the sound manager.
+		GameObject sounds = Object.FindObjectOfType<SoundManagerPaplinko>().gameObject;
+		for (SoundItemPaplinko.SoundEnum e = SoundItemPaplinko.SoundEnum.SOUND_BACKGROUND; e < SoundItemPaplinko.SoundEnum.SOUNDS_SIZE; ++e)
+		{
+			NormalSoundItemPaplinko item = Scenes.add<NormalSoundItemPaplinko>(Scenes.obj(e.ToString(), sounds));
+			Scenes.set(item, "m_sound_play_event", e);
+			Scenes.set(item, "m_sound_file", new AudioClip { name = e.ToString() });
+		}
+		AudioSource music_source = GameObject.Find("Music").GetComponent<AudioSource>();
+		music_source.clip = new AudioClip { name = "Music" };
+		music_source.loop = true;
 
 		pop_out_menu(manager, main_panel, options);
 		help_tips(manager, ui);
@@ -141,6 +162,32 @@ public static class SceneMisc
 		UIBtnChangePanel open = Scenes.add<UIBtnChangePanel>(Scenes.obj("HelpMenuButton", options.gameObject));
 		open.panel = "HelpPanel";
 		open.panelManager = manager;
+	}
+
+	/// <summary>
+	/// The one-off help popups of the prizes and puzzle screens (built after their screens): the
+	/// star shows a first text, walks to its spot, then shows a second text until tapped.
+	/// </summary>
+	public static void help_popups()
+	{
+		Scenes.set(Object.FindObjectOfType<PrizesScreen>(), "m_prize_screen_tip_prefab", help_popup("PrizesHelpPopUp"));
+		Scenes.set(Object.FindObjectOfType<PuzzleUIManager>(), "m_puzzle_help_pop_up", help_popup("PuzzleHelpPopUp"));
+	}
+
+	private static HelpPopUp help_popup(string name)
+	{
+		using (EngineLoop.asset_scope())
+		{
+			HelpPopUp popup = Scenes.add<HelpPopUp>(Scenes.obj(name));
+			GameObject star = Scenes.obj(name + "Star", popup.gameObject, -4f, 0f, 0f);
+			Scenes.add<MeshRenderer>(star);
+			Scenes.set(popup, "m_star_sprite", Scenes.add<PackedSprite>(star));
+			Scenes.set(popup, "m_star_final_destination", Scenes.obj(name + "StarSpot", popup.gameObject, 2f, 0f, 0f));
+			Scenes.set(popup, "m_first_text_object", Scenes.text(name + "FirstText", popup.gameObject, "Help!").gameObject);
+			Scenes.set(popup, "m_second_text_object", Scenes.text(name + "SecondText", popup.gameObject, "Tap to close").gameObject);
+			Scenes.set(popup, "m_dismiss_button", Scenes.button(name + "Button", popup.gameObject, null, null));
+			return popup;
+		}
 	}
 
 	private static UIButton free_balls_button(string name, GameObject parent, IncentivizedManager.IncentivizedPlacements placement)

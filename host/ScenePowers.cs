@@ -41,7 +41,7 @@ public static class ScenePowers
 			go => add<BonusItemAntiGrav>(go),
 			go => add<BonusItemHomingBall>(go),
 			go => with(add<BonusItemShield>(go), "m_shield_prefab", shield),
-			go => with(add<BonusItemStopper>(go), "m_stopper_prefab", stopper),
+			go => stopper_item(go, stopper),
 			go => with(add<BonusItemSpawnItemNext>(go), "m_item_type_to_spawn", ItemBase.ItemType.ITEM_PUZZLE),
 			go => add<BonusItemSpawnUniqueItemNext>(go),
 			go => generic_reward(add<BonusItemWithGenericReward>(go)),
@@ -148,7 +148,7 @@ public static class ScenePowers
 				peg<PeggleSpecialPhantom>("PhantomPeg"),
 				peg<PeggleSpecialHitOrTimedDisappear>("HitOrTimedPeg"),
 				turret,
-				peg<PeggleSpecialPortal>("PortalPeg"),
+				portal(),
 			};
 		}
 		PeggleManager.SpecialPeggleTypes[] types = new PeggleManager.SpecialPeggleTypes[]
@@ -163,6 +163,16 @@ public static class ScenePowers
 			Scenes.set(pegs[i], "m_level_unlocked", 3 + i / 2);
 			Scenes.entry(peggles, "m_peggle_prefabs", "peggle_prefab", pegs[i], "peggle_type", types[i]);
 		}
+	}
+
+	/// <summary>
+	/// A ball passes into a portal: its trigger sends the ball on to the other portal.
+	/// </summary>
+	private static PeggleSpecialBase portal()
+	{
+		PeggleSpecialPortal portal = peg<PeggleSpecialPortal>("PortalPeg");
+		portal.GetComponent<SphereCollider>().isTrigger = true;
+		return portal;
 	}
 
 	private static ItemBase item(string name, int identifier, Func<GameObject, BonusItem> power)
@@ -186,6 +196,17 @@ public static class ScenePowers
 		return item;
 	}
 
+	/// <summary>
+	/// A stopper item. The last one built, the bucket item prefab, is also the loader a restart uses
+	/// to put saved stoppers back.
+	/// </summary>
+	private static BonusItem stopper_item(GameObject go, GameObject stopper)
+	{
+		BonusItemStopper item = with(add<BonusItemStopper>(go), "m_stopper_prefab", stopper);
+		Resources.register("StopperLoader", item.gameObject);
+		return item;
+	}
+
 	private static BonusItem generic_reward(BonusItemWithGenericReward reward)
 	{
 		Scenes.entry(reward, "m_reward_tiers", "m_currency_amount", 25, "m_consumable_amount", 5);
@@ -195,6 +216,8 @@ public static class ScenePowers
 	private static T peg<T>(string name) where T : PeggleSpecialBase
 	{
 		GameObject go = Scenes.obj(name);
+		// The ball counts peg hits (and the special-peg mission) only on this tag.
+		go.tag = "Peggle";
 		add<MeshRenderer>(go);
 		add<SphereCollider>(go).radius = 0.3f;
 		return add<T>(go);

@@ -134,6 +134,7 @@ public static class SceneProgress
 				Scenes.entry(system, "m_achievement_ui_prefab_hookups", "achievement_ui_prefab", item, "achievement_type", type);
 			}
 			GameObject popup = Scenes.obj("AchievementUnlockPopUp");
+			Scenes.add<MeshRenderer>(popup);
 			Scenes.text("AchievementUnlocked", popup, "Achievement unlocked!");
 			Scenes.text("Title", popup, "");
 			Scenes.button("Button", popup, null, null);

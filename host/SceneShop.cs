@@ -24,8 +24,9 @@ public static class SceneShop
 		using (EngineLoop.asset_scope())
 		{
 			GameObject unlock_popup = Scenes.obj("ItemUnlockPopUp");
+			Scenes.add<MeshRenderer>(unlock_popup);
 			Scenes.text("ItemUnlockText", unlock_popup, "New in the shop!");
-			Scenes.add<UIActionBtn>(Scenes.obj("ItemUnlockButton", unlock_popup));
+			Scenes.add<MeshRenderer>(Scenes.add<UIActionBtn>(Scenes.obj("ItemUnlockButton", unlock_popup)).gameObject);
 			Scenes.entry(manager, "m_event_pop_ups", "popup_event", "Item_Unlock", "popup_prefab", unlock_popup);
 		}
 		GameObject banner = Scenes.obj("AdBanner", ui);

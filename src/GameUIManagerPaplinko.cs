@@ -941,7 +941,7 @@ public class GameUIManagerPaplinko : GameUIManager
 		{
 			// The rate-us dialog waits until the pop-up queue is empty, then unregisters itself so
 			// it shows once per registration.
-			add_popup_queue_empty_delegate(display_rate_us_dialog);
+			remove_popup_queue_empty_delegate(display_rate_us_dialog); add_popup_queue_empty_delegate(display_rate_us_dialog);
 		}
 	}
 

@@ -25,7 +25,6 @@ namespace UnityEngine
 	public enum NetworkReachability
 	{
 		NotReachable,
-		ReachableViaCarrierDataNetwork,
 		ReachableViaLocalAreaNetwork
 	}
 
@@ -168,10 +167,6 @@ namespace UnityEngine
 	public enum ScreenOrientation
 	{
 		Portrait,
-		PortraitUpsideDown,
-		LandscapeLeft,
-		LandscapeRight,
-		AutoRotation
 	}
 
 	public static class Screen
@@ -187,7 +182,6 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None,
 		Escape,
 		Menu
 	}
@@ -195,10 +189,6 @@ namespace UnityEngine
 	public enum TouchPhase
 	{
 		Began,
-		Moved,
-		Stationary,
-		Ended,
-		Canceled
 	}
 
 	public struct Touch
@@ -282,24 +272,11 @@ namespace UnityEngine
 		}
 	}
 
-	// There is no network: every request ends at once with an error.
+	// There is no network: a request sends nothing.
 	public class WWW : YieldInstruction
 	{
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
-		}
-
-		public string url { get; private set; }
-
-		public bool isDone
-		{
-			get { return true; }
-		}
-
-		public string error
-		{
-			get { return "Cannot resolve destination host"; }
 		}
 	}
 }

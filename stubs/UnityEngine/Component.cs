@@ -26,12 +26,6 @@ namespace UnityEngine
 			set { m_game_object.name = value; }
 		}
 
-		public string tag
-		{
-			get { return m_game_object.tag; }
-			set { m_game_object.tag = value; }
-		}
-
 		public bool CompareTag(string tag)
 		{
 			return m_game_object.CompareTag(tag);
@@ -45,11 +39,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return m_game_object.GetComponent<T>();
-		}
-
-		public T[] GetComponents<T>()
-		{
-			return m_game_object.GetComponents<T>();
 		}
 
 		public T GetComponentInChildren<T>()
@@ -67,10 +56,6 @@ namespace UnityEngine
 			return m_game_object.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
-		{
-			m_game_object.SendMessage(methodName, value, options);
-		}
 	}
 
 	public class Behaviour : Component
@@ -142,11 +127,6 @@ namespace UnityEngine
 			return start(routine, null);
 		}
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartCoroutine(methodName, null);
-		}
-
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			return start((IEnumerator)EngineLoop.call(this, methodName, value), methodName);
@@ -175,14 +155,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName)
 		{
 			EngineLoop.stop_coroutines(this, methodName);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-			{
-				routine.m_done = true;
-			}
 		}
 
 		public void StopAllCoroutines()
@@ -246,9 +218,5 @@ namespace UnityEngine
 	{
 		public bool isDone { get; internal set; }
 
-		public float progress
-		{
-			get { return isDone ? 1f : 0f; }
-		}
 	}
 }

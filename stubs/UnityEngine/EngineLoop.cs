@@ -126,6 +126,7 @@ namespace UnityEngine
 			PlayerPrefs.s_values = null;
 			Application.has_quit = false;
 			Application.opened_urls.Clear();
+			AudioSource.played_clips.Clear();
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Debug.isDebugBuild = true;
 			Screen.width = 640;

@@ -174,13 +174,6 @@ namespace UnityEngine
 			return (T)(object)GetComponent(typeof(T));
 		}
 
-		public T[] GetComponents<T>()
-		{
-			List<T> list = new List<T>();
-			gather(list, false, true);
-			return list.ToArray();
-		}
-
 		void gather<T>(List<T> list, bool children, bool include_inactive)
 		{
 			if (!include_inactive && !activeInHierarchy)
@@ -237,11 +230,6 @@ namespace UnityEngine
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 		}
 
 		public static GameObject Find(string name)

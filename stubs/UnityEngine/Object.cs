@@ -61,11 +61,6 @@ namespace UnityEngine
 			return (T)clone(original, false, Vector3.zero, Quaternion.identity);
 		}
 
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)clone(original, true, position, rotation);
-		}
-
 		public static void Destroy(Object obj)
 		{
 			Destroy(obj, 0f);

@@ -104,14 +104,6 @@ namespace UnityEngine
 			return t.position + t.right * ((position.x / Screen.width - 0.5f) * width) + t.up * ((position.y / Screen.height - 0.5f) * height) + t.forward * position.z;
 		}
 
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			float height = orthographicSize * 2f;
-			float width = height * Screen.width / Screen.height;
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			return new Vector3((local.x / width + 0.5f) * Screen.width, (local.y / height + 0.5f) * Screen.height, local.z);
-		}
-
 		public Ray ScreenPointToRay(Vector3 position)
 		{
 			return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), transform.forward);
@@ -133,6 +125,9 @@ namespace UnityEngine
 		public bool mute;
 		float m_end = -1f;
 
+		// What was played, by clip name, for the host and tests.
+		public static System.Collections.Generic.List<string> played_clips = new System.Collections.Generic.List<string>();
+
 		public bool isPlaying
 		{
 			get { return m_end >= 0f && (loop || Time.realtimeSinceStartup < m_end); }
@@ -141,6 +136,10 @@ namespace UnityEngine
 		public void Play()
 		{
 			m_end = Time.realtimeSinceStartup + (clip == null ? 0f : clip.length);
+			if (clip != null)
+			{
+				played_clips.Add(clip.name);
+			}
 		}
 
 		public void Stop()
@@ -197,7 +196,6 @@ namespace UnityEngine
 
 	public enum PlayMode
 	{
-		StopSameLayer,
 		StopAll
 	}
 

@@ -231,4 +231,93 @@ public class MiscTests : GameTest
 		Assert.False(System.Array.Find(buttons, b => b.name == "BtnPrizes").transform.Find("New").GetComponent<Renderer>().enabled);
 		Assert.True(System.Array.Find(buttons, b => b.name == "BtnPegs").transform.Find("New").GetComponent<Renderer>().enabled);
 	}
+	[Fact]
+	public void the_rate_us_popup_waits_for_the_level_up_then_shows_once_and_later_or_rate_closes_it()
+	{
+		// Two level gains while it waits (levels 3 and 4) show it once.
+		Player player = Player.get_instance();
+		player.gain_xp(1f, false);
+		player.gain_xp(player.get_xp_to_next(), false);
+		player.gain_xp(player.get_xp_to_next(), false);
+		Assert.Equal(4, player.get_current_level());
+		EngineLoop.run_seconds(3f);
+		Assert.False(showing("RateUsPopup"));
+		EngineLoop.run_seconds(15f);
+		Assert.True(showing("RateUsPopup"));
+		Assert.Equal(1, SaveSystem.GetInt("RateUs::TimesShown", 0));
+		Program.run_command("tap RateUsLaterButton", TextWriter.Null);
+		Assert.False(showing("RateUsPopup"));
+
+		// "Later" lets it come back at the next level; "Rate" opens the store page and ends it.
+		player.gain_xp(player.get_xp_to_next(), false);
+		EngineLoop.run_seconds(15f);
+		Assert.True(showing("RateUsPopup"));
+		Program.run_command("tap RateUsButton", TextWriter.Null);
+		Assert.False(showing("RateUsPopup"));
+		Assert.Single(Application.opened_urls);
+		player.gain_xp(player.get_xp_to_next(), false);
+		EngineLoop.run_seconds(15f);
+		Assert.False(showing("RateUsPopup"));
+	}
+	[Fact]
+	public void the_first_visit_to_the_prizes_shows_a_help_popup_whose_star_walks_then_a_tap_closes_it()
+	{
+		Program.run_command("tap PrizesButton", TextWriter.Null);
+		EngineLoop.run_seconds(1.5f);
+		Assert.True(showing("PrizesHelpPopUpFirstText"));
+		EngineLoop.run_seconds(4f);
+		Assert.False(showing("PrizesHelpPopUpFirstText"));
+		Assert.True(showing("PrizesHelpPopUpSecondText"));
+		Program.run_command("tap PrizesHelpPopUpButton", TextWriter.Null);
+		EngineLoop.step();
+		Assert.Null(GameObject.Find("PrizesHelpPopUp(Clone)"));
+
+		Program.run_command("tap PrizesBackButton", TextWriter.Null);
+		Program.run_command("tap PrizesButton", TextWriter.Null);
+		EngineLoop.run_seconds(1.5f);
+		Assert.Null(GameObject.Find("PrizesHelpPopUp(Clone)"));
+	}
+	[Fact]
+	public void the_sound_switch_silences_the_effects_and_the_music_switch_the_music()
+	{
+		AudioSource music = GameObject.Find("Music").GetComponent<AudioSource>();
+		Assert.True(music.isPlaying);
+		Program.run_command("tap TapToDrop 1 10", TextWriter.Null);
+		EngineLoop.run_seconds(8f);
+		Assert.Contains("SOUND_PEGGLE_HIT", AudioSource.played_clips);
+
+		Program.run_command("key Menu", TextWriter.Null);
+		Program.run_command("tap OptionsButton", TextWriter.Null);
+		Program.run_command("tap SoundSwitch", TextWriter.Null);
+		Program.run_command("tap MusicSwitch", TextWriter.Null);
+		Program.run_command("key Escape", TextWriter.Null);
+		Assert.False(music.isPlaying);
+		AudioSource.played_clips.Clear();
+		Program.run_command("tap TapToDrop 1 10", TextWriter.Null);
+		EngineLoop.run_seconds(8f);
+		Assert.Empty(AudioSource.played_clips);
+	}
+	[Fact]
+	public void a_new_high_score_pops_up_once_the_count_stops_and_not_again_before_a_miss()
+	{
+		Program.run_command("tap TapToDrop 1 10", TextWriter.Null);
+		bool shown = false;
+		for (int i = 0; i < 600 && !shown; ++i)
+		{
+			EngineLoop.step();
+			shown = GameObject.Find("HighScorePopUpText") != null;
+		}
+		Assert.True(shown);
+		Assert.Equal(GamePaplinko.get_instance_paplinko().get_high_score(), GamePaplinko.get_instance_paplinko().get_current_score());
+		EngineLoop.run_seconds(5f);
+
+		float high_score = GamePaplinko.get_instance_paplinko().get_high_score();
+		Program.run_command("tap TapToDrop 1 10", TextWriter.Null);
+		for (int i = 0; i < 600; ++i)
+		{
+			EngineLoop.step();
+			Assert.Null(GameObject.Find("HighScorePopUpText"));
+		}
+		Assert.True(GamePaplinko.get_instance_paplinko().get_high_score() > high_score);
+	}
 }

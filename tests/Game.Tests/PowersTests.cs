@@ -72,6 +72,20 @@ public class PowersTests : GameTest
 	}
 
 	[Fact]
+	public void anti_gravity_turns_gravity_off_and_gives_it_back_when_it_ends()
+	{
+		start();
+		Vector3 gravity = Physics.gravity;
+
+		collect(ScenePowers.FIRST_BONUS_IDENTIFIER + 13);
+		EngineLoop.run_seconds(1f);
+		Assert.Equal(Vector3.zero, Physics.gravity);
+
+		EngineLoop.run_seconds(10f);
+		Assert.Equal(gravity, Physics.gravity);
+	}
+
+	[Fact]
 	public void a_score_lock_from_the_power_buttons_resumes_after_a_restart_and_then_restores()
 	{
 		start();
@@ -220,5 +234,37 @@ public class PowersTests : GameTest
 		bomb.do_ball_collision(bomb.transform.position, true, ball);
 		EngineLoop.run_seconds(3f);
 		Assert.True(ball.get_ball_score() > score + bomb.get_score_value());
+	}
+
+	[Fact]
+	public void a_phantom_peg_vanishes_when_hit_and_gives_its_spot_back_when_its_time_ends()
+	{
+		start_at_level_8();
+		PaplinkoBallBase ball = held_ball();
+		PeggleSpecialBase phantom = PeggleManager.get_instance().turn_on_random_peggle_of_type(PeggleManager.SpecialPeggleTypes.PHANTOM);
+		int spot = phantom.get_peggle_id();
+		PeggleBoard board = Object.FindObjectOfType<PeggleBoard>();
+
+		phantom.do_ball_collision(phantom.transform.position, true, ball);
+		Assert.False(phantom.gameObject.activeSelf);
+		Assert.NotNull(board.get_peggle(spot));
+
+		EngineLoop.run_seconds(2f);
+		Assert.Null(board.get_peggle(spot));
+	}
+
+	[Fact]
+	public void a_ball_falling_into_a_portal_comes_out_of_the_other()
+	{
+		start_at_level_8();
+		PaplinkoBallBase ball = held_ball();
+		PeggleSpecialBase portal = PeggleManager.get_instance().turn_on_random_peggle_of_type(PeggleManager.SpecialPeggleTypes.PORTAL);
+		Vector3 exit = System.Array.Find(Object.FindObjectsOfType<PeggleSpecialPortal>(), found => found != portal).transform.position;
+
+		ball.transform.position = portal.transform.position + new Vector3(0f, 1.2f, 0f);
+		ball.GetComponent<Rigidbody>().isKinematic = false;
+		EngineLoop.run_seconds(0.4f);
+
+		Assert.True(Vector3.Distance(exit, ball.transform.position) < 1f);
 	}
 }

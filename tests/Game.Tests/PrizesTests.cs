@@ -23,7 +23,7 @@ public class PrizesTests : GameTest
 		ItemBase item = spawner.spawn_item(ItemBase.ItemType.ITEM_PRIZE, line, rarity, false, false, false);
 		for (int i = 0; i < Scenes.BUCKET_COUNT; ++i)
 		{
-			if (GameObject.Find("Bucket" + i).GetComponent<Bucket>().get_item() == item)
+			if (GameObject.Find("Bucket" + (i + 1)).GetComponent<Bucket>().get_item() == item)
 			{
 				spawner.collect_item_in_bucket(i);
 			}
@@ -199,7 +199,7 @@ public class PrizesPuzzleTests : GameTest
 		int pieces = 0;
 		for (int i = 0; i < Scenes.BUCKET_COUNT; ++i)
 		{
-			ItemPaplinko item = GameObject.Find("Bucket" + i).GetComponent<Bucket>().get_item() as ItemPaplinko;
+			ItemPaplinko item = GameObject.Find("Bucket" + (i + 1)).GetComponent<Bucket>().get_item() as ItemPaplinko;
 			if (item && item.get_item_type() == ItemBase.ItemType.ITEM_PUZZLE)
 			{
 				pieces = item.puzzle_pieces_to_give();
