@@ -25,13 +25,14 @@ public static class ScenePlay
 
 	/// <summary>
 	/// Makes a bucket item a slime of the given miss type, with its own sprite and the blob it
-	/// throws at the score or multiplier (an asset, as the item is).
+	/// throws at the score or multiplier (an asset, as the item is; it flies under the popups' message
+	/// parent, which hides its children through their renderers).
 	/// </summary>
 	public static void slime(ItemBase item, string miss_type)
 	{
 		BonusItemMiss miss = Scenes.add<BonusItemMiss>(item.gameObject);
 		Scenes.set(miss, "m_miss_type", miss_type);
 		Scenes.set(miss, "m_miss_sprite", Scenes.add<PackedSprite>(Scenes.obj("SlimeSprite", item.gameObject)));
-		Scenes.set(miss, "m_slime_prefab", Scenes.add<PackedSprite>(Scenes.obj("SlimeBlob")));
+		Scenes.set(miss, "m_slime_prefab", Scenes.add<PackedSprite>(Scenes.add<MeshRenderer>(Scenes.obj("SlimeBlob")).gameObject));
 	}
 }

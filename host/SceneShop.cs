@@ -188,8 +188,8 @@ public static class SceneShop
 		ShopArrows arrows = Scenes.add<ShopArrows>(sub[0]);
 		UIButton up = Scenes.button("ShopArrowUp", sub[0], arrows, "move_list_up");
 		UIButton down = Scenes.button("ShopArrowDown", sub[0], arrows, "move_list_down");
-		Scenes.add<MeshRenderer>(up.gameObject).material = new Material();
-		Scenes.add<MeshRenderer>(down.gameObject).material = new Material();
+		up.GetComponent<Renderer>().material = new Material();
+		down.GetComponent<Renderer>().material = new Material();
 		Scenes.set(arrows, "m_arrows", new GameObject[] { up.gameObject, down.gameObject });
 		Scenes.set(arrows, "m_scroll_list", list);
 		Scenes.set(arrows, "m_scroll_locations", new float[] { 0f, 0.5f, 1f });

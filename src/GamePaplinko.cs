@@ -387,6 +387,7 @@ public class GamePaplinko : GameBase
 		if ((bool)spawner_paplinko)
 		{
 			spawner_paplinko.set_consumable_spawning_paused(pause);
+			spawner_paplinko.pause_spawning(pause);
 			spawner_paplinko.pause_game_object_simulation(pause);
 			if (hide_game_objs)
 			{

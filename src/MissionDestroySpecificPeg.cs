@@ -33,8 +33,9 @@ public class MissionDestroySpecificPeg : MissionGimmickBase
 			m_peggle_instance.register_peggle_hit_callback( mission_peg_hit );
 			
 			// The target comes from the spawned peg rather than the serialized value, so the
-			// description built in the base call may show the configured amount instead.
+			// description built in the base call is built again with it.
 			m_completion_amount = m_peggle_instance.get_hits_until_destruction();
+			m_current_mission_string = m_mission_description.Replace( "\\total", m_completion_amount.ToString() );
 			
 			return m_peggle_instance != null;
 		}

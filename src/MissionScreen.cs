@@ -21,7 +21,7 @@ public class MissionScreen : MonoBehaviour
 			m_mission_system.register_mission_started_delegate(refresh);
 			m_mission_system.register_mission_resumed_delegate(refresh);
 			m_mission_system.register_mission_updated_delegate(refresh);
-			m_mission_system.register_mission_gained_paplinko_buck_delegate(refresh);
+			m_mission_system.register_mission_gained_paplinko_buck_delegate(buck_gained);
 			m_mission_system.register_mission_ended_delegate(mission_ended);
 		}
 		gameObject.SetActive(false);
@@ -60,6 +60,17 @@ public class MissionScreen : MonoBehaviour
 
 	private void mission_ended(MissionSystemBase.MissionTypes mission_type)
 	{
+		refresh();
+	}
+
+	// The mission system adds the buck without updating the display; the HUD shows it here.
+	private void buck_gained()
+	{
+		Player player = Player.get_instance();
+		if (player)
+		{
+			player.update_premium_currency_display();
+		}
 		refresh();
 	}
 

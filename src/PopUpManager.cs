@@ -526,9 +526,9 @@ public class PopUpManager : MonoBehaviour
 		// if the active popup object is destroyed, we init the next asap.
 		if(popup != null && m_active_popup_object == popup)
 		{
-			// The slot is not cleared here. It compares as null once Unity destroys the object,
-			// and display_game_object_pop_up replaces it when the next popup starts.
+			// The slot is cleared at once, because Destroy only takes effect at the end of the frame.
 			Destroy(m_active_popup_object);
+			m_active_popup_object = null;
 			check_popup_queue();
 		}
 	}

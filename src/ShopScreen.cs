@@ -323,6 +323,7 @@ public class ShopScreen : MonoBehaviour
 
                     Singleton<MetricsManager>.Instance.refresh_global_game_data();
 
+                    show_connecting_to_itunes();
                     m_current_transaction = item_offer.purchase(null);
                 }
             }

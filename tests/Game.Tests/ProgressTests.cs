@@ -115,6 +115,7 @@ public class MissionTests : GameTest
 		player.change_current_bonus_currency(20, false, true, true);
 		Assert.Equal(bucks + 1, player.get_current_premium_currency());
 		EngineLoop.run_seconds(1f);
+		Assert.Equal("Bucks: " + (bucks + 1), text("BucksText"));
 		Program.run_command("tap MissionButton", TextWriter.Null);
 		Assert.Equal("Bounce balls off each other 2 times", text("MissionText"));
 		Assert.Equal("0/2", text("MissionPointsText"));
