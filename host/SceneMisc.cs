@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -100,7 +99,7 @@ public static class SceneMisc
 		// The rare-prize zoom: slow motion while the camera follows the ball into the bucket.
 		GameObject.Find("Main Camera").tag = "MainCamera";
 		ZoomManagerPaplinko zoom = Object.FindObjectOfType<ZoomManagerPaplinko>();
-		object effect = typeof(ZoomManagerPaplinko).GetField("m_rare_prize_effect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(zoom);
+		object effect = Scenes.get(zoom, "m_rare_prize_effect");
 		Scenes.set(effect, "m_zoom_duration", 1f);
 		Scenes.set(effect, "m_slow_time_scale", 0.4f);
 

@@ -49,7 +49,7 @@ public static class ScenePowers
 
 		GameObject power_parent = GameObject.Find("PowerBonuses");
 		SpawnerPaplinko spawner = UnityEngine.Object.FindObjectOfType<SpawnerPaplinko>();
-		ItemBase[] special = (ItemBase[])typeof(SpawnerPaplinko).GetField("m_special_items", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(spawner);
+		ItemBase[] special = (ItemBase[])Scenes.get(spawner, "m_special_items");
 		ItemBase[] items = new ItemBase[powers.Length];
 		for (int i = 0; i < powers.Length; ++i)
 		{

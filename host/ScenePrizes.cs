@@ -243,7 +243,7 @@ public static class ScenePrizes
 			UIButton trade = Scenes.button("PrizeLineTradeButton", go, null, null);
 			PackedSprite arrow = sprite("PrizeLineTradeArrow", trade.gameObject);
 			Scenes.add<Pulse>(arrow.gameObject);
-			object description = typeof(PrizesScreenComponent).GetField("m_trade_button_description", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(row);
+			object description = Scenes.get(row, "m_trade_button_description");
 			with(description, "m_trade_button", trade, "m_arrow", arrow, "m_trade_image", sprite("PrizeLineTradeImage", trade.gameObject),
 				"m_trade_text", Scenes.text("PrizeLineTradeText", trade.gameObject, "Trade"));
 			return row;

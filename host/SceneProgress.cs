@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -36,19 +35,19 @@ public static class SceneProgress
 		LevelManager levels = UnityEngine.Object.FindObjectOfType<LevelManager>();
 		string[] rewards = { "CURRENCY", "CONSUMABLES", "MAX_CONSUMABLES", "PREMIUM_CURRENCY" };
 		int[] amounts = { 10, 5, 1, 1 };
-		Array table = (Array)get(levels, "m_level_up_info");
+		Array table = (Array)Scenes.get(levels, "m_level_up_info");
 		for (int i = 0; i < table.Length; ++i)
 		{
 			Scenes.set(table.GetValue(i), "level_reward_bonus", rewards[i % 4]);
 			Scenes.set(table.GetValue(i), "amount_gained_if_applicable", amounts[i % 4]);
 		}
-		Scenes.set(levels, "m_level_up_display_hookups", Array.CreateInstance(get(levels, "m_level_up_display_hookups").GetType().GetElementType(), 0));
+		Scenes.set(levels, "m_level_up_display_hookups", Array.CreateInstance(Scenes.get(levels, "m_level_up_display_hookups").GetType().GetElementType(), 0));
 		string[] destinations = { "CURRENCY", "CONSUMABLES", "CONSUMABLES", "NONE" };
 		for (int i = 0; i < 4; ++i)
 		{
 			Scenes.entry(levels, "m_level_up_display_hookups", "level_reward_bonus", rewards[i], "destination", destinations[i], "display_sprite", sprite("LevelReward" + rewards[i]));
 		}
-		achievements(get(levels, "m_level_up_achievements"), "Level 5", 5, "Level 10", 10);
+		achievements(Scenes.get(levels, "m_level_up_achievements"), "Level 5", 5, "Level 10", 10);
 
 		GameObject hud = Scenes.obj("LevelUpHUD", main_panel, -5f, 13f, 0f);
 		LevelUpHUD level_hud = Scenes.add<LevelUpHUD>(hud);
@@ -84,7 +83,7 @@ public static class SceneProgress
 		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Coin", "mission_description", "Collect \\total coin(s)", "start_completion_amount", 20f, "increment_completion_amount", 10f, "maximum_completion_amount", 100f, "reset_completion_amount", 50f);
 		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Peg", "mission_description", "Hit \\total peg(s)", "start_completion_amount", 10f, "increment_completion_amount", 5f, "maximum_completion_amount", 50f, "reset_completion_amount", 25f);
 		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Score", "mission_description", "Score \\total points", "start_completion_amount", 500f, "increment_completion_amount", 250f, "maximum_completion_amount", 5000f, "reset_completion_amount", 2500f);
-		achievements(get(missions, "m_mission_achievements"), "Mission Starter", 1, "Mission Pro", 10);
+		achievements(Scenes.get(missions, "m_mission_achievements"), "Mission Starter", 1, "Mission Pro", 10);
 
 		// The side walls are what a ball bounces off for the wall mission.
 		GameObject.Find("WallLeft").tag = "Wall";
@@ -96,7 +95,7 @@ public static class SceneProgress
 		MissionDestroySpecificPeg peg = gimmick<MissionDestroySpecificPeg>(gimmicks, 3, "Break the gold peg", 1);
 		Scenes.set(peg, "m_mission_peg_prefab", mission_peg());
 		MissionGimmickBase special = gimmick<MissionSpecialPegWithOneBall>(gimmicks, 4, "Hit \\total special peg with one ball", 1);
-		Scenes.set(get(missions, "m_gimmick_missions"), "m_gimmick_mission_list", new MissionGimmickBase[] { drop, bounce, wall, peg, special });
+		Scenes.set(Scenes.get(missions, "m_gimmick_missions"), "m_gimmick_mission_list", new MissionGimmickBase[] { drop, bounce, wall, peg, special });
 
 		MissionScreen screen = Scenes.add<MissionScreen>(Scenes.obj("MissionScreen", container));
 		Scenes.text("MissionTitle", screen.gameObject, "Mission");
@@ -147,7 +146,7 @@ public static class SceneProgress
 		{
 			Scenes.entry(pop_ups, "m_destinations", "m_location_description", location, "m_destination_location", center);
 			object motion = Scenes.entry(pop_ups, "m_pop_up_motion_descriptions", "motion_type", "GOTO_DESTINATION", "destination_if_applicable", location);
-			object curve = get(motion, "curve_motion");
+			object curve = Scenes.get(motion, "curve_motion");
 			Scenes.set(curve, "m_time_for_motion", 0.3f);
 			Scenes.set(curve, "m_motion_type", "QUADRATIC");
 			Scenes.set(curve, "m_end_scale_of_motion", 1f);
@@ -174,19 +173,6 @@ public static class SceneProgress
 	}
 
 	// ---- small builders
-
-	private static object get(object target, string field)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo info = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (info != null)
-			{
-				return info.GetValue(target);
-			}
-		}
-		throw new ArgumentException(field);
-	}
 
 	private static void achievements(object description, string first, int first_amount, string second, int second_amount)
 	{

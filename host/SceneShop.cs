@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -39,13 +38,12 @@ public static class SceneShop
 			Scenes.entry(backgrounds, "m_backgrounds", "background_name", name, "background_prefabs", new GameObject[0]);
 		}
 		PaplinkoManager paplinko = Object.FindObjectOfType<PaplinkoManager>();
-		FieldInfo balls_field = typeof(PaplinkoManager).GetField("m_paplinko_balls", BindingFlags.Instance | BindingFlags.NonPublic);
-		PaplinkoBallBase[] balls = (PaplinkoBallBase[])balls_field.GetValue(paplinko);
+		PaplinkoBallBase[] balls = (PaplinkoBallBase[])Scenes.get(paplinko, "m_paplinko_balls");
 		using (EngineLoop.asset_scope())
 		{
 			PaplinkoBallBase gold = Object.Instantiate(balls[0]);
 			gold.name = "GoldBall";
-			balls_field.SetValue(paplinko, new PaplinkoBallBase[] { balls[0], gold });
+			Scenes.set(paplinko, "m_paplinko_balls", new PaplinkoBallBase[] { balls[0], gold });
 		}
 
 		// The shop's powers are the bonus manager's; each costs bucks and shows its icon.
@@ -293,7 +291,7 @@ public static class SceneShop
 
 	private static void strings(ShopScreenPopUpItemLocked locked, string field, string title, string upper, string lower)
 	{
-		object value = typeof(ShopScreenPopUpItemLocked).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(locked);
+		object value = Scenes.get(locked, field);
 		Scenes.set(value, "m_title", title);
 		Scenes.set(value, "m_upper_description", upper);
 		Scenes.set(value, "m_lower_description", lower);

@@ -28,6 +28,18 @@ public abstract class GameTest : IDisposable
 		Program.reset_process();
 	}
 
+	// The text of the active text mesh of that name, else null.
+	protected static string text(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		return go ? go.GetComponent<TextMesh>().text : null;
+	}
+
+	protected static bool shown(string name)
+	{
+		return GameObject.Find(name) != null;
+	}
+
 	public void Dispose()
 	{
 		EngineLoop.reset();

@@ -24,12 +24,6 @@ public class MiscTests : GameTest
 		++m_interstitials;
 	}
 
-	private static bool showing(string name)
-	{
-		GameObject go = GameObject.Find(name);
-		return go && go.activeInHierarchy;
-	}
-
 	[Fact]
 	public void out_of_balls_opens_the_respawn_popup_whose_video_grants_balls_or_a_failure_popup()
 	{
@@ -37,7 +31,7 @@ public class MiscTests : GameTest
 		player.decrement_current_consumable(player.get_current_consumable_count() - 1);
 		Program.run_command("tap TapToDrop 1 10", TextWriter.Null);
 		EngineLoop.run_seconds(8f);
-		Assert.True(showing("RespawnPopup"));
+		Assert.True(shown("RespawnPopup"));
 
 		AdSystem.s_ads_available = false;
 		Program.run_command("tap RespawnFreeBallsButton", TextWriter.Null);
@@ -48,7 +42,7 @@ public class MiscTests : GameTest
 		Program.run_command("tap RespawnFreeBallsButton", TextWriter.Null);
 		EngineLoop.step();
 		Assert.Equal(IncentiveRewardBalls.Instance.DefaultReward, player.get_current_consumable_count());
-		Assert.False(showing("RespawnPopup"));
+		Assert.False(shown("RespawnPopup"));
 		Assert.Contains(Metrics.s_tracked_events, e => e.m_action == "ButtonPressed" && e.m_data.ContainsValue("OhNoScreen"));
 	}
 
@@ -73,16 +67,16 @@ public class MiscTests : GameTest
 	{
 		Program.run_command("key Menu", TextWriter.Null);
 		Program.run_command("tap OptionsButton", TextWriter.Null);
-		Assert.True(showing("OptionsScreen"));
+		Assert.True(shown("OptionsScreen"));
 		Program.run_command("key Escape", TextWriter.Null);
-		Assert.False(showing("OptionsScreen"));
+		Assert.False(shown("OptionsScreen"));
 
 		EngineLoop.run_seconds(1f);
 		Program.run_command("key Escape", TextWriter.Null);
-		Assert.True(showing("ExitPopup"));
+		Assert.True(shown("ExitPopup"));
 		Program.run_command("tap ExitYesButton", TextWriter.Null);
 		Assert.True(Application.has_quit);
-		Assert.True(showing("BlackOutScreen"));
+		Assert.True(shown("BlackOutScreen"));
 		Assert.True(GamePaplinko.get_instance_paplinko().is_paused());
 	}
 
@@ -109,12 +103,12 @@ public class MiscTests : GameTest
 	{
 		PopOutMenu menu = Object.FindObjectOfType<PopOutMenu>();
 		menu.toggle_menu_notification(PopOutMenu.PopOutMenuButtonType.PRIZES, true);
-		Assert.True(showing("MenuBadge"));
+		Assert.True(shown("MenuBadge"));
 
 		Program.run_command("tap MenuButton", TextWriter.Null);
-		Assert.True(showing("PrizesBadge"));
+		Assert.True(shown("PrizesBadge"));
 		Program.run_command("key Menu", TextWriter.Null);
-		Assert.False(showing("PrizesBadge"));
+		Assert.False(shown("PrizesBadge"));
 	}
 
 	[Fact]
@@ -122,10 +116,10 @@ public class MiscTests : GameTest
 	{
 		Program.run_command("pause", TextWriter.Null);
 		Program.run_command("resume", TextWriter.Null);
-		Assert.True(showing("WelcomeScreen"));
+		Assert.True(shown("WelcomeScreen"));
 		Program.run_command("key Escape", TextWriter.Null);
-		Assert.False(showing("WelcomeScreen"));
-		Assert.False(showing("ExitPopup"));
+		Assert.False(shown("WelcomeScreen"));
+		Assert.False(shown("ExitPopup"));
 	}
 
 	[Fact]
@@ -158,10 +152,10 @@ public class MiscTests : GameTest
 		NetworkStateManager.isConnected = false;
 		Program.run_command("tap MoreGamesContextButton", TextWriter.Null);
 		Assert.Equal(1, m_interstitials);
-		Assert.True(showing("NoInternetPopup(Clone)"));
+		Assert.True(shown("NoInternetPopup(Clone)"));
 		Program.run_command("key Escape", TextWriter.Null);
 		EngineLoop.step();
-		Assert.False(showing("NoInternetPopup(Clone)"));
+		Assert.False(shown("NoInternetPopup(Clone)"));
 	}
 
 	[Fact]
@@ -192,7 +186,7 @@ public class MiscTests : GameTest
 			player.decrement_current_consumable(player.get_current_consumable_count() - 1);
 			Program.run_command("tap TapToDrop 1 10", TextWriter.Null);
 			EngineLoop.run_seconds(8f);
-			Assert.True(showing("RespawnPopup"));
+			Assert.True(shown("RespawnPopup"));
 			Program.run_command("tap RespawnCloseButton", TextWriter.Null);
 			Assert.Equal(1, m_interstitials);
 			player.increment_current_consumable(2, false, true);
@@ -203,7 +197,7 @@ public class MiscTests : GameTest
 	public void the_debug_cheat_menu_opens_and_its_cheats_work()
 	{
 		Program.run_command("tap CheatMenu", TextWriter.Null);
-		Assert.True(showing("CheatList"));
+		Assert.True(shown("CheatList"));
 		TextMesh label = System.Array.Find(Object.FindObjectsOfType<TextMesh>(), t => t.text == "Add 1000 Coins");
 		int coins = Player.get_instance().get_current_bonus_currency();
 		UIInput.tap(label.transform.parent.GetComponent<UIListItem>(), Vector3.zero);
@@ -217,7 +211,7 @@ public class MiscTests : GameTest
 		Program.run_command("tap OptionsButton", TextWriter.Null);
 		Program.run_command("tap HelpMenuButton", TextWriter.Null);
 		Assert.Equal("HelpPanel", GameUIManager.get_instance().CurrentPanel.name);
-		Assert.False(showing("OptionsScreen"));
+		Assert.False(shown("OptionsScreen"));
 
 		Program.run_command("tap BtnPrizes", TextWriter.Null);
 		EngineLoop.step();
@@ -241,33 +235,33 @@ public class MiscTests : GameTest
 		player.gain_xp(player.get_xp_to_next(), false);
 		Assert.Equal(4, player.get_current_level());
 		EngineLoop.run_seconds(3f);
-		Assert.False(showing("RateUsPopup"));
+		Assert.False(shown("RateUsPopup"));
 		EngineLoop.run_seconds(15f);
-		Assert.True(showing("RateUsPopup"));
+		Assert.True(shown("RateUsPopup"));
 		Assert.Equal(1, SaveSystem.GetInt("RateUs::TimesShown", 0));
 		Program.run_command("tap RateUsLaterButton", TextWriter.Null);
-		Assert.False(showing("RateUsPopup"));
+		Assert.False(shown("RateUsPopup"));
 
 		// "Later" lets it come back at the next level; "Rate" opens the store page and ends it.
 		player.gain_xp(player.get_xp_to_next(), false);
 		EngineLoop.run_seconds(15f);
-		Assert.True(showing("RateUsPopup"));
+		Assert.True(shown("RateUsPopup"));
 		Program.run_command("tap RateUsButton", TextWriter.Null);
-		Assert.False(showing("RateUsPopup"));
+		Assert.False(shown("RateUsPopup"));
 		Assert.Single(Application.opened_urls);
 		player.gain_xp(player.get_xp_to_next(), false);
 		EngineLoop.run_seconds(15f);
-		Assert.False(showing("RateUsPopup"));
+		Assert.False(shown("RateUsPopup"));
 	}
 	[Fact]
 	public void the_first_visit_to_the_prizes_shows_a_help_popup_whose_star_walks_then_a_tap_closes_it()
 	{
 		Program.run_command("tap PrizesButton", TextWriter.Null);
 		EngineLoop.run_seconds(1.5f);
-		Assert.True(showing("PrizesHelpPopUpFirstText"));
+		Assert.True(shown("PrizesHelpPopUpFirstText"));
 		EngineLoop.run_seconds(4f);
-		Assert.False(showing("PrizesHelpPopUpFirstText"));
-		Assert.True(showing("PrizesHelpPopUpSecondText"));
+		Assert.False(shown("PrizesHelpPopUpFirstText"));
+		Assert.True(shown("PrizesHelpPopUpSecondText"));
 		Program.run_command("tap PrizesHelpPopUpButton", TextWriter.Null);
 		EngineLoop.step();
 		Assert.Null(GameObject.Find("PrizesHelpPopUp(Clone)"));

@@ -31,11 +31,6 @@ public class PrizesTests : GameTest
 		EngineLoop.step();
 	}
 
-	private static string text(string name)
-	{
-		return GameObject.Find(name).GetComponent<TextMesh>().text;
-	}
-
 	private static CollectionSet line(int id)
 	{
 		return CollectionSetManager.get_instance().find_collection_set(id);
@@ -175,11 +170,6 @@ public class PrizesPuzzleTests : GameTest
 		Program.start();
 		EngineLoop.run_seconds(11f);
 		Program.run_command("tap TutorialCloseButton", TextWriter.Null);
-	}
-
-	private static string text(string name)
-	{
-		return GameObject.Find(name).GetComponent<TextMesh>().text;
 	}
 
 	[Fact]

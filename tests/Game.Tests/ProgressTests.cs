@@ -13,12 +13,6 @@ public class ProgressTests : GameTest
 		return Player.get_instance();
 	}
 
-	private static string text(string name)
-	{
-		GameObject go = GameObject.Find(name);
-		return go ? go.GetComponent<TextMesh>().text : null;
-	}
-
 	[Fact]
 	public void a_collected_coin_earns_xp_and_each_level_up_pays_its_reward_on_the_xp_bar()
 	{
@@ -68,12 +62,6 @@ public class ProgressTests : GameTest
 
 public class MissionTests : GameTest
 {
-	private static string text(string name)
-	{
-		GameObject go = GameObject.Find(name);
-		return go ? go.GetComponent<TextMesh>().text : null;
-	}
-
 	private static void drop_balls(int count)
 	{
 		for (int i = 0; i < count; ++i)

@@ -9,16 +9,6 @@ public class ShopTests : GameTest
 		Program.run_command("tap " + name, TextWriter.Null);
 	}
 
-	private static bool shown(string name)
-	{
-		return GameObject.Find(name) != null;
-	}
-
-	private static string text(string name)
-	{
-		return GameObject.Find(name).GetComponent<TextMesh>().text;
-	}
-
 	private static Player open_shop()
 	{
 		Program.start();
