@@ -81,13 +81,10 @@ public static class SceneMisc
 		}
 		Scenes.set(manager, "m_no_internet_connection_popup_prefab", no_internet);
 
-		// Shown when the score counter stops on a new high score; hidden through its renderers.
+		// Shown when the score counter stops on a new high score.
 		using (EngineLoop.asset_scope())
 		{
-			GameObject high_score = Scenes.obj("HighScorePopUp");
-			Scenes.add<MeshRenderer>(high_score);
-			Scenes.text("HighScorePopUpText", high_score, "New high score!");
-			Scenes.entry(manager, "m_event_pop_ups", "popup_event", "High_Score", "popup_prefab", high_score);
+			Scenes.event_popup(manager, "High_Score", "HighScorePopUp", "HighScorePopUpText", "New high score!");
 		}
 
 		// The exit popup's "Yes" is check_for_quit, which keeps the game paused and the screen dark

@@ -201,12 +201,8 @@ public static class ScenePrizes
 		Scenes.set(manager, "m_prizes_screen", screen);
 		using (EngineLoop.asset_scope())
 		{
-			// Popups are hidden through their renderers, two levels down.
-			GameObject complete = Scenes.obj("PrizeLineCompletePopUp");
-			Scenes.add<MeshRenderer>(complete);
-			Scenes.text("PrizeLineCompleteText", complete, "Prize line complete!");
+			GameObject complete = Scenes.event_popup(manager, "Prize_Line_Complete", "PrizeLineCompletePopUp", "PrizeLineCompleteText", "Prize line complete!");
 			Scenes.add<MeshRenderer>(Scenes.add<UIActionBtn>(Scenes.obj("PrizeLineCompleteButton", complete)).gameObject);
-			Scenes.entry(manager, "m_event_pop_ups", "popup_event", "Prize_Line_Complete", "popup_prefab", complete);
 		}
 
 		// Opened from the main panel (and from a collected line's popup), closed back to it.

@@ -132,12 +132,9 @@ public static class SceneProgress
 				Scenes.set(item, "m_percent_text_mesh", Scenes.text("AchievementPercent", item.gameObject, ""));
 				Scenes.entry(system, "m_achievement_ui_prefab_hookups", "achievement_ui_prefab", item, "achievement_type", type);
 			}
-			GameObject popup = Scenes.obj("AchievementUnlockPopUp");
-			Scenes.add<MeshRenderer>(popup);
-			Scenes.text("AchievementUnlocked", popup, "Achievement unlocked!");
+			GameObject popup = Scenes.event_popup(manager, "Achievement_Unlock", "AchievementUnlockPopUp", "AchievementUnlocked", "Achievement unlocked!");
 			Scenes.text("Title", popup, "");
 			Scenes.button("Button", popup, null, null);
-			Scenes.entry(manager, "m_event_pop_ups", "popup_event", "Achievement_Unlock", "popup_prefab", popup);
 		}
 		PopUpManager pop_ups = UnityEngine.Object.FindObjectOfType<PopUpManager>();
 		GameObject center = pop_ups.transform.Find("Center").gameObject;

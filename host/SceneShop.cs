@@ -22,11 +22,8 @@ public static class SceneShop
 		Scenes.set(Object.FindObjectOfType<StarManager>(), "m_shop_button_particle_fx", shop_fx);
 		using (EngineLoop.asset_scope())
 		{
-			GameObject unlock_popup = Scenes.obj("ItemUnlockPopUp");
-			Scenes.add<MeshRenderer>(unlock_popup);
-			Scenes.text("ItemUnlockText", unlock_popup, "New in the shop!");
+			GameObject unlock_popup = Scenes.event_popup(manager, "Item_Unlock", "ItemUnlockPopUp", "ItemUnlockText", "New in the shop!");
 			Scenes.add<MeshRenderer>(Scenes.add<UIActionBtn>(Scenes.obj("ItemUnlockButton", unlock_popup)).gameObject);
-			Scenes.entry(manager, "m_event_pop_ups", "popup_event", "Item_Unlock", "popup_prefab", unlock_popup);
 		}
 		GameObject banner = Scenes.obj("AdBanner", ui);
 		Scenes.set(manager, "m_ad_banner", banner);
