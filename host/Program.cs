@@ -24,7 +24,17 @@ public static class Program
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{
-			if (!run_command(line, Console.Out) || Application.has_quit)
+			bool going = true;
+			try
+			{
+				going = run_command(line, Console.Out);
+			}
+			catch (Exception e)
+			{
+				// As the engine does with a script's exception: logged, and the run goes on.
+				Console.Error.WriteLine(e);
+			}
+			if (!going || Application.has_quit)
 			{
 				return;
 			}
@@ -70,7 +80,7 @@ public static class Program
 			AutoSpriteControlBase control = find_control(words[1], output);
 			if (control)
 			{
-				UIInput.tap(control, words.Length >= 4 ? new Vector3(number(words, 2), number(words, 3), control.transform.position.z) : control.transform.position);
+				UIInput.tap(control, words.Length >= 4 ? point(words, 2, control) : control.transform.position);
 				// A tap is a touch too: the idle-ad timer counts from the last one.
 				Input.add_touch(Vector3.zero, TouchPhase.Began);
 				EngineLoop.step();
@@ -82,9 +92,8 @@ public static class Program
 			AutoSpriteControlBase control = find_control(words[1], output);
 			if (control)
 			{
-				float z = control.transform.position.z;
-				Vector3 from = new Vector3(number(words, 2), number(words, 3), z);
-				Vector3 to = new Vector3(number(words, 4), number(words, 5), z);
+				Vector3 from = point(words, 2, control);
+				Vector3 to = point(words, 4, control);
 				UIInput.send(control, POINTER_INFO.INPUT_EVENT.PRESS, from);
 				Input.add_touch(Vector3.zero, TouchPhase.Began);
 				EngineLoop.step();
@@ -93,7 +102,21 @@ public static class Program
 					UIInput.send(control, POINTER_INFO.INPUT_EVENT.DRAG, Vector3.Lerp(from, to, (float)i / DRAG_STEPS));
 					EngineLoop.step();
 				}
-				UIInput.send(control, POINTER_INFO.INPUT_EVENT.RELEASE, to);
+				// "hold" leaves the pointer down until a "release".
+				if (words.Length < 7 || words[6] != "hold")
+				{
+					UIInput.send(control, POINTER_INFO.INPUT_EVENT.RELEASE, to);
+					EngineLoop.step();
+				}
+			}
+			break;
+		}
+		case "release":
+		{
+			AutoSpriteControlBase control = find_control(words[1], output);
+			if (control)
+			{
+				UIInput.send(control, POINTER_INFO.INPUT_EVENT.RELEASE, point(words, 2, control));
 				EngineLoop.step();
 			}
 			break;
@@ -132,12 +155,16 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The screen as text: the current panel, every active text mesh and the active buttons.
+	/// The screen as text: the current panel, the camera's zoom and the time scale, the ads shown,
+	/// every active text mesh and the active buttons (a name's second and later as NAME#N).
 	/// </summary>
 	public static void show(TextWriter output)
 	{
 		GameUIManager ui = GameUIManager.get_instance();
 		output.WriteLine("panel: " + (ui && ui.CurrentPanel ? ui.CurrentPanel.name : "none"));
+		Camera camera = Camera.main;
+		output.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera size: {0}, time scale: {1}", camera ? (object)camera.orthographicSize : "none", Time.timeScale));
+		output.WriteLine("ads shown: " + string.Join(", ", AdSystem.s_shown) + "; banner " + (AdSystem.s_banner_shown ? "shown" : "hidden"));
 		foreach (TextMesh mesh in UnityEngine.Object.FindObjectsOfType<TextMesh>())
 		{
 			if (mesh.gameObject.activeInHierarchy && !string.IsNullOrEmpty(mesh.text))
@@ -146,25 +173,35 @@ public static class Program
 			}
 		}
 		List<string> buttons = new List<string>();
-		foreach (AutoSpriteControlBase control in UnityEngine.Object.FindObjectsOfType<AutoSpriteControlBase>())
+		foreach (AutoSpriteControlBase control in active_controls())
 		{
-			if (control.gameObject.activeInHierarchy)
-			{
-				buttons.Add(control.name);
-			}
+			int count = buttons.FindAll(b => b.Split('#')[0] == control.name).Count;
+			buttons.Add(count == 0 ? control.name : control.name + "#" + (count + 1));
 		}
 		output.WriteLine("buttons: " + string.Join(", ", buttons));
 	}
 
+	private static List<AutoSpriteControlBase> active_controls()
+	{
+		return new List<AutoSpriteControlBase>(UnityEngine.Object.FindObjectsOfType<AutoSpriteControlBase>()).FindAll(c => c.gameObject.activeInHierarchy);
+	}
+
+	// NAME#N is the N-th active control of that name, in the order show lists them.
 	private static AutoSpriteControlBase find_control(string name, TextWriter output)
 	{
-		GameObject go = GameObject.Find(name);
-		AutoSpriteControlBase control = go ? go.GetComponent<AutoSpriteControlBase>() : null;
-		if (!control)
+		string[] parts = name.Split('#');
+		int left = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+		AutoSpriteControlBase found = active_controls().Find(c => c.name == parts[0] && --left == 0);
+		if (!found)
 		{
 			output.WriteLine("no active button named " + name);
 		}
-		return control;
+		return found;
+	}
+
+	private static Vector3 point(string[] words, int index, AutoSpriteControlBase control)
+	{
+		return new Vector3(number(words, index), number(words, index + 1), control.transform.position.z);
 	}
 
 	private static float number(string[] words, int index)
@@ -184,6 +221,13 @@ public static class Program
 		if (!string.IsNullOrEmpty(seed))
 		{
 			UnityEngine.Random.InitState(int.Parse(seed));
+		}
+		// GAME_OFFLINE=1: the device has no network, so the stand-ins answer as without one.
+		if (Environment.GetEnvironmentVariable("GAME_OFFLINE") == "1")
+		{
+			NetworkStateManager.isConnected = false;
+			Application.internetReachability = NetworkReachability.NotReachable;
+			AdSystem.s_ads_available = false;
 		}
 	}
 

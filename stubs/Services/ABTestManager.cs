@@ -1,5 +1,6 @@
 // Stands in for the A/B-test SDK (Leanplum). There is no server: the downloads finish on the next
-// frame with nothing downloaded, so ABVariables keep their defaults.
+// frame with nothing downloaded, so ABVariables keep their defaults; with no network
+// (NetworkStateManager.isConnected false) they never finish.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -33,7 +34,7 @@ public class ABTestManager : MonoBehaviour
 
 	private void Update()
 	{
-		if (m_downloading)
+		if (m_downloading && NetworkStateManager.isConnected)
 		{
 			m_downloading = false;
 			OnDownloadsFinished?.Invoke();

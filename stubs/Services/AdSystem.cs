@@ -1,7 +1,9 @@
 // Stands in for the ad-mediation SDK (banners, interstitials, rewarded videos, the quit ad).
 // It draws nothing: a show raises the events a network raises around an ad it has shown, or the
 // failed event when ads are unavailable (AdSystem.s_ads_available, a setting for the host and tests).
+// It keeps the placements it showed and whether the banner is up, as a player would have seen them.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public struct RewardInfo
@@ -20,6 +22,8 @@ public static class AdSystem
 	private const string OFFER_WALL_POSTFIX = "_offer_wall";
 
 	public static bool s_ads_available = true;
+	public static List<string> s_shown = new List<string>();
+	public static bool s_banner_shown;
 
 	public static string quit_interstitial_placement = string.Empty;
 
@@ -32,7 +36,7 @@ public static class AdSystem
 	public static event Action OnIncentivizedFailedEvent;
 	public static event RewardGrantedHandler OnRewardGrantedEvent;
 
-	// Profiles, caching and banners only shape what a network would draw; here nothing is drawn.
+	// Profiles, caching and banner placements only shape what a network would draw; here nothing is drawn.
 	public static void request_profile(string profile_name)
 	{
 	}
@@ -47,10 +51,12 @@ public static class AdSystem
 
 	public static void show_banner()
 	{
+		s_banner_shown = s_ads_available;
 	}
 
 	public static void hide_banner()
 	{
+		s_banner_shown = false;
 	}
 
 	public static void next_banner()
@@ -64,6 +70,7 @@ public static class AdSystem
 			OnInterstitialFailedEvent?.Invoke();
 			return;
 		}
+		s_shown.Add(placement);
 
 		OnInterstitialDisplayedEvent?.Invoke();
 		OnInterstitialDismissedEvent?.Invoke();
@@ -76,6 +83,7 @@ public static class AdSystem
 			OnIncentivizedFailedEvent?.Invoke();
 			return;
 		}
+		s_shown.Add(placement_alias);
 
 		OnIncentivizedDisplayedEvent?.Invoke();
 

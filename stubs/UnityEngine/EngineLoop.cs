@@ -46,13 +46,19 @@ namespace UnityEngine
 		internal static int s_asset_depth;
 		internal static int s_loading_depth;
 		internal static bool s_in_step;
+		static bool s_paused;
 		static Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
 
 		// Exceptions thrown by messages, coroutines and invokes; the engine logs them and goes on.
 		public static List<Exception> errors = new List<Exception>();
 
+		// No frames run while the app is paused.
 		public static void step()
 		{
+			if (s_paused)
+			{
+				return;
+			}
 			s_in_step = true;
 			Time.frameCount++;
 			Time.realtimeSinceStartup += Time.STEP;
@@ -153,6 +159,7 @@ namespace UnityEngine
 
 		public static void set_paused(bool paused)
 		{
+			s_paused = paused;
 			broadcast("OnApplicationPause", paused);
 		}
 

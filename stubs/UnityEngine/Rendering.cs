@@ -149,6 +149,10 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip clip)
 		{
+			if (clip != null)
+			{
+				played_clips.Add(clip.name);
+			}
 		}
 	}
 
