@@ -15,7 +15,6 @@ public static class SceneMisc
 		GameUIManagerPaplinko manager = ui.GetComponent<GameUIManagerPaplinko>();
 		PopUpContainer pop_ups = container.GetComponent<PopUpContainer>();
 
-		Scenes.add<AdSystemForPaplinko>(Scenes.obj("AdSystem"));
 		if (!Object.FindObjectOfType<IncentivizedManager>())
 		{
 			Scenes.add<IncentivizedManager>(Scenes.obj("IncentivizedManager"));
@@ -28,6 +27,7 @@ public static class SceneMisc
 		using (EngineLoop.asset_scope())
 		{
 			GameObject fly_off = Scenes.obj("FreeBallsFlyOff");
+			Scenes.add<MeshRenderer>(fly_off);
 			Scenes.text("FreeBallsFlyOffText", fly_off, "");
 			Scenes.set(balls, "m_flyoff_popup", fly_off);
 		}
@@ -45,6 +45,16 @@ public static class SceneMisc
 		Scenes.set(respawn, "m_like_us_button", Scenes.button("RespawnLikeUsButton", respawn.gameObject, respawn, "like_us_button"));
 		Scenes.set(respawn, "m_free_consumables_button", free_balls_button("RespawnFreeBallsButton", respawn.gameObject, IncentivizedManager.IncentivizedPlacements.OutOfBalls));
 		Scenes.button("RespawnCloseButton", respawn.gameObject, respawn, "dismiss_respawn_popup_button");
+		// The shop button opens the shop's IAP page (the Shop_Panel scene hands its screen over as it
+		// loads); the cheapest buy is a ball bundle prefab.
+		Scenes.set(respawn, "m_main_panel_manager", manager);
+		Scenes.set(respawn, "m_go_to_shop_button", Scenes.button("RespawnShopButton", respawn.gameObject, null, null));
+		using (EngineLoop.asset_scope())
+		{
+			ShopItemWithDelegate cheapest = Scenes.add<ShopItemWithDelegate>(Scenes.obj("Buy50Balls"));
+			Scenes.set(cheapest, "m_currency_cost", 100);
+			Scenes.set(respawn, "m_cheapest_buy_grabs_button", cheapest);
+		}
 		Scenes.set(manager, "m_respawn_screen", respawn);
 		Scenes.set(pop_ups, "m_respawn_popup", respawn);
 
@@ -77,7 +87,7 @@ public static class SceneMisc
 		{
 			no_internet = Scenes.obj("NoInternetPopup");
 			Scenes.text("NoInternetText", no_internet, "No internet connection");
-			Scenes.button("NoInternetOkButton", no_internet, null, null);
+			Scenes.button("NoInternetOkButton", no_internet, null, "hide_no_internet_connection_message");
 		}
 		Scenes.set(manager, "m_no_internet_connection_popup_prefab", no_internet);
 
@@ -111,6 +121,12 @@ public static class SceneMisc
 			Scenes.text("CheatItemText", item.gameObject, "");
 			Scenes.set(cheat_menu, "m_list_item_prefab", item);
 		}
+		GameObject powers = GameObject.Find("PowerBonuses");
+		Scenes.set(cheat_menu, "m_ball_spill_prefab", powers.GetComponentInChildren<BonusItemBallSpill>());
+		Scenes.set(cheat_menu, "m_stopper_prefab", powers.GetComponentInChildren<BonusItemStopper>());
+		Scenes.set(cheat_menu, "m_point_boost_prefab", powers.GetComponentInChildren<BonusItemPointBoost>());
+		Scenes.set(cheat_menu, "m_peg_explosion_prefab", powers.GetComponentInChildren<BonusItemPegExplosion>());
+		Scenes.set(cheat_menu, "m_spawn_threshold", GameObject.Find("spawnBottom").transform);
 
 		// One sound item per play event, a blank clip named after it, under the sound manager.
 		GameObject sounds = Object.FindObjectOfType<SoundManagerPaplinko>().gameObject;
@@ -210,7 +226,12 @@ public static class SceneMisc
 		Scenes.set(menu, "m_dropdown_menu_button_notification", badge("MenuBadge", menu_button.gameObject));
 		GameObject panel = Scenes.obj("PopoutMenuPanel", menu_object);
 		Scenes.add<UIPanel>(panel);
-		Scenes.set(menu, "m_prize_button_notification", badge("PrizesBadge", Scenes.button("MenuPrizesButton", panel, menu, "prizes_button_pressed").gameObject));
+		UIBtnChangePanel prizes = Scenes.add<UIBtnChangePanel>(Scenes.obj("MenuPrizesButton", panel));
+		prizes.panel = "PrizesPanel";
+		prizes.panelManager = manager;
+		prizes.scriptWithMethodToInvoke = menu;
+		prizes.methodToInvoke = "prizes_button_pressed";
+		Scenes.set(menu, "m_prize_button_notification", badge("PrizesBadge", prizes.gameObject));
 		Scenes.set(menu, "m_puzzle_button_notification", badge("PuzzlesBadge", Scenes.button("MenuPuzzlesButton", panel, menu, "puzzles_button_pressed").gameObject));
 		Scenes.set(menu, "m_achievement_button_notification", badge("AchievementsBadge", Scenes.button("AchievementButton", panel, menu, "achievements_button_pressed").gameObject));
 		Scenes.button("OptionsButton", panel, options, "open_options_menu");

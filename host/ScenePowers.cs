@@ -23,6 +23,14 @@ public static class ScenePowers
 
 		// Item identifiers follow the slimes (0 and 1); the mystery box keeps the identifier the
 		// game knows it by.
+		string[] names = { "Ball Spill", "Bonus Bonus", "Multiplier Bonus", "Collect All", "Fire Power", "Peg Explosion", "Mystery Box", "Point Boost", "Green Slime",
+			"Purple Slime", "Score Lock", "Multiplier Lock", "Rapid Fire", "Anti Gravity", "Homing Ball", "Shield", "Stopper", "Puzzle Piece Next", "Mystery Box Next", "Coins and Balls" };
+		ItemBase box;
+		using (EngineLoop.asset_scope())
+		{
+			box = item("BonusRandom", ItemPaplinko.MYSTERY_BOX_ITEM_IDENTIFIER, names[6], go => add<BonusItemRandom>(go));
+			add<PackedSprite>(box.gameObject);
+		}
 		Func<GameObject, BonusItem>[] powers = new Func<GameObject, BonusItem>[]
 		{
 			go => with(add<BonusItemBallSpill>(go), "m_number_of_balls_to_spill", 3, "m_shielded_balls", true, "m_shield_prefab", shield),
@@ -34,7 +42,7 @@ public static class ScenePowers
 			null,
 			go => with(add<BonusItemPointBoost>(go), "m_duration", 30f),
 			go => with(add<BonusItemGreenSlimeReduction>(go), "m_duration", 60f),
-			go => with(add<BonusItemPurpleSlimeReduction>(go), "m_duration", 60f),
+			go => with(add<BonusItemPurpleSlimeReduction>(go), "m_duration", 60f, "m_total_multiplier_reduction", 0.25f),
 			go => with(add<BonusItemScoreLock>(go), "m_duration", 60f),
 			go => with(add<BonusItemMultiplierLock>(go), "m_duration", 60f),
 			go => add<BonusItemRapidFire>(go),
@@ -43,8 +51,8 @@ public static class ScenePowers
 			go => with(add<BonusItemShield>(go), "m_shield_prefab", shield),
 			go => stopper_item(go, stopper),
 			go => with(add<BonusItemSpawnItemNext>(go), "m_item_type_to_spawn", ItemBase.ItemType.ITEM_PUZZLE),
-			go => add<BonusItemSpawnUniqueItemNext>(go),
-			go => generic_reward(add<BonusItemWithGenericReward>(go)),
+			go => with(add<BonusItemSpawnUniqueItemNext>(go), "m_unique_item_prefab", box),
+			null,
 		};
 
 		GameObject power_parent = GameObject.Find("PowerBonuses");
@@ -57,23 +65,23 @@ public static class ScenePowers
 			{
 				continue;
 			}
-			BonusItem power = powers[i](Scenes.obj("Power" + i, power_parent));
+			BonusItem power = with(powers[i](Scenes.obj("Power" + i, power_parent)), "m_name", names[i]);
 			Scenes.add<MeshRenderer>(power.gameObject);
 			using (EngineLoop.asset_scope())
 			{
-				items[i] = item("Bonus" + power.GetType().Name.Substring(9), FIRST_BONUS_IDENTIFIER + i, powers[i]);
+				items[i] = item("Bonus" + power.GetType().Name.Substring(9), FIRST_BONUS_IDENTIFIER + i, names[i], powers[i]);
 			}
 		}
-		BonusItemRandom box;
+		// The mystery box and the coins-and-balls reward are bucket items only: the bonus manager
+		// holds one bonus a type, and the puzzles' reward is its generic reward.
+		items[ItemPaplinko.MYSTERY_BOX_ITEM_IDENTIFIER - FIRST_BONUS_IDENTIFIER] = box;
 		using (EngineLoop.asset_scope())
 		{
-			items[ItemPaplinko.MYSTERY_BOX_ITEM_IDENTIFIER - FIRST_BONUS_IDENTIFIER] = item("BonusRandom", ItemPaplinko.MYSTERY_BOX_ITEM_IDENTIFIER, go => add<BonusItemRandom>(go));
-			box = items[ItemPaplinko.MYSTERY_BOX_ITEM_IDENTIFIER - FIRST_BONUS_IDENTIFIER].GetComponent<BonusItemRandom>();
-			add<PackedSprite>(box.gameObject);
+			items[19] = item("BonusWithGenericReward", FIRST_BONUS_IDENTIFIER + 19, names[19], go => generic_reward(add<BonusItemWithGenericReward>(go)));
 		}
 		foreach (int reward in new int[] { 0, 1, 3, 7, 19 })
 		{
-			Scenes.entry(box, "m_possible_bonuses", "m_bonus", items[reward], "m_percent_chance", 20);
+			Scenes.entry(box.GetComponent<BonusItemRandom>(), "m_possible_bonuses", "m_bonus", items[reward], "m_percent_chance", 20);
 		}
 		ItemBase[] spawnable = new ItemBase[special.Length + items.Length];
 		special.CopyTo(spawnable, 0);
@@ -136,15 +144,16 @@ public static class ScenePowers
 			PeggleSpecialTurret turret = peg<PeggleSpecialTurret>("TurretPeg");
 			Scenes.set(turret, "m_arrow_sprite", add<PackedSprite>(Scenes.obj("TurretArrow", turret.gameObject)));
 			Scenes.set(turret, "m_center_object", turret.gameObject);
+			Scenes.button("TurretButton", turret.gameObject, turret, "shoot_ball_tap");
 			pegs = new PeggleSpecialBase[]
 			{
-				peg<PeggleSpecialTreasure>("TreasurePeg"),
-				with(peg<PeggleSpecialBomb>("BombPeg"), "m_square_hit_radius", 6f),
+				with(peg<PeggleSpecialTreasure>("TreasurePeg"), "m_help_item_type", "TREASURE_PEG"),
+				with(peg<PeggleSpecialBomb>("BombPeg"), "m_square_hit_radius", 6f, "m_help_item_type", "BOMB_PEG"),
 				with(peg<PeggleSpecialShield>("ShieldPeg"), "m_shield_prefab", shield),
 				peg<PeggleSpecialSlime>("SlimePeg"),
-				peg<PeggleSpecialChop>("ChopPeg"),
-				peg<PeggleSpecialGravity>("GravityPeg"),
-				peg<PeggleSpecialTimedDisappear>("TimedPeg"),
+				with(peg<PeggleSpecialChop>("ChopPeg"), "m_help_item_type", "CHOP_PEG"),
+				with(peg<PeggleSpecialGravity>("GravityPeg"), "m_help_item_type", "GRAVITY_PEG"),
+				with(peg<PeggleSpecialTimedDisappear>("TimedPeg"), "m_help_item_type", "BONUS_PEG"),
 				peg<PeggleSpecialPhantom>("PhantomPeg"),
 				peg<PeggleSpecialHitOrTimedDisappear>("HitOrTimedPeg"),
 				turret,
@@ -175,7 +184,7 @@ public static class ScenePowers
 		return portal;
 	}
 
-	private static ItemBase item(string name, int identifier, Func<GameObject, BonusItem> power)
+	private static ItemBase item(string name, int identifier, string display_name, Func<GameObject, BonusItem> power)
 	{
 		GameObject go = Scenes.obj(name);
 		add<MeshRenderer>(go);
@@ -186,7 +195,8 @@ public static class ScenePowers
 		Scenes.set(item, "m_percent_chance", 10);
 		Scenes.set(item, "m_limit", 1);
 		// A power that runs on after pickup keeps its object (hidden) in play; the others fly off.
-		BonusItem bonus = power(go);
+		BonusItem bonus = with(power(go), "m_name", display_name);
+		Scenes.set(item, "m_metric_identifier", display_name);
 		bool lasts = bonus is BonusItemTimedBonus || bonus is BonusItemRandom || bonus is BonusItemScoreLock || bonus is BonusItemMultiplierLock
 			|| bonus is BonusItemGreenSlimeReduction || bonus is BonusItemPurpleSlimeReduction || bonus is BonusItemAntiGrav || bonus is BonusItemRapidFire
 			|| bonus is BonusItemHomingBall || bonus is BonusItemShield || bonus is BonusItemStopper || bonus is BonusItemWithCooldown;

@@ -68,7 +68,8 @@ public static class SceneProgress
 
 	/// <summary>
 	/// Missions start at level 2. The loop mixes regular missions with the five gimmick missions;
-	/// two mission points make a buck, and a skip is offered after two missions.
+	/// two mission points make a buck, and a skip is offered after two missions. The score mission
+	/// counts the total score, which is in the millions by then; a total past the target skips it.
 	/// </summary>
 	private static void build_missions(GameUIManagerPaplinko manager, GameObject main_panel, GameObject container)
 	{
@@ -82,7 +83,7 @@ public static class SceneProgress
 			MissionSystemBase.MissionTypes.Gimmick, MissionSystemBase.MissionTypes.Gimmick });
 		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Coin", "mission_description", "Collect \\total coin(s)", "start_completion_amount", 20f, "increment_completion_amount", 10f, "maximum_completion_amount", 100f, "reset_completion_amount", 50f);
 		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Peg", "mission_description", "Hit \\total peg(s)", "start_completion_amount", 10f, "increment_completion_amount", 5f, "maximum_completion_amount", 50f, "reset_completion_amount", 25f);
-		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Score", "mission_description", "Score \\total points", "start_completion_amount", 500f, "increment_completion_amount", 250f, "maximum_completion_amount", 5000f, "reset_completion_amount", 2500f);
+		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Score", "mission_description", "Score \\total points", "start_completion_amount", 5000000f, "increment_completion_amount", 2500000f, "maximum_completion_amount", 50000000f, "reset_completion_amount", 25000000f);
 		achievements(Scenes.get(missions, "m_mission_achievements"), "Mission Starter", 1, "Mission Pro", 10);
 
 		// The side walls are what a ball bounces off for the wall mission.
@@ -142,12 +143,17 @@ public static class SceneProgress
 		foreach (string location in new string[] { "CENTER_EVENT", "CENTER_EVENT_LONG_WAIT" })
 		{
 			Scenes.entry(pop_ups, "m_destinations", "m_location_description", location, "m_destination_location", center);
-			object motion = Scenes.entry(pop_ups, "m_pop_up_motion_descriptions", "motion_type", "GOTO_DESTINATION", "destination_if_applicable", location);
-			object curve = Scenes.get(motion, "curve_motion");
-			Scenes.set(curve, "m_time_for_motion", 0.3f);
-			Scenes.set(curve, "m_motion_type", "QUADRATIC");
-			Scenes.set(curve, "m_end_scale_of_motion", 1f);
-			Scenes.set(curve, "m_wait_after_completion", location == "CENTER_EVENT" ? 4f : 8f);
+			motion(pop_ups, "GOTO_DESTINATION", location, 0.3f, location == "CENTER_EVENT" ? 4f : 8f);
+		}
+		// Floating numbers hop off a peg (a coin straight up), then stay a moment.
+		string[] hops = { "BOUNCE_TOP_LEFT", "BOUNCE_TOP_RIGHT", "BOUNCE_BOTTOM_LEFT", "BOUNCE_BOTTOM_RIGHT", "CURRENCY_COLLECTED" };
+		Vector3[] displacements = { new Vector3(-1f, 1.5f, 0f), new Vector3(1f, 1.5f, 0f), new Vector3(-1f, -1.5f, 0f), new Vector3(1f, -1.5f, 0f), new Vector3(0f, 1.5f, 0f) };
+		for (int i = 0; i < hops.Length; ++i)
+		{
+			object curve = motion(pop_ups, hops[i], "NONE", 0.6f, 0.6f);
+			Scenes.set(curve, "m_fixed_displacement", true);
+			Scenes.set(curve, "m_displacement", displacements[i]);
+			Scenes.set(curve, "m_quad_cubic_curve_value", 0.5f);
 		}
 	}
 
@@ -170,6 +176,16 @@ public static class SceneProgress
 	}
 
 	// ---- small builders
+
+	private static object motion(PopUpManager pop_ups, string type, string destination, float time, float wait)
+	{
+		object curve = Scenes.get(Scenes.entry(pop_ups, "m_pop_up_motion_descriptions", "motion_type", type, "destination_if_applicable", destination), "curve_motion");
+		Scenes.set(curve, "m_time_for_motion", time);
+		Scenes.set(curve, "m_motion_type", "QUADRATIC");
+		Scenes.set(curve, "m_end_scale_of_motion", 1f);
+		Scenes.set(curve, "m_wait_after_completion", wait);
+		return curve;
+	}
 
 	private static void achievements(object description, string first, int first_amount, string second, int second_amount)
 	{

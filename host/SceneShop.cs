@@ -117,6 +117,7 @@ public static class SceneShop
 		Scenes.set(shop, "m_shop_title_text_mesh", Scenes.text("ShopTitle", panel, ""));
 		Scenes.set(shop, "m_loading_sprite", Scenes.add<PackedSprite>(Scenes.obj("ShopLoading", panel)));
 		PopUpContainer.get_instance().PurchaseCancelled.GetComponentsInChildren<UIButton>(true)[0].scriptWithMethodToInvoke = shop;
+		Scenes.set(PopUpContainer.get_instance().RespawnPopup, "m_shop_screen", shop);
 		UIBtnChangePanel back = Scenes.add<UIBtnChangePanel>(Scenes.obj("ShopBackButton", panel));
 		back.panel = "MainPanel";
 

@@ -230,7 +230,7 @@ public class MiscTests : GameTest
 	{
 		// Two level gains while it waits (levels 3 and 4) show it once.
 		Player player = Player.get_instance();
-		player.gain_xp(1f, false);
+		player.gain_xp(player.get_xp_to_next(), false);
 		player.gain_xp(player.get_xp_to_next(), false);
 		player.gain_xp(player.get_xp_to_next(), false);
 		Assert.Equal(4, player.get_current_level());

@@ -22,6 +22,7 @@ public class ProgressTests : GameTest
 		{
 			Assert.NotNull(SpawnerBase.get_instance().spawn_item(ItemBase.ItemType.ITEM_CURRENCY, 0, 10, false, false, false));
 		}
+		player.gain_xp(player.get_xp_to_next() - 1f, false);
 		Program.run_command("tap TapToDrop 0 10", TextWriter.Null);
 		EngineLoop.run_seconds(16f);
 
@@ -34,7 +35,7 @@ public class ProgressTests : GameTest
 		int balls = player.get_current_consumable_count();
 		int max_balls = player.get_max_consumable_limit();
 		int bucks = player.get_current_premium_currency();
-		player.gain_xp(60f, false);
+		player.gain_xp(90f, false);
 		EngineLoop.run_seconds(25f);
 
 		Assert.Equal(5, player.get_current_level());
@@ -49,12 +50,12 @@ public class ProgressTests : GameTest
 	{
 		start_and_close_tutorial();
 		LevelManager levels = LevelManager.get_instance();
-		// The table holds 41 levels and repeats from index 39.
+		// The table holds 40 levels and repeats the last, index 39.
 		float last = levels.get_xp_to_next(41);
 		for (int level = 42; level < 130; ++level)
 		{
 			Assert.True(levels.get_xp_to_next(level) > levels.get_xp_to_next(level - 1));
-			Assert.Equal(39 + (level - 42) % 2, levels.convert_level_to_repeat_index(level));
+			Assert.Equal(39, levels.convert_level_to_repeat_index(level));
 		}
 		Assert.Equal(last + 1f, levels.get_xp_to_next(42));
 	}
@@ -77,7 +78,7 @@ public class MissionTests : GameTest
 		EngineLoop.run_seconds(11f);
 		Program.run_command("tap TutorialCloseButton", TextWriter.Null);
 		Player player = Player.get_instance();
-		player.gain_xp(1f, false);
+		player.gain_xp(player.get_xp_to_next(), false);
 		return player;
 	}
 
@@ -172,7 +173,7 @@ public class AchievementTests : GameTest
 		Program.start();
 		EngineLoop.run_seconds(11f);
 		Program.run_command("tap TutorialCloseButton", TextWriter.Null);
-		Player.get_instance().gain_xp(61f, false);
+		Player.get_instance().gain_xp(100f, false);
 
 		// The unlock popup shows once the popups queued before it have gone.
 		TextMesh title = null;
