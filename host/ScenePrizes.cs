@@ -85,7 +85,7 @@ public static class ScenePrizes
 			"m_puzzle_scene_text_mesh", Scenes.text("PuzzleSceneText", panel, ""), "m_puzzle_scene_lock", scene_lock,
 			"m_reset_puzzle_button", Scenes.button("PuzzleResetButton", panel, puzzle_ui, "show_puzzle_reset_popup"),
 			"m_puzzle_reset_popup", reset, "m_puzzle_complete_popup", complete, "m_puzzle_reward_popup", reward_popup,
-			"m_puzzle_menu_screen", menu, "m_popup_button_sound", Scenes.add<AudioSource>(Scenes.obj("PuzzlePopupSound", panel)));
+			"m_puzzle_menu_screen", menu, "m_popup_button_sound", Scenes.sound("PuzzlePopupSound", panel), "m_sound_on_swipe", Scenes.sound("PuzzleSwipeSound", panel));
 		Scenes.button("PuzzleRewardButton", panel, puzzle_ui, "show_puzzle_reward_popup");
 		Scenes.button("PuzzleBackButton", panel, puzzle_ui, "close_puzzle");
 		Scenes.button("PuzzleMenuBackButton", menu.gameObject, puzzle_ui, "close_puzzle_menu");

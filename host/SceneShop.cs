@@ -217,6 +217,8 @@ public static class SceneShop
 			Scenes.set(effect, "m_cooldown_circle", Scenes.add<PackedSprite>(Scenes.obj("PowerCooldownCircle", effect.gameObject)));
 			Scenes.set(effect, "m_icon", Scenes.add<PackedSprite>(Scenes.obj("PowerIcon", effect.gameObject)));
 			Scenes.set(effect, "m_background", Scenes.add<PackedSprite>(effect.gameObject));
+			Scenes.set(effect, "m_active_sound", Scenes.sound("PowerActiveSound", effect.gameObject));
+			Scenes.set(effect, "m_not_active_sound", Scenes.sound("PowerNotActiveSound", effect.gameObject));
 		}
 		Scenes.set(effects, "m_page_prefab", page.GetComponent<UIListItemContainer>());
 		Scenes.set(effects, "m_effect_button_prefab", effect);
