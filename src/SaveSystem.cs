@@ -1,10 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 using UnityEngine;
 
 /// <summary>
-/// The game's key-value save store, kept in PlayerPrefs. Set* only queues a write; a read sees the
-/// queued value first, and force_save_queue writes the queue to PlayerPrefs and saves it to disk.
+/// The game's key-value save store, kept in PlayerPrefs, or on a device listed for it in a save file
+/// of the device's own. Set* only queues a write; a read sees the queued value first, and
+/// force_save_queue writes the queue to the store and saves it to disk.
 /// </summary>
 public static class SaveSystem
 {
@@ -12,10 +15,14 @@ public static class SaveSystem
 
 	private static Dictionary<string, object> s_queue = new Dictionary<string, object>();
 
+	// The device's own save file, if CheckSaveCorruption chose one, and the values kept in it.
+	private static string s_device_file = null;
+	private static Dictionary<string, object> s_device_values = new Dictionary<string, object>();
+
 	public static int GetInt(string key, int default_value = 0)
 	{
 		object value;
-		return s_queue.TryGetValue(key, out value) ? (int)value : PlayerPrefs.GetInt(key, default_value);
+		return find(key, out value) ? (int)value : s_device_file != null ? default_value : PlayerPrefs.GetInt(key, default_value);
 	}
 
 	public static void SetInt(string key, int value)
@@ -26,7 +33,7 @@ public static class SaveSystem
 	public static float GetFloat(string key, float default_value)
 	{
 		object value;
-		return s_queue.TryGetValue(key, out value) ? (float)value : PlayerPrefs.GetFloat(key, default_value);
+		return find(key, out value) ? System.Convert.ToSingle(value) : s_device_file != null ? default_value : PlayerPrefs.GetFloat(key, default_value);
 	}
 
 	public static void SetFloat(string key, float value)
@@ -37,7 +44,13 @@ public static class SaveSystem
 	public static string GetString(string key, string default_value)
 	{
 		object value;
-		return s_queue.TryGetValue(key, out value) ? (string)value : PlayerPrefs.GetString(key, default_value);
+		return find(key, out value) ? (string)value : s_device_file != null ? default_value : PlayerPrefs.GetString(key, default_value);
+	}
+
+	// A queued value, else one kept in the device's own file.
+	private static bool find(string key, out object value)
+	{
+		return s_queue.TryGetValue(key, out value) || s_device_values.TryGetValue(key, out value);
 	}
 
 	public static void SetString(string key, string value)
@@ -84,7 +97,11 @@ public static class SaveSystem
 	{
 		foreach (KeyValuePair<string, object> entry in s_queue)
 		{
-			if (entry.Value is int)
+			if (s_device_file != null)
+			{
+				s_device_values[entry.Key] = entry.Value;
+			}
+			else if (entry.Value is int)
 			{
 				PlayerPrefs.SetInt(entry.Key, (int)entry.Value);
 			}
@@ -98,15 +115,36 @@ public static class SaveSystem
 			}
 		}
 		s_queue.Clear();
-		PlayerPrefs.Save();
+		if (s_device_file != null)
+		{
+			File.WriteAllText(s_device_file, JsonSerializer.Serialize(s_device_values));
+		}
+		else
+		{
+			PlayerPrefs.Save();
+		}
 	}
 
 	/// <summary>
-	/// The listed devices need their own save file. The engine names no device model here, so every
-	/// device keeps the one PlayerPrefs file and there is nothing to switch.
+	/// A device whose model is listed keeps the values in a save file of its own under
+	/// persistentDataPath instead of the shared PlayerPrefs file; an earlier one is read back.
 	/// </summary>
 	public static void CheckSaveCorruption(string[] device_names)
 	{
+		if (System.Array.IndexOf(device_names, SystemInfo.deviceModel) < 0)
+		{
+			return;
+		}
+		s_device_file = Path.Combine(Application.persistentDataPath, SystemInfo.deviceModel + ".save");
+		if (File.Exists(s_device_file))
+		{
+			foreach (KeyValuePair<string, JsonElement> entry in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(s_device_file)))
+			{
+				// Numbers come back as ints where they are whole; GetFloat takes either.
+				int number;
+				s_device_values[entry.Key] = entry.Value.ValueKind == JsonValueKind.String ? entry.Value.GetString() : entry.Value.TryGetInt32(out number) ? number : (object)entry.Value.GetSingle();
+			}
+		}
 	}
 
 	/// <summary>
@@ -114,10 +152,10 @@ public static class SaveSystem
 	/// </summary>
 	public static void CheckDataCleared()
 	{
-		if (!PlayerPrefs.HasKey(DATA_MARKER_KEY))
+		if (GetInt(DATA_MARKER_KEY, 0) == 0)
 		{
 			Debug.Log("SaveSystem: no earlier save data (first run or data cleared)");
-			PlayerPrefs.SetInt(DATA_MARKER_KEY, 1);
+			SetInt(DATA_MARKER_KEY, 1);
 		}
 	}
 }

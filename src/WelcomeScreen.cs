@@ -65,8 +65,8 @@ public class WelcomeScreen : MonoBehaviour
 		// given back.
 		consumables_left_to_regen = GameBase.regen_consumables(player, 0, out consumables_regained);
 		
-		//do we have any consumables left to regen (or the funcion can still cause this to be true)
-		if(consumables_left_to_regen > 0 || show_screen_if_no_regen)
+		//did we regain any consumables (or the funcion can still cause this to be true)
+		if(consumables_regained > 0 || show_screen_if_no_regen)
 		{
 			// The saved maximum is read from the slot for scene 0, and the serialized maximum is
 			// used when nothing has been saved.
@@ -97,7 +97,7 @@ public class WelcomeScreen : MonoBehaviour
 			}
 		}
 		
-		return (consumables_left_to_regen > 0 || show_screen_if_no_regen);
+		return (consumables_regained > 0 || show_screen_if_no_regen);
 	}
 	
 	public bool display_welcome_screen(Player player, GameUIManager game_ui_manager, bool show_screen_if_no_regen)
@@ -105,7 +105,7 @@ public class WelcomeScreen : MonoBehaviour
 		//if the player is sent to us the calculate and display our comsumables regen text
 		if(player)
 		{
-			// If there is nothing left to regenerate and showing is not forced, the screen stays
+			// If no balls were regained and showing is not forced, the screen stays
 			// hidden and the caller gets false.
 			if( !calculate_and_display_comsumables_regen(player, show_screen_if_no_regen) )
 				return false;

@@ -85,7 +85,8 @@ public class ZoomManagerPaplinko : MonoBehaviour
 		if (MathHelper.within(index, 0, m_balls.Count))
 		{
 			// start the popup 
-			m_busy_items.Add(m_buckets[index].transform.GetChild(0).gameObject);
+			if (m_buckets[index].transform.childCount > 0)
+				m_busy_items.Add(m_buckets[index].transform.GetChild(0).gameObject);
 
 			// if the zoom has moved onto another ball (due to multiple balls redeemed at once e.g. on rebounce), we remove them from 
 			// the list apart at index (removed after below code block) without resetting the camera zoom

@@ -25,26 +25,28 @@ public class UIPanelManager : MonoBehaviour
 	protected UIPanelBase curPanel;
 
 	List<UIPanelBase> m_history = new List<UIPanelBase>();
+	bool m_woken;
 
 	public UIPanelBase CurrentPanel
 	{
 		get { return curPanel; }
 	}
 
-	// The initial panel is current unless one was brought in first; a frame later (once the scene's
-	// scripts have set up) the other panels are dismissed.
+	// A frame after the start (once the scene's scripts have set up) the other panels are dismissed.
 	void Start()
 	{
-		if (!curPanel && initialPanel)
-		{
-			show(initialPanel);
-		}
 		StartCoroutine(dismiss_others_next_frame());
 	}
 
-	// Back on screen, only the current panel shows (a deactivation stopped the dismissal above).
+	// On waking the initial panel is current unless one was brought in first. Back on screen, only
+	// the current panel shows (a deactivation stopped the dismissal above).
 	void OnEnable()
 	{
+		if (!m_woken && !curPanel && initialPanel)
+		{
+			show(initialPanel);
+		}
+		m_woken = true;
 		if (curPanel)
 		{
 			StartCoroutine(dismiss_others_next_frame());

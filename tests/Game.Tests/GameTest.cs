@@ -25,6 +25,7 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_data_path);
 		Environment.SetEnvironmentVariable("GAME_RANDOM_SEED", "1");
+		Environment.SetEnvironmentVariable("GAME_DEVICE_MODEL", null);
 		Program.reset_process();
 	}
 
@@ -38,6 +39,14 @@ public abstract class GameTest : IDisposable
 	protected static bool shown(string name)
 	{
 		return GameObject.Find(name) != null;
+	}
+
+	// An hour passes after the last logoff the game saved.
+	protected static void an_hour_passes()
+	{
+		long an_hour_ago = DateTime.Now.AddHours(-1).ToBinary();
+		SaveSystem.SetInt("scene0::last_logoff_top", (int)(an_hour_ago >> 32));
+		SaveSystem.SetInt("scene0::last_logoff_bot", (int)(an_hour_ago & 0xFFFFFFFF));
 	}
 
 	public void Dispose()

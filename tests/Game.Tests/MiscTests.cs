@@ -112,9 +112,13 @@ public class MiscTests : GameTest
 	}
 
 	[Fact]
-	public void a_resume_welcomes_back_and_the_back_key_closes_the_welcome_first()
+	public void a_resume_welcomes_back_only_with_balls_regained_and_the_back_key_closes_the_welcome_first()
 	{
 		Program.run_command("pause", TextWriter.Null);
+		Program.run_command("resume", TextWriter.Null);
+		Assert.False(shown("WelcomeScreen"));
+		Program.run_command("pause", TextWriter.Null);
+		an_hour_passes();
 		Program.run_command("resume", TextWriter.Null);
 		Assert.True(shown("WelcomeScreen"));
 		Program.run_command("key Escape", TextWriter.Null);
@@ -123,7 +127,7 @@ public class MiscTests : GameTest
 	}
 
 	[Fact]
-	public void a_ball_landing_on_a_rare_prize_slows_time_and_zooms_the_camera()
+	public void a_ball_landing_on_a_rare_prize_slows_time_zooms_the_camera_and_banks_if_the_prize_is_taken()
 	{
 		foreach (Bucket bucket in Object.FindObjectsOfType<Bucket>())
 		{
@@ -140,6 +144,14 @@ public class MiscTests : GameTest
 
 		Assert.True(Time.timeScale < 1f);
 		Assert.False(CameraEffectManager.get_instance().get_zoom_comlete());
+
+		// Another ball takes the prize first: this one banks all the same.
+		foreach (Bucket bucket in Object.FindObjectsOfType<Bucket>())
+		{
+			Object.Destroy(bucket.transform.Find("RarePrize").gameObject);
+		}
+		EngineLoop.run_seconds(5f);
+		Assert.Equal(0, SpawnerPaplinko.get_instance_paplinko().get_current_consumables());
 	}
 
 	[Fact]

@@ -181,8 +181,13 @@ public class ShopTests : GameTest
 		Assert.Equal(balls + 500, player.get_current_consumable_count());
 
 		Program.run_command("quit", TextWriter.Null);
-		open_shop();
-		Assert.Equal(10, Player.get_instance().get_current_premium_currency());
+		Program.start();
+		player = Player.get_instance();
+		balls = player.get_current_consumable_count();
+		tap("TapToDrop 1 10");
+		Assert.Equal(balls - 1, player.get_current_consumable_count());
+		Assert.False(shown("RespawnPopup"));
+		Assert.Equal(10, player.get_current_premium_currency());
 		Assert.True(GameUIManager.get_instance().are_ads_permanently_removed());
 	}
 }

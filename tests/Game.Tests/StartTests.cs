@@ -18,6 +18,8 @@ public class StartTests : GameTest
 	[Fact]
 	public void quit_saves_and_a_later_start_restores_it_and_welcomes_back_with_balls_regained()
 	{
+		// The host lists this device model as one that keeps a save file of its own.
+		Environment.SetEnvironmentVariable("GAME_DEVICE_MODEL", "Amazon KFOT");
 		Program.start();
 		EngineLoop.run_seconds(11f);
 		Program.run_command("tap TutorialCloseButton", TextWriter.Null);
@@ -27,10 +29,7 @@ public class StartTests : GameTest
 		int coins = player.get_current_bonus_currency();
 		Program.run_command("quit", TextWriter.Null);
 
-		// An hour passes before the next start.
-		long an_hour_ago = DateTime.Now.AddHours(-1).ToBinary();
-		SaveSystem.SetInt("scene0::last_logoff_top", (int)(an_hour_ago >> 32));
-		SaveSystem.SetInt("scene0::last_logoff_bot", (int)(an_hour_ago & 0xFFFFFFFF));
+		an_hour_passes();
 		SaveSystem.force_save_queue();
 		Program.start();
 
@@ -39,5 +38,6 @@ public class StartTests : GameTest
 		Assert.Equal(player.get_max_consumable_limit(), player.get_current_consumable_count());
 		Assert.NotNull(GameObject.Find("WelcomeScreen"));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<StartupTutorialPopUp>());
+		Assert.False(PlayerPrefs.HasKey("scene0::m_current_consumable_count"));
 	}
 }
