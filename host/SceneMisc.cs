@@ -136,9 +136,7 @@ public static class SceneMisc
 			Scenes.set(item, "m_sound_play_event", e);
 			Scenes.set(item, "m_sound_file", new AudioClip { name = e.ToString() });
 		}
-		AudioSource music_source = GameObject.Find("Music").GetComponent<AudioSource>();
-		music_source.clip = new AudioClip { name = "Music" };
-		music_source.loop = true;
+		GameObject.Find("Music").GetComponent<AudioSource>().loop = true;
 
 		pop_out_menu(manager, main_panel, options);
 		help_tips(manager, ui);
