@@ -15,8 +15,10 @@ public static class SaveSystem
 
 	private static Dictionary<string, object> s_queue = new Dictionary<string, object>();
 
-	// The device's own save file, if CheckSaveCorruption chose one, and the values kept in it.
+	// The device's own save file, if CheckSaveCorruption chose one in this launch or an earlier one,
+	// and the values kept in it.
 	private static string s_device_file = null;
+	private static bool s_device_file_read = false;
 	private static Dictionary<string, object> s_device_values = new Dictionary<string, object>();
 
 	public static int GetInt(string key, int default_value = 0)
@@ -50,6 +52,7 @@ public static class SaveSystem
 	// A queued value, else one kept in the device's own file.
 	private static bool find(string key, out object value)
 	{
+		read_device_file();
 		return s_queue.TryGetValue(key, out value) || s_device_values.TryGetValue(key, out value);
 	}
 
@@ -95,6 +98,7 @@ public static class SaveSystem
 
 	public static void force_save_queue()
 	{
+		read_device_file();
 		foreach (KeyValuePair<string, object> entry in s_queue)
 		{
 			if (s_device_file != null)
@@ -127,18 +131,33 @@ public static class SaveSystem
 
 	/// <summary>
 	/// A device whose model is listed keeps the values in a save file of its own under
-	/// persistentDataPath instead of the shared PlayerPrefs file; an earlier one is read back.
+	/// persistentDataPath instead of the shared PlayerPrefs file.
 	/// </summary>
 	public static void CheckSaveCorruption(string[] device_names)
 	{
-		if (System.Array.IndexOf(device_names, SystemInfo.deviceModel) < 0)
+		read_device_file();
+		if (System.Array.IndexOf(device_names, SystemInfo.deviceModel) >= 0)
+		{
+			s_device_file = Path.Combine(Application.persistentDataPath, SystemInfo.deviceModel + ".save");
+		}
+	}
+
+	/// <summary>
+	/// At the first use of the store, the device's own file that an earlier launch's check chose is
+	/// read back, so that reads made before this launch's check see its values too.
+	/// </summary>
+	private static void read_device_file()
+	{
+		if (s_device_file_read)
 		{
 			return;
 		}
-		s_device_file = Path.Combine(Application.persistentDataPath, SystemInfo.deviceModel + ".save");
-		if (File.Exists(s_device_file))
+		s_device_file_read = true;
+		string path = Path.Combine(Application.persistentDataPath, SystemInfo.deviceModel + ".save");
+		if (File.Exists(path))
 		{
-			foreach (KeyValuePair<string, JsonElement> entry in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(s_device_file)))
+			s_device_file = path;
+			foreach (KeyValuePair<string, JsonElement> entry in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(path)))
 			{
 				// Numbers come back as ints where they are whole; GetFloat takes either.
 				int number;

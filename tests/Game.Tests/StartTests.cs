@@ -23,6 +23,8 @@ public class StartTests : GameTest
 		Program.start();
 		EngineLoop.run_seconds(11f);
 		Program.run_command("tap TutorialCloseButton", TextWriter.Null);
+		// An idle interstitial starts the ad cap's timer.
+		EngineLoop.run_seconds(ABVariables.IDLE_INTERSTITIAL_TIME.Value + 1f);
 		Player player = Player.get_instance();
 		player.change_current_bonus_currency(25, false, false, true);
 		player.decrement_current_consumable(5);
@@ -39,5 +41,7 @@ public class StartTests : GameTest
 		Assert.NotNull(GameObject.Find("WelcomeScreen"));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<StartupTutorialPopUp>());
 		Assert.False(PlayerPrefs.HasKey("scene0::m_current_consumable_count"));
+		// The loading scene reads the ad cap's timer before the device check runs.
+		Assert.True(CoreTech.TimerManager.get_time_remaining(AdSystemForPaplinko.FREQUENCY_CAP_TIMER_ID).TotalSeconds > 0);
 	}
 }
