@@ -121,11 +121,12 @@ public static class SceneMisc
 			Scenes.text("CheatItemText", item.gameObject, "");
 			Scenes.set(cheat_menu, "m_list_item_prefab", item);
 		}
-		GameObject powers = GameObject.Find("PowerBonuses");
-		Scenes.set(cheat_menu, "m_ball_spill_prefab", powers.GetComponentInChildren<BonusItemBallSpill>());
-		Scenes.set(cheat_menu, "m_stopper_prefab", powers.GetComponentInChildren<BonusItemStopper>());
-		Scenes.set(cheat_menu, "m_point_boost_prefab", powers.GetComponentInChildren<BonusItemPointBoost>());
-		Scenes.set(cheat_menu, "m_peg_explosion_prefab", powers.GetComponentInChildren<BonusItemPegExplosion>());
+		// A cheat gives its power free: the bucket items' powers, as the spawner uses them, cost nothing.
+		ItemBase[] items = (ItemBase[])Scenes.get(Object.FindObjectOfType<SpawnerPaplinko>(), "m_special_items");
+		Scenes.set(cheat_menu, "m_ball_spill_prefab", free_power<BonusItemBallSpill>(items));
+		Scenes.set(cheat_menu, "m_stopper_prefab", free_power<BonusItemStopper>(items));
+		Scenes.set(cheat_menu, "m_point_boost_prefab", free_power<BonusItemPointBoost>(items));
+		Scenes.set(cheat_menu, "m_peg_explosion_prefab", free_power<BonusItemPegExplosion>(items));
 		Scenes.set(cheat_menu, "m_spawn_threshold", GameObject.Find("spawnBottom").transform);
 
 		// One sound item per play event, a blank clip named after it, under the sound manager.
@@ -221,6 +222,7 @@ public static class SceneMisc
 		Scenes.set(menu, "m_main_panel_manager", manager);
 		UIButton menu_button = Scenes.button("MenuButton", main_panel, null, null);
 		Scenes.set(menu, "m_button", menu_button);
+		Scenes.entry(Object.FindObjectOfType<PopUpManager>(), "m_destinations", "m_location_description", "MENU_BUTTON", "m_destination_location", menu_button.gameObject);
 		Scenes.set(menu, "m_dropdown_menu_button_notification", badge("MenuBadge", menu_button.gameObject));
 		GameObject panel = Scenes.obj("PopoutMenuPanel", menu_object);
 		Scenes.add<UIPanel>(panel);
@@ -236,6 +238,11 @@ public static class SceneMisc
 		UIButton help = Scenes.button("HelpButton", panel, null, "open_help_menu");
 		help.scriptWithMethodToInvoke = Scenes.add<HelpButton>(help.gameObject);
 		Scenes.set(manager, "m_pop_up_menu", menu);
+	}
+
+	private static T free_power<T>(ItemBase[] items) where T : BonusItem
+	{
+		return System.Array.Find(items, item => item != null && item.GetComponent<T>() != null).GetComponent<T>();
 	}
 
 	private static GameObject badge(string name, GameObject button)

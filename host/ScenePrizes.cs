@@ -86,6 +86,9 @@ public static class ScenePrizes
 			"m_reset_puzzle_button", Scenes.button("PuzzleResetButton", panel, puzzle_ui, "show_puzzle_reset_popup"),
 			"m_puzzle_reset_popup", reset, "m_puzzle_complete_popup", complete, "m_puzzle_reward_popup", reward_popup,
 			"m_puzzle_menu_screen", menu, "m_popup_button_sound", Scenes.sound("PuzzlePopupSound", panel), "m_sound_on_swipe", Scenes.sound("PuzzleSwipeSound", panel));
+		// With sound off the sound manager mutes the game scene's button sources.
+		Scenes.set(UnityEngine.Object.FindObjectOfType<SoundManagerPaplinko>(), "m_button_click_audio_sources", new AudioSource[] {
+			GameObject.Find("BackButtonSound").GetComponent<AudioSource>(), (AudioSource)Scenes.get(puzzle_ui, "m_popup_button_sound"), (AudioSource)Scenes.get(puzzle_ui, "m_sound_on_swipe") });
 		Scenes.button("PuzzleRewardButton", panel, puzzle_ui, "show_puzzle_reward_popup");
 		Scenes.button("PuzzleBackButton", panel, puzzle_ui, "close_puzzle");
 		Scenes.button("PuzzleMenuBackButton", menu.gameObject, puzzle_ui, "close_puzzle_menu");

@@ -145,6 +145,14 @@ public static class SceneProgress
 			Scenes.entry(pop_ups, "m_destinations", "m_location_description", location, "m_destination_location", center);
 			motion(pop_ups, "GOTO_DESTINATION", location, 0.3f, location == "CENTER_EVENT" ? 4f : 8f);
 		}
+		// The other popups fly to their destination: numbers shrink into the score and multiplier
+		// (the NO_SHRINK ones keep their size), rewards wait a moment in the centre.
+		string[] flights = { "CONSUMABLES", "CURRENCY", "SCORE", "MULTIPLIER", "MENU_BUTTON", "CENTER", "SCORE_NO_SHRINK", "MULTIPLIER_NO_SHRINK", "CENTER_LONG_WAIT", "CENTER_BACK", "CENTER_SHORT_WAIT" };
+		float[] waits = { 0f, 0f, 0f, 0f, 0f, 1f, 0f, 0f, 2f, 1f, 0.5f };
+		for (int i = 0; i < flights.Length; ++i)
+		{
+			Scenes.set(motion(pop_ups, "GOTO_DESTINATION", flights[i], 0.5f, waits[i]), "m_end_scale_of_motion", flights[i] == "SCORE" || flights[i] == "MULTIPLIER" ? 0.5f : 1f);
+		}
 		// Floating numbers hop off a peg (a coin straight up), then stay a moment.
 		string[] hops = { "BOUNCE_TOP_LEFT", "BOUNCE_TOP_RIGHT", "BOUNCE_BOTTOM_LEFT", "BOUNCE_BOTTOM_RIGHT", "CURRENCY_COLLECTED" };
 		Vector3[] displacements = { new Vector3(-1f, 1.5f, 0f), new Vector3(1f, 1.5f, 0f), new Vector3(-1f, -1.5f, 0f), new Vector3(1f, -1.5f, 0f), new Vector3(0f, 1.5f, 0f) };

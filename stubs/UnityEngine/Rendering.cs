@@ -125,7 +125,7 @@ namespace UnityEngine
 		public bool mute;
 		float m_end = -1f;
 
-		// What was played, by clip name, for the host and tests.
+		// What was played, by clip name, for the host and tests; a muted source is not heard.
 		public static System.Collections.Generic.List<string> played_clips = new System.Collections.Generic.List<string>();
 
 		public bool isPlaying
@@ -136,7 +136,7 @@ namespace UnityEngine
 		public void Play()
 		{
 			m_end = Time.realtimeSinceStartup + (clip == null ? 0f : clip.length);
-			if (clip != null)
+			if (clip != null && !mute)
 			{
 				played_clips.Add(clip.name);
 			}
@@ -149,7 +149,7 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip clip)
 		{
-			if (clip != null)
+			if (clip != null && !mute)
 			{
 				played_clips.Add(clip.name);
 			}

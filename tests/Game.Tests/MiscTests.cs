@@ -43,6 +43,10 @@ public class MiscTests : GameTest
 		EngineLoop.step();
 		Assert.Equal(IncentiveRewardBalls.Instance.DefaultReward, player.get_current_consumable_count());
 		Assert.False(shown("RespawnPopup"));
+		// The balls fly off to the balls display for a moment.
+		Assert.Equal(IncentiveRewardBalls.Instance.DefaultReward.ToString(), text("FreeBallsFlyOffText"));
+		EngineLoop.run_seconds(3f);
+		Assert.Null(text("FreeBallsFlyOffText"));
 		Assert.Contains(Metrics.s_tracked_events, e => e.m_action == "ButtonPressed" && e.m_data.ContainsValue("OhNoScreen"));
 	}
 
@@ -210,10 +214,15 @@ public class MiscTests : GameTest
 	{
 		Program.run_command("tap CheatMenu", TextWriter.Null);
 		Assert.True(shown("CheatList"));
-		TextMesh label = System.Array.Find(Object.FindObjectsOfType<TextMesh>(), t => t.text == "Add 1000 Coins");
+		System.Func<string, UIListItem> cheat = label => System.Array.Find(Object.FindObjectsOfType<TextMesh>(), t => t.text == label).transform.parent.GetComponent<UIListItem>();
 		int coins = Player.get_instance().get_current_bonus_currency();
-		UIInput.tap(label.transform.parent.GetComponent<UIListItem>(), Vector3.zero);
+		UIInput.tap(cheat("Add 1000 Coins"), Vector3.zero);
 		Assert.Equal(coins + 1000, Player.get_instance().get_current_bonus_currency());
+		// A power cheat is free: at 0 bucks Point Boost still starts.
+		Assert.Equal(0, Player.get_instance().get_current_premium_currency());
+		UIInput.tap(cheat("Point Boost"), Vector3.zero);
+		EngineLoop.step();
+		Assert.Equal("Point Boost", text("PowerTimerName"));
 	}
 
 	[Fact]
@@ -296,9 +305,9 @@ public class MiscTests : GameTest
 		Program.run_command("tap OptionsButton", TextWriter.Null);
 		Program.run_command("tap SoundSwitch", TextWriter.Null);
 		Program.run_command("tap MusicSwitch", TextWriter.Null);
+		AudioSource.played_clips.Clear();
 		Program.run_command("key Escape", TextWriter.Null);
 		Assert.False(music.isPlaying);
-		AudioSource.played_clips.Clear();
 		Program.run_command("tap TapToDrop 1 10", TextWriter.Null);
 		EngineLoop.run_seconds(8f);
 		Assert.Empty(AudioSource.played_clips);
