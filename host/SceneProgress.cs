@@ -69,7 +69,11 @@ public static class SceneProgress
 	/// <summary>
 	/// Missions start at level 2. The loop mixes regular missions with the five gimmick missions;
 	/// two mission points make a buck, and a skip is offered after two missions. The score mission
-	/// counts the total score, which is in the millions by then; a total past the target skips it.
+	/// counts the total score; a total past the target skips it. Measured from a fresh start with a
+	/// drop every 4 to 6 s and the free-ball videos taken, the first one comes up at a total of
+	/// 350,000 to 700,000 in most runs (over 1,000,000 in some), and the total climbs 150,000 to
+	/// 400,000 in the next 15 minutes between slimes' halvings: so it asks for 700,000, and each
+	/// later one for 350,000 more.
 	/// </summary>
 	private static void build_missions(GameUIManagerPaplinko manager, GameObject main_panel, GameObject container)
 	{
@@ -83,7 +87,7 @@ public static class SceneProgress
 			MissionSystemBase.MissionTypes.Gimmick, MissionSystemBase.MissionTypes.Gimmick });
 		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Coin", "mission_description", "Collect \\total coin(s)", "start_completion_amount", 20f, "increment_completion_amount", 10f, "maximum_completion_amount", 100f, "reset_completion_amount", 50f);
 		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Peg", "mission_description", "Hit \\total peg(s)", "start_completion_amount", 10f, "increment_completion_amount", 5f, "maximum_completion_amount", 50f, "reset_completion_amount", 25f);
-		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Score", "mission_description", "Score \\total points", "start_completion_amount", 5000000f, "increment_completion_amount", 2500000f, "maximum_completion_amount", 50000000f, "reset_completion_amount", 25000000f);
+		Scenes.entry(missions, "m_mission_descriptions", "mission_type", "Score", "mission_description", "Score \\total points", "start_completion_amount", 700000f, "increment_completion_amount", 350000f, "maximum_completion_amount", 7000000f, "reset_completion_amount", 3500000f);
 		achievements(Scenes.get(missions, "m_mission_achievements"), "Mission Starter", 1, "Mission Pro", 10);
 
 		// The side walls are what a ball bounces off for the wall mission.
