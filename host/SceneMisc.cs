@@ -32,8 +32,8 @@ public static class SceneMisc
 			Scenes.set(balls, "m_flyoff_popup", fly_off);
 		}
 		PopUpManager pop_up_manager = Object.FindObjectOfType<PopUpManager>();
-		Scenes.entry(pop_up_manager, "m_destinations", "m_location_description", "CONSUMABLES", "m_destination_location", GameObject.Find("BallsText"));
-		Scenes.entry(pop_up_manager, "m_destinations", "m_location_description", "CENTER_BACK", "m_destination_location", GameObject.Find("Center"));
+		Scenes.destination(pop_up_manager, "CONSUMABLES", GameObject.Find("BallsText"));
+		Scenes.destination(pop_up_manager, "CENTER_BACK", GameObject.Find("Center"));
 		free_balls_button("FreeBallsContextButton", main_panel, IncentivizedManager.IncentivizedPlacements.FreeBalls);
 		Scenes.button("MoreGamesContextButton", main_panel, manager, "show_more_games");
 
@@ -222,7 +222,7 @@ public static class SceneMisc
 		Scenes.set(menu, "m_main_panel_manager", manager);
 		UIButton menu_button = Scenes.button("MenuButton", main_panel, null, null);
 		Scenes.set(menu, "m_button", menu_button);
-		Scenes.entry(Object.FindObjectOfType<PopUpManager>(), "m_destinations", "m_location_description", "MENU_BUTTON", "m_destination_location", menu_button.gameObject);
+		Scenes.destination(Object.FindObjectOfType<PopUpManager>(), "MENU_BUTTON", menu_button.gameObject);
 		Scenes.set(menu, "m_dropdown_menu_button_notification", badge("MenuBadge", menu_button.gameObject));
 		GameObject panel = Scenes.obj("PopoutMenuPanel", menu_object);
 		Scenes.add<UIPanel>(panel);

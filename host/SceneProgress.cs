@@ -146,7 +146,7 @@ public static class SceneProgress
 		// Event popups fly to the centre and stay a while there.
 		foreach (string location in new string[] { "CENTER_EVENT", "CENTER_EVENT_LONG_WAIT" })
 		{
-			Scenes.entry(pop_ups, "m_destinations", "m_location_description", location, "m_destination_location", center);
+			Scenes.destination(pop_ups, location, center);
 			motion(pop_ups, "GOTO_DESTINATION", location, 0.3f, location == "CENTER_EVENT" ? 4f : 8f);
 		}
 		// The other popups fly to their destination: numbers shrink into the score and multiplier

@@ -7,12 +7,16 @@ using Xunit;
 /// </summary>
 public class GapsTests : GameTest
 {
-	[Fact]
-	public void the_item_timer_stands_still_while_a_menu_is_open()
+	public GapsTests()
 	{
 		Program.start();
 		EngineLoop.run_seconds(11f);
 		Program.run_command("tap TutorialCloseButton", TextWriter.Null);
+	}
+
+	[Fact]
+	public void the_item_timer_stands_still_while_a_menu_is_open()
+	{
 		SpawnerPaplinko spawner = SpawnerPaplinko.get_instance_paplinko();
 		spawner.destroy_all(true, true, true, true);
 
@@ -28,9 +32,6 @@ public class GapsTests : GameTest
 	[Fact]
 	public void closing_the_active_popup_starts_the_next_queued_one_at_once()
 	{
-		Program.start();
-		EngineLoop.run_seconds(11f);
-		Program.run_command("tap TutorialCloseButton", TextWriter.Null);
 		GameUIManagerPaplinko ui = GameUIManagerPaplinko.get_instance_paplinko();
 		GameObject first = ui.popup_event(PopUpManager.PopUpEvent.Achievement_Unlock);
 		GameObject second = ui.popup_event(PopUpManager.PopUpEvent.Achievement_Unlock);
