@@ -548,9 +548,12 @@ public class AchievementSystem : MonoBehaviour
 
             for (int i = 0; i < s_instance.m_achievement_descriptions.Length; ++i )
             {
-                if( s_instance.m_achievements_unlocked[i] && s_instance.m_achievement_descriptions[i].ui_component )
+                if( s_instance.m_achievements_unlocked[i] )
                 {
-                    s_instance.m_achievement_descriptions[i].ui_component.set_achievement_complete(true);
+                    if( s_instance.m_achievement_descriptions[i].ui_component )
+                    {
+                        s_instance.m_achievement_descriptions[i].ui_component.set_achievement_complete(true);
+                    }
 
                     if (s_instance.m_achievement_descriptions[i].points_added == false)
                     {
@@ -577,13 +580,13 @@ public class AchievementSystem : MonoBehaviour
             if (old_version == 0.0f)
             {
                 // Version-0 saves had one more entry. The bit at index 2 is dropped and the later
-                // bits shift down by one. The loop stops at the new length, so the old final bit
-                // is never copied.
+                // bits shift down by one. The loop runs over the old length, so the old final bit
+                // is copied too.
                 System.Collections.BitArray old_achievement_array = UnityHelper.load_bitarray_with_prefix("Achvmnt::", s_instance.m_achievement_descriptions.Length + 1);
 
                 bool[] new_achievement_array = new bool[s_instance.m_achievement_descriptions.Length];
 
-                for (int i = 0, j = 0; i < s_instance.m_achievement_descriptions.Length; ++i)
+                for (int i = 0, j = 0; i < old_achievement_array.Length; ++i)
                 {
                     if (i != 2) //BRONZE_2
                     {

@@ -199,6 +199,19 @@ public class AchievementTests : GameTest
 		Program.show(screen);
 		Assert.Contains("text AchievementDescription: Done: Reach level 5", screen.ToString());
 		Assert.Contains("text AchievementDescription: Reach level 10", screen.ToString());
+
+		// A save from before the versions had one more entry at index 2; its last unlock is kept.
+		Program.run_command("quit", TextWriter.Null);
+		SaveSystem.SetFloat("Achvmnt::version", 0f);
+		SaveSystem.SetBool("Achvmnt::4", true);
+		SaveSystem.force_save_queue();
+		Program.start();
+		foreach (string name in new string[] { "WelcomeCloseButton", "DailyCollectButton", "MenuButton", "AchievementButton" })
+		{
+			Program.run_command("tap " + name, TextWriter.Null);
+		}
+		EngineLoop.run_seconds(1f);
+		Assert.Equal("10", GameObject.Find("AchievementPointsText").GetComponent<TextMesh>().text);
 	}
 }
 
