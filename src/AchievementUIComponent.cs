@@ -47,12 +47,13 @@ public class AchievementUIComponent : MonoBehaviour
     }
 
     /// <summary>
-    /// Progress at or below zero shows the icon with no percent; above zero hides the icon and
-    /// shows a floored percent, e.g. 0.375 shows "37%" and 0.05 shows "05%".
+    /// Progress at or below zero, or any progress once completed, shows the icon with no percent;
+    /// otherwise above zero hides the icon and shows a floored percent, e.g. 0.375 shows "37%"
+    /// and 0.05 shows "05%".
     /// </summary>
     public void set_achievement_progress(float progress)
     {
-        if (progress > 0)
+        if (progress > 0 && !m_completed)
         {
             if (m_icon != null)
             {
