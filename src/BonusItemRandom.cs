@@ -110,7 +110,7 @@ public class BonusItemRandom : BonusItem
 		m_spinner.transform.parent = this.transform.parent;
 		m_spinner.transform.localPosition = Vector3.zero;
 		
-		if (m_possible_bonuses.Length > 0)
+		if (Array.Exists(m_possible_bonuses, b => b != null && b.m_bonus != null))
 		{
 			m_bonus_instances = new BonusWithChance[m_possible_bonuses.Length];
 			//initialize all our bonuses to displayed in our spinner
@@ -122,8 +122,8 @@ public class BonusItemRandom : BonusItem
 			//play the sound
 			for (int i = 0; i < m_bonus_instances.Length; ++i)
 			{
-				// Null entries leave empty slots in m_bonus_instances, and the later loops
-				// dereference every slot.
+				// Null entries leave empty slots in m_bonus_instances, which are removed after
+				// this loop.
 				if (m_possible_bonuses[i] != null && m_possible_bonuses[i].m_bonus != null)
 				{
 					m_bonus_instances[i] = new BonusWithChance();
@@ -136,6 +136,8 @@ public class BonusItemRandom : BonusItem
 					m_bonus_instances[i].m_percent_chance = m_possible_bonuses[i].m_percent_chance;
 				}
 			}
+			
+			m_bonus_instances = Array.FindAll(m_bonus_instances, b => b != null);
 			
 			// Hides every child renderer, then turns the box's own renderer back on.
 			UnityHelper.set_renderer_recursively(transform, false);
