@@ -10,11 +10,13 @@ public class BonusItemRapidFire : BonusItem
 	/// </summary>
 	private static float s_rapid_fire_timer = 0;
 
+	private static BonusItemRapidFire s_counting_item = null;
+
 	protected override void activate_bonus_logic()
 	{
 		// While rapid fire is running, a new pickup only extends it: 2 seconds left plus a
 		// 5-second duration gives 7, and the new item is destroyed.
-		if (s_rapid_fire_timer > 0.0f)
+		if (s_rapid_fire_timer > 0.0f && s_counting_item != null)
 		{
 			s_rapid_fire_timer += m_rapid_fire_duration;
 			Destroy(gameObject);
@@ -38,6 +40,7 @@ public class BonusItemRapidFire : BonusItem
 		if (GameBase.get_instance() != null)
 			GamePaplinko.get_instance_paplinko().set_using_current_spawnable_consumables(false);
 
+		s_counting_item = this;
 		StartCoroutine(active_bonus_coroutine());
 	}
 
