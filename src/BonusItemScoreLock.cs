@@ -15,6 +15,8 @@ public class BonusItemScoreLock : BonusItem
 
 	protected override void activate_bonus_logic()
 	{
+		// A lock taken again while it runs keeps the minimum from before it was first taken.
+		bool already_active = m_bonus_active;
 		m_bonus_active = true;
 
 		GetComponent<Renderer>().enabled = false;
@@ -29,7 +31,10 @@ public class BonusItemScoreLock : BonusItem
 		GamePaplinko game_paplinko = GamePaplinko.get_instance_paplinko();
 		if (game_paplinko != null)
 		{
-			m_previous_minimum = game_paplinko.get_minimum_score();
+			if (!already_active)
+			{
+				m_previous_minimum = game_paplinko.get_minimum_score();
+			}
 			float current_score = game_paplinko.get_current_score();
 			// At 100% the floor is the whole current score, e.g. 1200 stays at least 1200; unlike
 			// the multiplier lock there is no lower bound.
@@ -59,8 +64,19 @@ public class BonusItemScoreLock : BonusItem
 				GamePaplinko game_paplinko = GamePaplinko.get_instance_paplinko();
 				if (game_paplinko != null)
 				{
-					// Restores the minimum that was in place before pickup.
-					game_paplinko.set_minimum_score(m_previous_minimum);
+					// Hands the minimum from before pickup on to any lock taken while this one was active.
+					foreach (BonusItemScoreLock other in FindObjectsOfType<BonusItemScoreLock>())
+					{
+						if (other != this && other.m_bonus_active && other.m_previous_minimum == m_current_minimum)
+						{
+							other.m_previous_minimum = m_previous_minimum;
+						}
+					}
+					// Restores the minimum that was in place before pickup, unless a later lock holds it now.
+					if (game_paplinko.get_minimum_score() == m_current_minimum)
+					{
+						game_paplinko.set_minimum_score(m_previous_minimum);
+					}
 				}
 			}
 

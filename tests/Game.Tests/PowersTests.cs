@@ -108,6 +108,29 @@ public class PowersTests : GameTest
 
 		EngineLoop.run_seconds(70f);
 		Assert.Equal(minimum, game.get_minimum_score());
+
+		// A second lock taken while the first runs, from a bucket or the same button: when both
+		// have ended the floor is gone.
+		bonuses = BonusManagerPaplinko.get_instance_paplinko();
+		BonusItem button_lock = bonuses.get_bonus_from_prefab(GameObject.Find("Power10").GetComponent<BonusItemScoreLock>());
+		Player.get_instance().change_current_premium_currency(20, true);
+		foreach (bool first_from_bucket in new bool[] { true, false })
+		{
+			if (first_from_bucket)
+			{
+				collect(ScenePowers.FIRST_BONUS_IDENTIFIER + 10);
+			}
+			else
+			{
+				bonuses.activate_bonus(button_lock);
+			}
+			game.add_to_score(500, true);
+			EngineLoop.run_seconds(3f);
+			bonuses.activate_bonus(button_lock);
+			Assert.Equal(game.get_current_score(), game.get_minimum_score());
+			EngineLoop.run_seconds(70f);
+			Assert.Equal(minimum, game.get_minimum_score());
+		}
 	}
 
 	[Fact]
