@@ -17,6 +17,17 @@ public class BonusItemStopper : BonusItem
 	private static List<GameObject> s_active_stoppers = new List<GameObject>();
 	private static List<string> s_saved_buckets = null;
 	private static bool s_coroutine_running = false;
+	private bool m_runs_placement = false;
+
+	private void OnDestroy()
+	{
+		// A destroyed item no longer runs the placement coroutine, so another item may start it.
+		if (m_runs_placement == true)
+		{
+			m_runs_placement = false;
+			s_coroutine_running = false;
+		}
+	}
 
 	protected override void activate_bonus_logic()
 	{
@@ -273,6 +284,7 @@ public class BonusItemStopper : BonusItem
 		}
 
 		s_coroutine_running = true;
+		m_runs_placement = true;
 
 		// Runs until both new stoppers and restored entries are used up, retrying each frame while
 		// no slot is free.
@@ -288,6 +300,7 @@ public class BonusItemStopper : BonusItem
 		}
 
 		s_coroutine_running = false;
+		m_runs_placement = false;
 		// The item was already hidden on pickup; it is only destroyed once all stoppers are
 		// placed.
 		Destroy(gameObject);
