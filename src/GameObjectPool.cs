@@ -152,11 +152,14 @@ public class GameObjectPool : MonoBehaviour
     {
         lock (m_pool_lock)
         {
-            // Stops at the first destroyed entry and leaves it and everything below it in the
-            // pool.
-            while (m_pool.Count > 0 && m_pool.Peek() != null)
+            // Empties the pool, skipping entries that were already destroyed.
+            while (m_pool.Count > 0)
             {
-                Destroy(m_pool.Pop());
+                GameObject game_object = m_pool.Pop();
+                if (game_object != null)
+                {
+                    Destroy(game_object);
+                }
             }
         }
     }
