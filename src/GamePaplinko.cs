@@ -1176,14 +1176,15 @@ public class GamePaplinko : GameBase
 			while (true)
 			{
 				float num = m_multiplier_target_val - m_display_multiplier;
-				// Unlike the score loop there is no distance threshold; the loop ends only when
-				// floor or ceil of the display value equals the target exactly, so a fractional
-				// target such as 1.5 keeps stepping until the gap underflows to a sign of zero.
-				if ((Mathf.Sign(num) < 0f && Mathf.FloorToInt(m_display_multiplier) == m_multiplier_target_val) || (Mathf.Sign(num) > 0f && (float)Mathf.CeilToInt(m_display_multiplier) == m_multiplier_target_val))
+				float step = Mathf.Sign(num) * Mathf.Min(m_change_multiplier_delta_value * Mathf.Abs(num), Mathf.Abs(num));
+				// Unlike the score loop there is no distance threshold; the loop ends when floor
+				// or ceil of the display value equals the target exactly, or when a step no longer
+				// changes the display value, as happens near a fractional target such as 1.5.
+				if (m_display_multiplier + step == m_display_multiplier || (Mathf.Sign(num) < 0f && Mathf.FloorToInt(m_display_multiplier) == m_multiplier_target_val) || (Mathf.Sign(num) > 0f && (float)Mathf.CeilToInt(m_display_multiplier) == m_multiplier_target_val))
 				{
 					break;
 				}
-				m_display_multiplier += Mathf.Sign(num) * Mathf.Min(m_change_multiplier_delta_value * Mathf.Abs(num), Mathf.Abs(num));
+				m_display_multiplier += step;
 				yield return new WaitForFixedUpdate();
 			}
 			m_display_multiplier = m_multiplier_target_val;
