@@ -162,6 +162,11 @@ public abstract class GameUIManager : UIPanelManager
     {
         return s_instance;
     }
+
+    protected virtual void OnDestroy()
+    {
+        InternalBanner.OnTouchedBannerEvent -= display_no_internet_connection_message;
+    }
     public virtual void init(GameBase game, Player player, LevelManager level_manager)
     {
         init_panel_descriptions();
@@ -236,6 +241,7 @@ public abstract class GameUIManager : UIPanelManager
         }
 
         // event registrations
+        InternalBanner.OnTouchedBannerEvent -= display_no_internet_connection_message;
         InternalBanner.OnTouchedBannerEvent += display_no_internet_connection_message;
     }
 

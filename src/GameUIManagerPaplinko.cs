@@ -182,6 +182,7 @@ public class GameUIManagerPaplinko : GameUIManager
 		
 		player.register_level_gain_handler( check_for_display_rate_us_dialog );
 
+		FreeConsumablesButton.on_free_consumables_pressed_event -= on_free_consumables_pressed_listener;
 		FreeConsumablesButton.on_free_consumables_pressed_event += on_free_consumables_pressed_listener;
 		player.on_balls_gained_event += on_balls_gained_listener;
 
@@ -202,6 +203,12 @@ public class GameUIManagerPaplinko : GameUIManager
 		}
 
 		refresh_free_grabs_alert();
+	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		FreeConsumablesButton.on_free_consumables_pressed_event -= on_free_consumables_pressed_listener;
 	}
 
 	public override void init_panel_descriptions()
