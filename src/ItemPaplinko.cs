@@ -59,6 +59,7 @@ public class ItemPaplinko : ItemBase {
 
         // Spawn effects, the start sound and the drop-in motion only happen once a game has
         // started. Items set up before that go straight to the scale animation.
+        bool dropping_to_bucket = false;
         if ( GamePaplinko.has_game_started() ) {
             if ( m_start_particle_pop_up ) {
                 m_start_particle_pop_up_instance = ( GameObject )Instantiate( m_start_particle_pop_up );
@@ -95,9 +96,9 @@ public class ItemPaplinko : ItemBase {
                 StartCoroutine( move_rainbow_to_bucket() );
                 StartCoroutine( move_to_bucket() );
 
-                // Returning here skips the puzzle count setup and init_scale. move_to_bucket
+                // init_scale is not started below in this case. move_to_bucket
                 // starts init_scale itself once the drop ends.
-                return;
+                dropping_to_bucket = true;
             }
         }
 
@@ -132,7 +133,9 @@ public class ItemPaplinko : ItemBase {
             set_puzzle_piece_count_text();
         }
 
-        StartCoroutine( init_scale() );
+        if ( !dropping_to_bucket ) {
+            StartCoroutine( init_scale() );
+        }
     }
 
     public void set_puzzle_piece_count_text() {
