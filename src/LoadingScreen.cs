@@ -30,8 +30,8 @@ public class LoadingScreen : MonoBehaviour
 	float time_between_ticks = .5f;
 
 	/// <summary>
-	/// These are static so their values outlive this object and any later loading screen in the
-	/// same run.
+	/// These are static so their values outlive this object. Start resets the call state for each
+	/// loading screen in the same run.
 	/// </summary>
 	static bool s_timeout_called = false;
 	static bool s_metric_called = false;
@@ -98,6 +98,11 @@ public class LoadingScreen : MonoBehaviour
 
 		TimerManager.init();
 		MetricsManager.Instance.init();
+
+		s_call_finished = false;
+		s_timeout_called = false;
+		s_metric_called = false;
+		s_downloads_thread = null;
 
 		DeviceUtilities.OnAdvertiserIDObtained += on_advertiser_id_obtained_listener;
 		ABTestManager.OnDownloadsFinished += on_leanplum_downloads_finished_listener;
