@@ -406,6 +406,12 @@ public abstract class MissionSystemBase : MonoBehaviour
 			// Start the current mission's values and delegate.
 			MissionDescription current_mission = m_mission_descriptions_sorted[(int)m_mission_loop[m_current_mission_index]];
 			
+			if (current_mission == null)
+			{
+				go_to_next_mission();
+				return;
+			}
+
 			set_mission_completion_amount(current_mission);
 
 			if (current_mission.set_up_mission_callbacks_delegate != null)
