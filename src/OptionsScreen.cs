@@ -73,10 +73,10 @@ public class OptionsScreen : MonoBehaviour
             m_notifications_switch.scriptWithMethodToInvoke = this;
         }
 
-        if(m_help_switch)
+        if(m_help_switch && m_help_tip_manager)
         {
-            // m_help_tip_manager is only assigned when init got a non-null manager. If it stayed
-            // null this line throws whenever m_help_switch is set.
+            // m_help_tip_manager is only assigned when init got a non-null manager, so the help
+            // switch is only set up while it is present.
             if(m_help_tip_manager.helptips_enabled())
             {
                 m_help_switch.SetToggleState("On");
