@@ -592,7 +592,7 @@ public class PaplinkoBallBase : MonoBehaviour
 		{
 			for(int i = 0; i < m_face_sprites.Length; ++i)
 			{
-				if(m_face_sprites[i].face_sprite)
+				if(m_face_sprites[i].face_sprite && m_face_sprites[i].animation_states[index] != null)
 				{
 					// An empty sprite animation name means the sprite shows its static frame for
 					// this state.
