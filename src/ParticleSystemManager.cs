@@ -106,7 +106,7 @@ public class ParticleSystemManager : MonoBehaviour
         }
 
         // Every system played here is tracked until Update sees it no longer alive and hands it
-        // back to its pool.
+        // back to its pool, or drops it from tracking if it has been destroyed.
         m_active_particle_systems.Add(ps);
     }
 
@@ -265,7 +265,11 @@ public class ParticleSystemManager : MonoBehaviour
     {
         for(int i = m_active_particle_systems.Count - 1; i >= 0; --i)
         {
-            if(!m_active_particle_systems[i].IsAlive(true))
+            if(m_active_particle_systems[i] == null)
+            {
+                m_active_particle_systems.RemoveAt(i);
+            }
+            else if(!m_active_particle_systems[i].IsAlive(true))
             {
                 // Walking backwards keeps the remaining indices valid while finished systems are
                 // removed from the list during the loop.
