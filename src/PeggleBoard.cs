@@ -75,9 +75,8 @@ public class PeggleBoard : MonoBehaviour {
         }
 
         // Seeds the queue with m_do_not_spawn_buffer_size random spots taken out of the available
-        // list. With fewer available spots than that, Range returns 0 on an empty list and the
-        // index access throws.
-        for(int i = 0; i < m_do_not_spawn_buffer_size; ++i)
+        // list. With fewer available spots than that, seeding stops once the list is empty.
+        for(int i = 0; i < m_do_not_spawn_buffer_size && m_available_peggle_locations != null && m_available_peggle_locations.Count > 0; ++i)
         {
             int tmp = UnityEngine.Random.Range(0, m_available_peggle_locations.Count);
             m_do_not_spawn_buffer.Enqueue(m_available_peggle_locations[tmp]);
