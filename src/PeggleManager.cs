@@ -275,7 +275,10 @@ public class PeggleManager : MonoBehaviour
                 SpecialPegglePrefab found_description = m_unlocked_special_peggle_prefabs.Find(delegate (SpecialPegglePrefab peggle_description) { return peggle_description.peggle_type == peggleSpecial.get_peggle_type(); });
                 // The type must sit out this many unique spawn attempts before it can be picked
                 // again.
-                found_description.wait_to_spawn = peggleSpecial.get_spawn_cool_down();
+                if (found_description != null)
+                {
+                    found_description.wait_to_spawn = peggleSpecial.get_spawn_cool_down();
+                }
                 destroy_peggle_special(peggleSpecial);
                 break;
             }
@@ -328,12 +331,18 @@ public class PeggleManager : MonoBehaviour
         if (m_current_peggle_board && peggle_to_replace)
         {
             // Picks a random slot and then steps forward, wrapping around, until it finds a plain
-            // destructible default peg. The loop only ends when such a slot exists.
+            // destructible default peg. If no slot holds one, nothing is replaced.
             PeggleBase[] peggleBaseArray = m_current_peggle_board.get_peggle_list();
             int index = Random.Range(0, peggleBaseArray.Length);
-            while (peggleBaseArray[index] == null || peggleBaseArray[index].GetType() != m_default_peggle_prefab.GetType() || !peggleBaseArray[index].is_destructible_peggle())
+            int checked_count = 0;
+            while (checked_count < peggleBaseArray.Length && (peggleBaseArray[index] == null || peggleBaseArray[index].GetType() != m_default_peggle_prefab.GetType() || !peggleBaseArray[index].is_destructible_peggle()))
             {
                 index = (index + 1) % peggleBaseArray.Length;
+                ++checked_count;
+            }
+            if (checked_count >= peggleBaseArray.Length)
+            {
+                return null;
             }
 
             PeggleBase tempReplacePeggle = (PeggleBase)GameObject.Instantiate(peggle_to_replace);
