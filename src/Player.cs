@@ -407,7 +407,7 @@ public class Player : MonoBehaviour
 	
 		// One gain may cross several levels; leftover experience carries over and the requirement
 		// is read again for each new level.
-		while( m_current_xp >= xp_level_bar )
+		while( xp_level_bar != 0 && m_current_xp >= xp_level_bar )
 		{
 			m_level_manager.activate_level_effect( this, m_current_level  );
 			m_current_level ++;
