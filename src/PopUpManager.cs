@@ -431,10 +431,9 @@ public class PopUpManager : MonoBehaviour
 			++motion_count;
 		}
 		
-		if(target != null)
+		if(target != null && m_popup_object_destroyed != null)
 		{
-			// This throws if nothing has registered for the event, because the event is not
-			// checked for null.
+			// The event is only raised when something has registered for it.
 			m_popup_object_destroyed(target);
 		}
 		
