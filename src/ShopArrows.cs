@@ -22,6 +22,12 @@ public class ShopArrows : MonoBehaviour
 		begin_time_stamp = RealTimeReplacement.real_time_since_startup;
 	}
 
+	void OnDisable()
+	{
+		// Disabling stops running coroutines, so release the scroll lock here.
+		m_scroll_to_position_lerped_locked = false;
+	}
+
 	// Update is called once per frame
 	void Update ()
 	{

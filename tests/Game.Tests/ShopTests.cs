@@ -32,11 +32,17 @@ public class ShopTests : GameTest
 		EngineLoop.run_seconds(2f);
 		Assert.Equal(0.5f, GameObject.Find("UnlockablesList").GetComponent<UIScrollList>().ScrollPosition);
 		Assert.False(shown("ShopHelpText"));
+		// Leaving the tab while the list scrolls stops the scroll; the arrows still work on return.
+		tap("ShopArrowUp");
 		tap("TabIAP");
 		EngineLoop.step();
 		Assert.Equal("In App Store", text("ShopTitle"));
 		Assert.True(shown("Offer_balls_small"));
 		Assert.False(shown("SunsetBackground(Clone)"));
+		tap("TabUnlockables");
+		tap("ShopArrowUp");
+		EngineLoop.run_seconds(2f);
+		Assert.Equal(0f, GameObject.Find("UnlockablesList").GetComponent<UIScrollList>().ScrollPosition);
 	}
 
 	[Fact]
