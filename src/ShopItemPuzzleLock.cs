@@ -104,11 +104,22 @@ public class ShopItemPuzzleLock : ShopItemUnlockable
     }
 
     /// <summary>
-    /// Unlocked at start only when the base conditions hold and a puzzle is assigned.
+    /// Unlocked at start only when the base conditions hold, a puzzle is assigned and that puzzle has
+    /// been completed at least once.
     /// </summary>
     protected override bool check_unlocked_at_start()
     {
-        return base.check_unlocked_at_start() && m_puzzle_to_check_for_lock != null;
+        if (!base.check_unlocked_at_start() || m_puzzle_to_check_for_lock == null)
+        {
+            return false;
+        }
+
+        if (m_puzzle_to_check_for_lock_instance == null)
+        {
+            m_puzzle_to_check_for_lock_instance = PuzzleManager.get_puzzle_static(m_puzzle_to_check_for_lock.get_puzzle_id());
+        }
+
+        return m_puzzle_to_check_for_lock_instance != null && m_puzzle_to_check_for_lock_instance.get_times_completed_puzzle() >= 1;
     }
 
     // /////////////////////////////////////////////////////
