@@ -105,7 +105,7 @@ public class SoundManagerPaplinko : MonoBehaviour
         }
 
         //if the SoundItems haven't been setup in the awake, and we have a valid play event, return
-        if (m_sound_array.Length == 0 && MathHelper.within((int)play_event, 0, 40))
+        if (m_sound_array == null || (m_sound_array.Length == 0 && MathHelper.within((int)play_event, 0, 40)))
         {
             return;
         }
@@ -154,7 +154,7 @@ public class SoundManagerPaplinko : MonoBehaviour
     //stop the sound associated with that specific SoundItem
     public void stop_sound(SoundItemPaplinko.SoundEnum play_event)
     {
-        if (!m_sound_enabled || m_sound_array.Length == 0)
+        if (m_sound_array.Length == 0)
         {
             return;
         }
