@@ -770,21 +770,30 @@ public abstract class SpawnerBase : MonoBehaviour
 
 				if (MathHelper.within((int)item_type, 0, (int)ItemBase.ItemType.ITEM_TYPE_COUNT))
 				{
+					bool record_loaded = false;
 					foreach (ItemBase temp_item in m_spawnable_items[(int)item_type])
 					{
-						if (temp_item.is_correct_item(item_type, collection_id, item_id))
+						if (does_item_type_use_collection_id(item_type) ? temp_item.is_correct_item(item_type, collection_id, item_id) : temp_item.is_correct_item(item_type, item_id))
 						{
 							// Restored items are placed under this spawner's own GameObject at the
-							// saved world position used as a local offset. They are still counted
+							// saved world position. They are still counted
 							// in m_current_spawns, but not in the lifetime total.
 							ItemBase created_object = create_object(temp_item, position, false);
 							
 							if (created_object)
+							{
+								created_object.transform.position = position;
 								created_object.load_game_specific_data(reader);
+								record_loaded = true;
+							}
 							// Only the first matching spawnable item is restored for each record.
 							break;
 						}
 					}
+					// A record whose item-specific data could not be read ends the loop, because
+					// the rest of the file cannot be read at the right offset.
+					if (!record_loaded)
+						i = num_of_objects;
 				}
 				else
 				{

@@ -1024,7 +1024,7 @@ public class SpawnerPaplinko : SpawnerBase
                 // find the corresponding item
                 foreach (ItemBase temp_item in m_spawnable_items[item_type])
                 {
-                    if (temp_item.is_correct_item((ItemBase.ItemType)item_type, collection_id, item_id) == true)
+                    if ((does_item_type_use_collection_id((ItemBase.ItemType)item_type) ? temp_item.is_correct_item((ItemBase.ItemType)item_type, collection_id, item_id) : temp_item.is_correct_item((ItemBase.ItemType)item_type, item_id)) == true)
                     {
                         // create the object and add it to the bucket
                         // setting it as the child of the bucket so that the bucket is cleared when the prize object is destroyed
