@@ -1144,10 +1144,16 @@ public class SpawnerPaplinko : SpawnerBase
             }
 
             // load the items in the buckets that could spawn something
-            int num_of_spawning_locations = reader.ReadInt32();
+            int num_of_spawning_locations = m_spawning_locations.Length;
             for (int i = 0; i < num_of_spawning_locations; ++i)
             {
                 ItemBase.ItemType item_type = (ItemBase.ItemType)reader.ReadInt32();
+
+                // an empty bucket is stored as a single -1
+                if (item_type == ItemBase.ItemType.ITEM_NONE)
+                {
+                    continue;
+                }
 
                 if (item_type == ItemBase.ItemType.ITEM_PUZZLE)
                 {
@@ -1161,9 +1167,6 @@ public class SpawnerPaplinko : SpawnerBase
                 }
 
                 reader.ReadInt32();
-                reader.ReadSingle();
-                reader.ReadSingle();
-                reader.ReadSingle();
             }
 
             reader.Close();
