@@ -595,9 +595,12 @@ public class StarManager : MonoBehaviour
       || m_no_high_score )
     {
       HelpItemInfo help_item = get_help_item_by_type( type );
-      // get_help_item_by_type returns null when no help item of this type was configured. Here its
-      // destination is read before the null check in the callee, so a missing type throws.
-      add_to_help_event_queue_immediate( help_item, help_item.destination );
+      // get_help_item_by_type returns null when no help item of this type was configured. A missing
+      // type is skipped here, since its destination cannot be read.
+      if( help_item != null )
+      {
+        add_to_help_event_queue_immediate( help_item, help_item.destination );
+      }
     }
   }
 
@@ -655,8 +658,11 @@ public class StarManager : MonoBehaviour
       || m_no_high_score )
     {
       HelpItemInfo help_item = get_help_item_by_type( type );
-      // Same ordering as above: help_item.destination is dereferenced before the null check.
-      add_to_help_event_queue( help_item, help_item.destination );
+      // Same as above: a missing type is skipped before help_item.destination is read.
+      if( help_item != null )
+      {
+        add_to_help_event_queue( help_item, help_item.destination );
+      }
     }
   }
 
@@ -1236,6 +1242,8 @@ public class StarManager : MonoBehaviour
      {
        // A single call advances only one frame. Later frames rely on update() moving toward
        // BUCKET5 once the help flags are cleared.
+       m_doing_help_animation = false;
+       m_doing_interrupt = false;
        move_to_destination( Destinations.BUCKET5 );
        return;
      }
