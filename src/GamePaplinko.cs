@@ -208,7 +208,7 @@ public class GamePaplinko : GameBase
 		{
 			spawner_paplinko.register_empty_bucket_hit_delegate(reset_score);
 			spawner_paplinko.register_delegate_consumable_spawned(decrement_spawnable_consumable);
-			if ((bool)m_zoom_manager)
+			if (m_zoom_manager)
 			{
 				CameraEffectManager cameraEffectManager = CameraEffectManager.get_instance();
 				m_zoom_manager.init(spawner_paplinko, cameraEffectManager, paplinko_mgr);
@@ -256,10 +256,10 @@ public class GamePaplinko : GameBase
 		ItemBase[] item_base_array_of_type = spawner_base.get_item_base_array_of_type(ItemBase.ItemType.ITEM_BONUS);
 		foreach (ItemBase itemBase in item_base_array_of_type)
 		{
-			if ((bool)itemBase)
+			if (itemBase)
 			{
 				BonusItemMiss component = itemBase.GetComponent<BonusItemMiss>();
-				if ((bool)component)
+				if (component)
 				{
 					if (component.DoesResetScore)
 					{
@@ -285,11 +285,11 @@ public class GamePaplinko : GameBase
 		// The puzzle timer counts down only while no puzzle piece is chosen, and because of
 		// short-circuiting it counts only while a puzzle manager exists; a roll happens only when
 		// the main panel is current and active.
-		if ((bool)puzzle_manager && !puzzle_manager.has_puzzle_chosen_piece() && (m_time_to_next_puzzle_spawn -= Time.deltaTime) < 0f && game_ui_mgr.is_main_panel_current_and_active())
+		if (puzzle_manager && !puzzle_manager.has_puzzle_chosen_piece() && (m_time_to_next_puzzle_spawn -= Time.deltaTime) < 0f && game_ui_mgr.is_main_panel_current_and_active())
 		{
 			m_time_to_next_puzzle_spawn = m_time_between_puzzle_spawns;
-			int num = UnityEngine.Random.Range(0, 100);
-			if (num < m_puzzle_spawn_chance)
+			int roll = UnityEngine.Random.Range(0, 100);
+			if (roll < m_puzzle_spawn_chance)
 			{
 				puzzle_manager.calculate_current_puzzle_piece();
 			}
@@ -316,7 +316,7 @@ public class GamePaplinko : GameBase
 				m_spawn_regen_time += ABVariables.DROP_POOL_REGEN_RATE_SECONDARY_DELAY.Value;
 			}
 		}
-		if ((bool)m_zoom_manager)
+		if (m_zoom_manager)
 		{
 			m_zoom_manager.update();
 		}
@@ -345,14 +345,14 @@ public class GamePaplinko : GameBase
 	private void check_for_balls_in_field()
 	{
 		SpawnerPaplinko spawner_paplinko = SpawnerPaplinko.get_instance_paplinko();
-		if ((bool)spawner_paplinko && spawner_paplinko.get_current_consumables() == 0)
+		if (spawner_paplinko && spawner_paplinko.get_current_consumables() == 0)
 		{
 			// Help is shown while the remaining count stays non-negative after decrementing; once
 			// it goes negative the hook unregisters itself.
 			if ((m_times_to_show_help -= 1) >= 0)
 			{
 				PaplinkoManager paplinkoManager = PaplinkoManager.get_instance();
-				if ((bool)paplinkoManager)
+				if (paplinkoManager)
 				{
 					paplinkoManager.turn_on_spawn_help_image();
 				}
@@ -366,7 +366,7 @@ public class GamePaplinko : GameBase
 
 	private void hide_corner_mesh()
 	{
-		if ((bool)m_corner_mesh)
+		if (m_corner_mesh)
 		{
 			m_corner_mesh.GetComponent<Renderer>().enabled = false;
 		}
@@ -374,7 +374,7 @@ public class GamePaplinko : GameBase
 
 	private void unhide_corner_mesh()
 	{
-		if ((bool)m_corner_mesh)
+		if (m_corner_mesh)
 		{
 			m_corner_mesh.GetComponent<Renderer>().enabled = true;
 		}
@@ -384,7 +384,7 @@ public class GamePaplinko : GameBase
 	{
 		m_available_spawns_regen_paused = pause;
 		SpawnerPaplinko spawner_paplinko = SpawnerPaplinko.get_instance_paplinko();
-		if ((bool)spawner_paplinko)
+		if (spawner_paplinko)
 		{
 			spawner_paplinko.set_consumable_spawning_paused(pause);
 			spawner_paplinko.pause_spawning(pause);
@@ -395,7 +395,7 @@ public class GamePaplinko : GameBase
 			}
 		}
 		GameUIManagerPaplinko gameUIManagerPaplinko = GameUIManagerPaplinko.get_instance_paplinko();
-		if ((bool)gameUIManagerPaplinko)
+		if (gameUIManagerPaplinko)
 		{
 			if (hide_game_objs)
 			{
@@ -421,10 +421,8 @@ public class GamePaplinko : GameBase
 		// Both gates count up on every non-starter spawn; setting one to -1 after a spawn means it
 		// must be incremented twice before it passes the "> 0" test again, so at least one other
 		// spawn falls in between.
-		int num = m_can_spawn_miss;
-		m_can_spawn_miss = num + 1;
-		int num2 = m_can_spawn_next_item;
-		m_can_spawn_next_item = num2 + 1;
+		m_can_spawn_miss++;
+		m_can_spawn_next_item++;
 		// Queued items spawn with a special bucket effect and then block the queue for the next
 		// spawn through the gate set to -1.
 		if (m_can_spawn_next_item > 0 && m_next_item_to_spawn_list.Count > 0)
@@ -443,16 +441,16 @@ public class GamePaplinko : GameBase
 		// only if none is on the board and the puzzle manager has chosen a piece.
 		if ((m_spawns_before_puzzle_piece < spawner_paplinko.get_total_number_of_spawns() || m_force_spawned_puzzle_piece) && !spawner_paplinko.is_puzzle_piece_spawned() && puzzle_manager.has_puzzle_chosen_piece())
 		{
-			ItemPaplinko itemPaplinko2 = puzzle_manager.spawn_puzzle_piece(spawner_paplinko) as ItemPaplinko;
+			ItemPaplinko puzzle_piece = puzzle_manager.spawn_puzzle_piece(spawner_paplinko) as ItemPaplinko;
 			// The force flag clears only when a piece actually spawns, so a failed forced spawn is
 			// retried on a later tick.
-			if (itemPaplinko2 != null && m_force_spawned_puzzle_piece)
+			if (puzzle_piece != null && m_force_spawned_puzzle_piece)
 			{
-				itemPaplinko2.play_particle_effect_in_bucket(m_special_spawn_effect);
+				puzzle_piece.play_particle_effect_in_bucket(m_special_spawn_effect);
 				m_force_spawned_puzzle_piece = false;
 				m_spawns_until_next_slime--;
 			}
-			return itemPaplinko2;
+			return puzzle_piece;
 		}
 		// Misses are offered only when the gate allows; if neither kind qualifies, selection falls
 		// through to the weighted pick below.
@@ -470,10 +468,10 @@ public class GamePaplinko : GameBase
 			if (m_spawnable_misses.Count > 0)
 			{
 				int index = UnityEngine.Random.Range(0, m_spawnable_misses.Count);
-				ItemBase itemBase2 = spawner_paplinko.spawn_from_prefab(m_spawnable_misses[index]);
+				ItemBase miss_item = spawner_paplinko.spawn_from_prefab(m_spawnable_misses[index]);
 				if (this.on_miss_spawned_event != null)
 				{
-					BonusItemMiss component = itemBase2.GetComponent<BonusItemMiss>();
+					BonusItemMiss component = miss_item.GetComponent<BonusItemMiss>();
 					if (component != null)
 					{
 						this.on_miss_spawned_event(component.Type);
@@ -485,46 +483,46 @@ public class GamePaplinko : GameBase
 				m_spawns_until_next_slime = m_spawns_between_slimes;
 				m_can_spawn_miss = -1;
 				m_current_miss_count++;
-				return itemBase2;
+				return miss_item;
 			}
 		}
 		// Weighted pick across currency, bonus and prize. With the defaults 20+20+60 = 100, a roll
 		// of 0-59 picks currency, 60-79 bonus, 80-99 prize.
-		int num3 = m_prize_spawn_chance + m_bonus_spawn_chance + m_currency_spawn_chance;
-		int num4 = UnityEngine.Random.Range(0, num3);
-		if (num4 < m_currency_spawn_chance)
+		int total_chance = m_prize_spawn_chance + m_bonus_spawn_chance + m_currency_spawn_chance;
+		int roll = UnityEngine.Random.Range(0, total_chance);
+		if (roll < m_currency_spawn_chance)
 		{
 			if (m_currency_spawn_percentages.Length > 0)
 			{
 				// The currency table holds cumulative thresholds; the roll is bounded by the last
 				// entry, and the first threshold it falls under picks the matching currency value.
-				num4 = UnityEngine.Random.Range(0, m_currency_spawn_percentages[m_currency_spawn_percentages.Length - 1]);
+				roll = UnityEngine.Random.Range(0, m_currency_spawn_percentages[m_currency_spawn_percentages.Length - 1]);
 				for (int i = 0; i < m_currency_spawn_percentages.Length; i++)
 				{
-					if (num4 < m_currency_spawn_percentages[i])
+					if (roll < m_currency_spawn_percentages[i])
 					{
-						ItemBase itemBase3 = spawner_paplinko.spawn_item(ItemBase.ItemType.ITEM_CURRENCY, m_currency_values[i], true, true, true);
+						ItemBase currency_item = spawner_paplinko.spawn_item(ItemBase.ItemType.ITEM_CURRENCY, m_currency_values[i], true, true, true);
 						m_spawns_until_next_slime--;
-						return itemBase3;
+						return currency_item;
 					}
 				}
 			}
 		}
 		else
 		{
-			num4 -= m_currency_spawn_chance;
-			if (num4 < m_bonus_spawn_chance)
+			roll -= m_currency_spawn_chance;
+			if (roll < m_bonus_spawn_chance)
 			{
-				ItemBase result2 = spawner_paplinko.spawn_random_item_of_type_using_percent_chance(ItemBase.ItemType.ITEM_BONUS, true, true, true);
+				ItemBase bonus_item = spawner_paplinko.spawn_random_item_of_type_using_percent_chance(ItemBase.ItemType.ITEM_BONUS, true, true, true);
 				m_spawns_until_next_slime--;
-				return result2;
+				return bonus_item;
 			}
 			CollectionSetManager collectionSetManager = CollectionSetManager.get_instance();
-			if ((bool)collectionSetManager)
+			if (collectionSetManager)
 			{
-				ItemBase result3 = collectionSetManager.create_random_prize(true, false);
+				ItemBase prize_item = collectionSetManager.create_random_prize(true, false);
 				m_spawns_until_next_slime--;
-				return result3;
+				return prize_item;
 			}
 		}
 		// Reached when the currency table is empty or no collection set manager exists; the caller
@@ -554,7 +552,7 @@ public class GamePaplinko : GameBase
 		if (m_current_score_multiplier > 1f && !spawnerPaplinko.is_item_in_scene(m_miss_multiplier_prefab) && m_balls_dropped_since_multiplier_miss_spawn >= m_miss_multiplier_balls_dropped)
 		{
 			Player instance = Player.get_instance();
-			if (!spawnerPaplinko.is_item_in_scene(m_miss_score_prefab) || ((bool)instance && instance.get_current_level() >= m_simultaneous_misses_level))
+			if (!spawnerPaplinko.is_item_in_scene(m_miss_score_prefab) || (instance && instance.get_current_level() >= m_simultaneous_misses_level))
 			{
 				return true;
 			}
@@ -568,12 +566,12 @@ public class GamePaplinko : GameBase
 		if (!spawnerPaplinko.is_item_in_scene(m_miss_score_prefab) && m_balls_dropped_since_score_miss_spawn >= m_miss_score_balls_dropped)
 		{
 			Player instance = Player.get_instance();
-			if (!spawnerPaplinko.is_item_in_scene(m_miss_multiplier_prefab) || ((bool)instance && instance.get_current_level() >= m_simultaneous_misses_level))
+			if (!spawnerPaplinko.is_item_in_scene(m_miss_multiplier_prefab) || (instance && instance.get_current_level() >= m_simultaneous_misses_level))
 			{
 				// A score miss only appears once the current score exceeds a fraction of the high
 				// score. Example: high 10000 at 0.75 needs a score above 7500.
-				float num = m_high_score * m_miss_score_minimum_percent_high_score;
-				if (m_current_score > num)
+				float minimum_score = m_high_score * m_miss_score_minimum_percent_high_score;
+				if (m_current_score > minimum_score)
 				{
 					return true;
 				}
@@ -630,7 +628,7 @@ public class GamePaplinko : GameBase
 	public override void enable_game_input()
 	{
 		SpawnerPaplinko spawnerPaplinko = SpawnerPaplinko.get_instance_paplinko();
-		if ((bool)spawnerPaplinko)
+		if (spawnerPaplinko)
 		{
 			spawnerPaplinko.set_consumable_spawning_paused(false);
 		}
@@ -639,7 +637,7 @@ public class GamePaplinko : GameBase
 	public override void disable_game_input()
 	{
 		SpawnerPaplinko spawnerPaplinko = SpawnerPaplinko.get_instance_paplinko();
-		if ((bool)spawnerPaplinko)
+		if (spawnerPaplinko)
 		{
 			spawnerPaplinko.set_consumable_spawning_paused(true);
 		}
@@ -667,11 +665,11 @@ public class GamePaplinko : GameBase
 			SaveSystem.SetInt("GP::balls_since_score_miss", m_balls_dropped_since_score_miss_spawn);
 			SaveSystem.SetInt("GP::balls_since_multiplier_miss", m_balls_dropped_since_multiplier_miss_spawn);
 			SaveSystem.SetInt("GP:num_to_spawn", m_next_item_to_spawn_list.Count);
-			ItemBase.ItemDescription[] array = new ItemBase.ItemDescription[m_next_item_to_spawn_list.Count];
-			m_next_item_to_spawn_list.CopyTo(array, 0);
-			for (int i = 0; i < array.Length; i++)
+			ItemBase.ItemDescription[] queued_items = new ItemBase.ItemDescription[m_next_item_to_spawn_list.Count];
+			m_next_item_to_spawn_list.CopyTo(queued_items, 0);
+			for (int i = 0; i < queued_items.Length; i++)
 			{
-				array[i].save_instance_data("GP:to_spawn_" + i);
+				queued_items[i].save_instance_data("GP:to_spawn_" + i);
 			}
 		}
 	}
@@ -707,11 +705,11 @@ public class GamePaplinko : GameBase
 		{
 			m_new_high_multiplier_hit = true;
 		}
-		int num = SaveSystem.GetInt("GP:num_to_spawn", 0);
+		int queued_count = SaveSystem.GetInt("GP:num_to_spawn", 0);
 		// The stored queue count is zeroed right after reading, so a reload before the next save
 		// does not enqueue the same items again.
 		SaveSystem.SetInt("GP:num_to_spawn", 0);
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < queued_count; i++)
 		{
 			ItemBase.ItemDescription itemDescription = new ItemBase.ItemDescription();
 			itemDescription.load_instance_data("GP:to_spawn_" + i);
@@ -748,7 +746,7 @@ public class GamePaplinko : GameBase
 	public int get_spawnable_consumables()
 	{
 		Player instance = Player.get_instance();
-		if ((bool)instance)
+		if (instance)
 		{
 			// The drop count shown is capped by the player's own consumable count as well as the
 			// allowance.
@@ -775,8 +773,8 @@ public class GamePaplinko : GameBase
 
 	public string get_display_high_score()
 	{
-		string text = get_high_score().ToString("f0");
-		return convert_score_to_display(text);
+		string score = get_high_score().ToString("f0");
+		return convert_score_to_display(score);
 	}
 
 	public float get_current_score_multiplier()
@@ -786,8 +784,8 @@ public class GamePaplinko : GameBase
 
 	public string get_current_display_score()
 	{
-		float num = Mathf.Floor(m_display_score);
-		string score = num.ToString("f0");
+		float display_score = Mathf.Floor(m_display_score);
+		string score = display_score.ToString("f0");
 		return convert_score_to_display(score);
 	}
 
@@ -802,65 +800,65 @@ public class GamePaplinko : GameBase
 		// three digits.
 		if (score.Length > 6)
 		{
-			string str = string.Empty;
-			int num = 0;
+			string suffix = string.Empty;
+			int shortened_digits = 0;
 			if (score.Length > 33)
 			{
-				num = 33;
-				str = "D";
+				shortened_digits = 33;
+				suffix = "D";
 			}
 			else if (score.Length > 30)
 			{
-				num = 30;
-				str = "N";
+				shortened_digits = 30;
+				suffix = "N";
 			}
 			else if (score.Length > 27)
 			{
-				num = 27;
-				str = "O";
+				shortened_digits = 27;
+				suffix = "O";
 			}
 			else if (score.Length > 24)
 			{
-				num = 24;
-				str = "S";
+				shortened_digits = 24;
+				suffix = "S";
 			}
 			else if (score.Length > 21)
 			{
-				num = 21;
-				str = "s";
+				shortened_digits = 21;
+				suffix = "s";
 			}
 			else if (score.Length > 18)
 			{
-				num = 18;
-				str = "Q";
+				shortened_digits = 18;
+				suffix = "Q";
 			}
 			else if (score.Length > 15)
 			{
-				num = 15;
-				str = "q";
+				shortened_digits = 15;
+				suffix = "q";
 			}
 			else if (score.Length > 12)
 			{
-				num = 12;
-				str = "T";
+				shortened_digits = 12;
+				suffix = "T";
 			}
 			else if (score.Length > 9)
 			{
-				num = 9;
-				str = "B";
+				shortened_digits = 9;
+				suffix = "B";
 			}
 			else if (score.Length > 6)
 			{
-				num = 6;
-				str = "M";
+				shortened_digits = 6;
+				suffix = "M";
 			}
 			// Splits the integer digits into a leading part and two decimals plus a suffix.
-			// Example: "12345678" (8 digits, over 6) gives num 6, leading "12", decimals "34",
+			// Example: "12345678" (8 digits, over 6) gives shortened_digits 6, leading "12", decimals "34",
 			// result "12.34M".
-			string text = score.Remove(score.Length - num);
-			string text2 = score.Remove(score.Length - (num - 2));
-			text2 = text2.Remove(0, score.Length - num);
-			score = text + "." + text2 + str;
+			string leading = score.Remove(score.Length - shortened_digits);
+			string decimals = score.Remove(score.Length - (shortened_digits - 2));
+			decimals = decimals.Remove(0, score.Length - shortened_digits);
+			score = leading + "." + decimals + suffix;
 		}
 		return score;
 	}
@@ -1114,8 +1112,8 @@ public class GamePaplinko : GameBase
 
 	private void check_high_score_point_value_reached(float high_score)
 	{
-		int num = (int)high_score;
-		AchievementSystem.check_achievement(ref num, 0, m_high_score_point_value_achievements);
+		int high_score_points = (int)high_score;
+		AchievementSystem.check_achievement(ref high_score_points, 0, m_high_score_point_value_achievements);
 	}
 
 	public void update_score_display()
@@ -1133,18 +1131,18 @@ public class GamePaplinko : GameBase
 			m_changing_score = true;
 			while (true)
 			{
-				float num = m_score_target_val - m_display_score;
+				float difference = m_score_target_val - m_display_score;
 				// Stops when within 1.5 of the target, or when rounding the display value toward
 				// the target already equals it; the value is then snapped to the exact target
 				// below.
-				if (Mathf.Abs(num) < 1.5f || (Mathf.Sign(num) < 0f && Mathf.FloorToInt(m_display_score) == m_score_target_val) || (Mathf.Sign(num) > 0f && (float)Mathf.CeilToInt(m_display_score) == m_score_target_val))
+				if (Mathf.Abs(difference) < 1.5f || (Mathf.Sign(difference) < 0f && Mathf.FloorToInt(m_display_score) == m_score_target_val) || (Mathf.Sign(difference) > 0f && Mathf.CeilToInt(m_display_score) == m_score_target_val))
 				{
 					break;
 				}
 				// Moves a fixed fraction of the remaining gap each physics step, so the count
 				// eases out. Example: delta 0.05, display 0, target 1000 gives 50 on the first
 				// step, then 97.5 on the next.
-				m_display_score += Mathf.Sign(num) * Mathf.Min(m_change_score_delta_value * Mathf.Abs(num), Mathf.Abs(num));
+				m_display_score += Mathf.Sign(difference) * Mathf.Min(m_change_score_delta_value * Mathf.Abs(difference), Mathf.Abs(difference));
 				yield return new WaitForFixedUpdate();
 			}
 			// The high-score popup waits until the counting animation has finished, so it appears
@@ -1175,12 +1173,12 @@ public class GamePaplinko : GameBase
 			m_changing_multiplier = true;
 			while (true)
 			{
-				float num = m_multiplier_target_val - m_display_multiplier;
-				float step = Mathf.Sign(num) * Mathf.Min(m_change_multiplier_delta_value * Mathf.Abs(num), Mathf.Abs(num));
+				float difference = m_multiplier_target_val - m_display_multiplier;
+				float step = Mathf.Sign(difference) * Mathf.Min(m_change_multiplier_delta_value * Mathf.Abs(difference), Mathf.Abs(difference));
 				// Unlike the score loop there is no distance threshold; the loop ends when floor
 				// or ceil of the display value equals the target exactly, or when a step no longer
 				// changes the display value, as happens near a fractional target such as 1.5.
-				if (m_display_multiplier + step == m_display_multiplier || (Mathf.Sign(num) < 0f && Mathf.FloorToInt(m_display_multiplier) == m_multiplier_target_val) || (Mathf.Sign(num) > 0f && (float)Mathf.CeilToInt(m_display_multiplier) == m_multiplier_target_val))
+				if (m_display_multiplier + step == m_display_multiplier || (Mathf.Sign(difference) < 0f && Mathf.FloorToInt(m_display_multiplier) == m_multiplier_target_val) || (Mathf.Sign(difference) > 0f && Mathf.CeilToInt(m_display_multiplier) == m_multiplier_target_val))
 				{
 					break;
 				}
