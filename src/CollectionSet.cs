@@ -183,8 +183,7 @@ public class CollectionSet : MonoBehaviour, IEnumerable
 
 	private bool can_advance_rank(int rank_index)
 	{
-		// Upper bound is Length - 1, so advancing from the last index gives Length, one past the
-		// names; get_rank_name then returns null for it.
+		// within excludes its upper bound, so only the ranks below the last one can advance.
 		return (m_trade_in_rank_names != null) && MathHelper.within(rank_index, 0, m_trade_in_rank_names.Length - 1);
 	}
 
@@ -281,7 +280,7 @@ public class CollectionSet : MonoBehaviour, IEnumerable
 
 	public string get_rank_name(int rank_index)
 	{
-		// Bound here is Length, not Length - 1, so the index check passes for Length itself.
+		// within excludes its upper bound, so an index of Length or more gives null.
 		return ((m_trade_in_rank_names != null) && MathHelper.within(rank_index, 0, m_trade_in_rank_names.Length)) ? m_trade_in_rank_names[rank_index] : null;
 	}
 

@@ -68,8 +68,8 @@ public class GimmickMissionList
 			m_update_mission_callback();
 		}
 		
-		// Progress is saved under scene 0 in both this call and save_instance_data, so the mission
-		// keys do not depend on the scene.
+		// The mission keys do not hold the scene, so this call and save_instance_data, which
+		// passes 0, write the same key.
 		m_gimmick_mission_list[ m_gimmick_mission_index ].save_instance_data( GameBase.get_scene_number_static(), m_gimmick_list_id );
 	}
 	
