@@ -106,9 +106,9 @@ public class BackgroundManager : MonoBehaviour {
             // The header reuses it on later switches.
             if(background.ImageLoaded == false)
             {
-                Material imageToRender2 = Resources.Load ("Backgrounds/"+background.background_name) as Material;	
+                Material loaded_material = Resources.Load ("Backgrounds/"+background.background_name) as Material;	
                 
-                background.background_material = imageToRender2;
+                background.background_material = loaded_material;
                 
                 m_background_object.GetComponent<Renderer>().material = background.background_material;
                 

@@ -12,7 +12,7 @@ public class CalculateSavings : MonoBehaviour
 	
 	private List<ProductData> m_ball_products = new List<ProductData>();
 	private List<ProductData> m_buck_products = new List<ProductData>();
-	private static int m_one_to_one_amount = 0;
+	private static int s_one_to_one_amount = 0;
 
 	private class ProductData
 	{
@@ -35,8 +35,8 @@ public class CalculateSavings : MonoBehaviour
 		const string buck_string = "Bucks";
 
 		//Get the "1 to 1" price ratio for Balls
-		m_one_to_one_amount = get_purchase_amount(m_paplinko_ball_shop_items[0], ball_string);
-		m_one_to_one_amount *= get_ball_price_by_amount(m_one_to_one_amount);
+		s_one_to_one_amount = get_purchase_amount(m_paplinko_ball_shop_items[0], ball_string);
+		s_one_to_one_amount *= get_ball_price_by_amount(s_one_to_one_amount);
 
 		for (int i = 0; i < m_paplinko_ball_shop_items.Length; i++)
 		{
@@ -49,7 +49,7 @@ public class CalculateSavings : MonoBehaviour
 
 			// Example: base amount 10 at price 1 gives 10. A bundle of 60 at price 5 compares 60
 			// with 50, which gives 0.2 and shows "20% FREE".
-			float percent_difference = percentage_difference(amount, m_one_to_one_amount * get_ball_price_by_amount(amount));
+			float percent_difference = percentage_difference(amount, s_one_to_one_amount * get_ball_price_by_amount(amount));
 			// Zero or negative means no gain, so the label keeps its current state rather than
 			// being switched on.
 			if (percent_difference <= 0.0f)
@@ -64,8 +64,8 @@ public class CalculateSavings : MonoBehaviour
 		}
 		
 		//Get the "1 to 1" price ratio for bucks.
-		m_one_to_one_amount = get_purchase_amount(m_paplinko_buck_shop_items[0], buck_string);
-		m_one_to_one_amount *= get_buck_price_by_amount(m_one_to_one_amount);
+		s_one_to_one_amount = get_purchase_amount(m_paplinko_buck_shop_items[0], buck_string);
+		s_one_to_one_amount *= get_buck_price_by_amount(s_one_to_one_amount);
 		
 		for (int i = 0; i < m_paplinko_buck_shop_items.Length; i++)
 		{
@@ -76,7 +76,7 @@ public class CalculateSavings : MonoBehaviour
 			if (amount == 0)
 				continue; //Skip if something ain't right here
 			
-			float percent_difference = percentage_difference(amount, m_one_to_one_amount * get_buck_price_by_amount(amount));
+			float percent_difference = percentage_difference(amount, s_one_to_one_amount * get_buck_price_by_amount(amount));
 			if (percent_difference <= 0.0f)
 				continue; //No savings for this product
 			

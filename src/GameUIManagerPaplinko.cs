@@ -350,36 +350,36 @@ public class GameUIManagerPaplinko : GameUIManager
 	/// </summary>
 	public bool is_main_panel_current_and_popups_closed()
 	{
-		bool return_value = false;
+		bool is_blocked = false;
 		if(CurrentPanel != m_main_panel)
 		{
-			return_value = true;
+			is_blocked = true;
 		}
 		else if(is_exit_popup_displaying())
 		{
-			return_value = true;
+			is_blocked = true;
 		}
 		else if(is_mission_screen_displaying())
 		{
-			return_value = true;
+			is_blocked = true;
 		}
 		else if(is_welcome_popup_displaying())
 		{
-			return_value = true;
+			is_blocked = true;
 		}
 		else if(is_daily_popup_displaying())
 		{
-			return_value = true;
+			is_blocked = true;
 		}
 		else if(is_tutorial_popup_displaying())
 		{
-			return_value = true;
+			is_blocked = true;
 		}
 		else if (PopUpContainer.get_instance().GenericPopup.IsShowing)
 		{
-			return_value = true;
+			is_blocked = true;
 		}
-		return !return_value;
+		return !is_blocked;
 	}
 
 	public override void pause_hide_game_ui_logic(bool pause)

@@ -54,7 +54,7 @@ public class HelpTipManager : MonoBehaviour
 	/// <summary>
 	/// Queue of waiting tips; m_active_help_tip is the one being shown and is not in this list.
 	/// </summary>
-	private List<HelpTipItem> m_active_help_tips = new List<HelpTipItem> (5);
+	private List<HelpTipItem> m_waiting_help_tips = new List<HelpTipItem> (5);
 
 	public void init()
 	{
@@ -110,7 +110,7 @@ public class HelpTipManager : MonoBehaviour
 		}
 	}
 	
-	private void set_up_help_tip(HelpTipDescription description, StarManager.Destinations destination, HelpItemTypes help_item_type, bool immediate)
+	private void set_up_help_tip(HelpTipDescription description, StarManager.Destinations destination, HelpItemTypes help_item_type, bool add_to_front)
 	{
 		if (m_help_tip_prefab)
 		{
@@ -121,17 +121,17 @@ public class HelpTipManager : MonoBehaviour
 			help_tip_item.name = help_item_type.ToString();
 			help_tip_item.init(description.help_tip_string, destination, description.plays_tap_here_animation, description.pauses_game_when_displayed, description.time_to_live, help_tip_dismiss);
 				
-			if ((m_active_help_tip) || (m_active_help_tips.Count > 0))
+			if ((m_active_help_tip) || (m_waiting_help_tips.Count > 0))
 			{
-				if ((immediate == true) && (m_active_help_tips.Count > 0))
+				if ((add_to_front == true) && (m_waiting_help_tips.Count > 0))
 				{
 					// Inserted at 1, not 0, so the tip already first in the waiting queue is still
 					// the next one shown.
-					m_active_help_tips.Insert (1, help_tip_item);
+					m_waiting_help_tips.Insert (1, help_tip_item);
 				}
 				else
 				{
-					m_active_help_tips.Add(help_tip_item);
+					m_waiting_help_tips.Add(help_tip_item);
 				}
 			}
 			else
@@ -164,11 +164,11 @@ public class HelpTipManager : MonoBehaviour
 			m_active_help_tip = null;
 		}
 
-		if (m_active_help_tips.Count > 0)
+		if (m_waiting_help_tips.Count > 0)
 		{
-			m_active_help_tip = m_active_help_tips[0];
+			m_active_help_tip = m_waiting_help_tips[0];
 			// Take the front of the queue, so tips show in order.
-			m_active_help_tips.RemoveAt(0);
+			m_waiting_help_tips.RemoveAt(0);
 			m_active_help_tip.activate_logic();
 		}
 		else

@@ -53,7 +53,7 @@ public class PopOutMenu : MonoBehaviour
 
     private bool m_menu_open = false;
 
-    private float m_temp_wait = 0f;
+    private float m_time_until_close = 0f;
 
 
 
@@ -245,7 +245,7 @@ public class PopOutMenu : MonoBehaviour
         m_menu_open = true;
 
         // Restarts the auto-close countdown each time the menu opens.
-        m_temp_wait = m_wait_time;
+        m_time_until_close = m_wait_time;
 
         check_puzzle_unlocked();
 
@@ -323,12 +323,12 @@ public class PopOutMenu : MonoBehaviour
         {
             // The countdown runs from m_wait_time down past zero. At the first frame below zero
             // the menu is dismissed and game input comes back.
-            if(m_temp_wait >= 0)
+            if(m_time_until_close >= 0)
             {
                 // m_game_ui_mgr must be set here, or this throws while the menu is open.
                 if(m_game_ui_mgr.is_main_panel_current_and_active())
                 {
-                    m_temp_wait -= Time.deltaTime;   
+                    m_time_until_close -= Time.deltaTime;   
                 }
 
             }
@@ -348,7 +348,7 @@ public class PopOutMenu : MonoBehaviour
             if(m_main_panel_manager.CurrentPanel != m_main_panel_manager.initialPanel)
             {
                 hide_popup_menu();
-                m_temp_wait = 0f;
+                m_time_until_close = 0f;
             }         
         }     
     }
@@ -362,7 +362,7 @@ public class PopOutMenu : MonoBehaviour
         if(m_menu_open)
         {
             m_menu_open = false;
-            m_temp_wait = 0f;
+            m_time_until_close = 0f;
         }
     }
 

@@ -7,7 +7,7 @@ public class ShopHelp : MonoBehaviour
     [SerializeField] private string m_help_text = string.Empty;
     [SerializeField] private float m_time_to_live = 2.0f;
     [SerializeField] private Vector3 m_offset = new Vector3(0.0f, 0.075f, 0.0f);
-    private UIButton m_assButton;
+    private UIButton m_help_button;
     private TextMesh m_textMesh;
     private ForceDeactivate m_forceDeactivate;
     private bool m_canShow = false;
@@ -19,8 +19,8 @@ public class ShopHelp : MonoBehaviour
     /// </summary>
     public void init()
     {
-        m_assButton = gameObject.GetComponent<UIButton>();
-        if (!m_assButton || !m_text_box)
+        m_help_button = gameObject.GetComponent<UIButton>();
+        if (!m_help_button || !m_text_box)
         {
             return;
         }
@@ -81,6 +81,6 @@ public class ShopHelp : MonoBehaviour
 
     public UIButton get_shop_help_button()
     {
-        return m_assButton;    
+        return m_help_button;    
     }
 }

@@ -50,9 +50,9 @@ public class ShopScreenPanel : MonoBehaviour {
 			int num_items_per_row = 2;
 			// Pages hold two items, rounded up: 5 items give 3 pages and 6 slots, the last slot a
 			// filler.
-			int num_shop_items = (int)Mathf.CeilToInt((float)m_shop_panel_items.Length / (float)num_items_per_row);
-			m_shop_components = new ShopScreenComponent[num_shop_items * num_items_per_row];
-			for (int i = 0; i < num_shop_items; i++) {
+			int num_pages = (int)Mathf.CeilToInt((float)m_shop_panel_items.Length / (float)num_items_per_row);
+			m_shop_components = new ShopScreenComponent[num_pages * num_items_per_row];
+			for (int i = 0; i < num_pages; i++) {
 				UIListItemContainer page = UnityEngine.Object.Instantiate(m_page_prefab) as UIListItemContainer;
 				for (int x = 0; x < num_items_per_row; x++) {
 					// Slots past the real items get the coming-soon prefab, which is never given

@@ -207,12 +207,12 @@ public class StarManager : MonoBehaviour
                                                          + m_high_score_idle_interrupt_animation_prefabs.Length
                                                          + m_help_items.Length ];
 
-    int x = 0;
+    int instance_index = 0;
     // Idle loop anim.
     if( m_idle_loop_animation_prefab != null )
     {
       m_idle_loop_animation_instance     = instatiate_packed_sprite( m_idle_loop_animation_prefab, false );
-      m_star_animation_instances[x++]    = m_idle_loop_animation_instance;
+      m_star_animation_instances[instance_index++]    = m_idle_loop_animation_instance;
     }
     else
     { return; }
@@ -220,7 +220,7 @@ public class StarManager : MonoBehaviour
     if( m_high_score_idle_loop_animation_prefab != null )
     {
       m_high_score_idle_loop_animation_instance        = instatiate_packed_sprite( m_high_score_idle_loop_animation_prefab, false );
-      m_star_animation_instances[x++]   = m_high_score_idle_loop_animation_instance;
+      m_star_animation_instances[instance_index++]   = m_high_score_idle_loop_animation_instance;
     }
     else
     { return; }
@@ -229,7 +229,7 @@ public class StarManager : MonoBehaviour
     if( m_walk_animation_prefab != null )
     {
       m_walk_animation_instance     = instatiate_packed_sprite( m_walk_animation_prefab, false );
-      m_star_animation_instances[x++]   = m_walk_animation_instance;
+      m_star_animation_instances[instance_index++]   = m_walk_animation_instance;
     }
     else
     { return; }
@@ -238,7 +238,7 @@ public class StarManager : MonoBehaviour
     if( m_fly_animation_prefab != null )
     {
       m_fly_animation_instance     = instatiate_packed_sprite( m_fly_animation_prefab, false );
-      m_star_animation_instances[x++]   = m_fly_animation_instance;
+      m_star_animation_instances[instance_index++]   = m_fly_animation_instance;
     }
     else
     { return; }
@@ -250,7 +250,7 @@ public class StarManager : MonoBehaviour
       for( int i = 0; i < m_idle_interrupt_animation_prefabs.Length; ++i )
       {
         m_idle_interrupt_animation_instances[i] = instatiate_packed_sprite( m_idle_interrupt_animation_prefabs[i], false );
-        m_star_animation_instances[x++] = m_idle_interrupt_animation_instances[i];
+        m_star_animation_instances[instance_index++] = m_idle_interrupt_animation_instances[i];
       }
     }
     else
@@ -262,7 +262,7 @@ public class StarManager : MonoBehaviour
       for( int i = 0; i < m_high_score_idle_interrupt_animation_prefabs.Length; ++i )
       {
         m_high_score_idle_interrupt_animation_instances[i] = instatiate_packed_sprite( m_high_score_idle_interrupt_animation_prefabs[i], false );
-        m_star_animation_instances[x++] = m_high_score_idle_interrupt_animation_instances[i];
+        m_star_animation_instances[instance_index++] = m_high_score_idle_interrupt_animation_instances[i];
       }
     }
     else
@@ -272,13 +272,13 @@ public class StarManager : MonoBehaviour
     { return; }
 
     m_level_up_text_anim_instance = instatiate_packed_sprite( m_level_up_text_anim_prefab, false );
-    m_star_animation_instances[x++] = m_level_up_text_anim_instance;
+    m_star_animation_instances[instance_index++] = m_level_up_text_anim_instance;
     
     // Help item animation instances.
     foreach( HelpItemInfo item in m_help_items )
     {
       item.help_animation_instance = instatiate_packed_sprite( item.help_animation_prefab, false );
-      m_star_animation_instances[x++] = item.help_animation_instance;
+      m_star_animation_instances[instance_index++] = item.help_animation_instance;
     }
     
     // Ensure we have a valid time between waypoints.
