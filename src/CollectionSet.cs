@@ -772,9 +772,7 @@ public class CollectionSet : MonoBehaviour, IEnumerable
 			}
 		}
 
-		int temp_trade_in_bonus_level = SaveSystem.GetInt("s" + scene_number + "::" + get_internal_name() + "::m_trade_level", m_trade_in_bonus_level);
-
-		m_trade_in_bonus_level = temp_trade_in_bonus_level;
+		m_trade_in_bonus_level = SaveSystem.GetInt("s" + scene_number + "::" + get_internal_name() + "::m_trade_level", m_trade_in_bonus_level);
 
 		int temp_num_times_traded_in = SaveSystem.GetInt("s" + scene_number + "::" + get_internal_name() + "::m_times_traded", m_num_times_traded_in);
 		

@@ -50,7 +50,7 @@ public class ShopScreenPanel : MonoBehaviour {
 			int num_items_per_row = 2;
 			// Pages hold two items, rounded up: 5 items give 3 pages and 6 slots, the last slot a
 			// filler.
-			int num_pages = (int)Mathf.CeilToInt((float)m_shop_panel_items.Length / (float)num_items_per_row);
+			int num_pages = Mathf.CeilToInt((float)m_shop_panel_items.Length / (float)num_items_per_row);
 			m_shop_components = new ShopScreenComponent[num_pages * num_items_per_row];
 			for (int i = 0; i < num_pages; i++) {
 				UIListItemContainer page = UnityEngine.Object.Instantiate(m_page_prefab) as UIListItemContainer;
@@ -62,14 +62,14 @@ public class ShopScreenPanel : MonoBehaviour {
 						shop_screen_component.transform.parent = page.transform;
 						// x of 0 moves the slot up by the spacing and x of 1 moves it down: with
 						// 6.2, y is +6.2 then -6.2.
-						shop_screen_component.transform.localPosition = -Vector3.up * (float)((x % num_items_per_row) * 2 - 1) * m_component_spacing;
+						shop_screen_component.transform.localPosition = -Vector3.up * ((x % num_items_per_row) * 2 - 1) * m_component_spacing;
 						shop_screen_component.init(m_shop_panel_items[i * num_items_per_row + x].shop_item_base, m_shop_panel_items[i * num_items_per_row + x].unlocked_shop_item, this, m_shop_screen_scroll_list, i);
 						m_shop_components[i * num_items_per_row + x] = shop_screen_component;
 					}
 					else {
 						ShopScreenComponent shop_screen_component = UnityEngine.Object.Instantiate(m_coming_soon_prefab) as ShopScreenComponent;
 						shop_screen_component.transform.parent = page.transform;
-						shop_screen_component.transform.localPosition = -Vector3.up * (float)((x % num_items_per_row) * 2 - 1) * m_component_spacing;
+						shop_screen_component.transform.localPosition = -Vector3.up * ((x % num_items_per_row) * 2 - 1) * m_component_spacing;
 						m_shop_components[i * num_items_per_row + x] = shop_screen_component;
 					}
 				}

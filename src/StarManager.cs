@@ -178,7 +178,7 @@ public class StarManager : MonoBehaviour
     }
     
     GameUIManager ui_manager = GameUIManager.get_instance();
-    if( (bool)ui_manager )
+    if( ui_manager )
     {
       ui_manager.register_panel_change_delegate( set_star_unpaused, GameUIManager.PanelChange.PANEL_MAIN );
       ui_manager.register_panel_change_delegate( set_star_paused, GameUIManager.PanelChange.PANEL_HELP );
