@@ -215,17 +215,17 @@ public class GameUIManagerPaplinko : GameUIManager
 	{
 		// The slots are filled out of order, but all eleven, 0 to 10, are set.
 		m_panel_description_array = new string[11];
-		m_panel_description_array[0] = "Main";
-		m_panel_description_array[1] = "Prize";
-		m_panel_description_array[2] = "Puzzle";
-		m_panel_description_array[3] = "PuzzleMenu";
-		m_panel_description_array[4] = "Shop";
-		m_panel_description_array[5] = "Help";
-		m_panel_description_array[6] = "Achievement";
-		m_panel_description_array[7] = "Quit";
-		m_panel_description_array[10] = "Mission";
-		m_panel_description_array[9] = "Options";
-		m_panel_description_array[8] = "PopOut";
+		m_panel_description_array[(int)PanelChange.PANEL_MAIN] = "Main";
+		m_panel_description_array[(int)PanelChange.PANEL_PRIZE] = "Prize";
+		m_panel_description_array[(int)PanelChange.PANEL_PUZZLE] = "Puzzle";
+		m_panel_description_array[(int)PanelChange.PANEL_PUZZLE_MENU] = "PuzzleMenu";
+		m_panel_description_array[(int)PanelChange.PANEL_SHOP] = "Shop";
+		m_panel_description_array[(int)PanelChange.PANEL_HELP] = "Help";
+		m_panel_description_array[(int)PanelChange.PANEL_ACHIEVEMENTS] = "Achievement";
+		m_panel_description_array[(int)PanelChange.PANEL_QUIT_TO_MAIN] = "Quit";
+		m_panel_description_array[(int)PanelChange.PANEL_SUB_MISSION_MENU] = "Mission";
+		m_panel_description_array[(int)PanelChange.PANEL_OPTIONS] = "Options";
+		m_panel_description_array[(int)PanelChange.PANEL_SUB_MENU] = "PopOut";
 	}
 
 	/// <summary>

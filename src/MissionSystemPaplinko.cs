@@ -28,44 +28,44 @@ public class MissionSystemPaplinko : MissionSystemBase
 	{
 		base.init();
 
-		if (m_mission_descriptions_sorted[0] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Ball_Score] != null)
 		{
-			m_mission_descriptions_sorted[0].set_up_mission_callbacks_delegate = init_ball_score_mission;
+			m_mission_descriptions_sorted[(int)MissionTypes.Ball_Score].set_up_mission_callbacks_delegate = init_ball_score_mission;
 		}
 
-		if (m_mission_descriptions_sorted[1] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Ball_Hit] != null)
 		{
-			m_mission_descriptions_sorted[1].set_up_mission_callbacks_delegate = init_ball_hit_mission;
+			m_mission_descriptions_sorted[(int)MissionTypes.Ball_Hit].set_up_mission_callbacks_delegate = init_ball_hit_mission;
 		}
 
-		if (m_mission_descriptions_sorted[2] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Coin] != null)
 		{
-			m_mission_descriptions_sorted[2].set_up_mission_callbacks_delegate = init_coin_mission;
+			m_mission_descriptions_sorted[(int)MissionTypes.Coin].set_up_mission_callbacks_delegate = init_coin_mission;
 		}
 
-		if (m_mission_descriptions_sorted[3] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Multiplier] != null)
 		{
-			m_mission_descriptions_sorted[3].set_up_mission_callbacks_delegate = init_multiplier_mission;
+			m_mission_descriptions_sorted[(int)MissionTypes.Multiplier].set_up_mission_callbacks_delegate = init_multiplier_mission;
 		}
 
-		if (m_mission_descriptions_sorted[4] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Peg] != null)
 		{
-			m_mission_descriptions_sorted[4].set_up_mission_callbacks_delegate = init_peg_mission;
+			m_mission_descriptions_sorted[(int)MissionTypes.Peg].set_up_mission_callbacks_delegate = init_peg_mission;
 		}
 
-		if (m_mission_descriptions_sorted[5] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Prize] != null)
 		{
-			m_mission_descriptions_sorted[5].set_up_mission_callbacks_delegate = init_prize_mission;
+			m_mission_descriptions_sorted[(int)MissionTypes.Prize].set_up_mission_callbacks_delegate = init_prize_mission;
 		}
 
-		if (m_mission_descriptions_sorted[6] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Point] != null)
 		{
-			m_mission_descriptions_sorted[6].set_up_mission_callbacks_delegate = init_points_mission;
+			m_mission_descriptions_sorted[(int)MissionTypes.Point].set_up_mission_callbacks_delegate = init_points_mission;
 		}
 
-		if (m_mission_descriptions_sorted[7] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Score] != null)
 		{
-			m_mission_descriptions_sorted[7].set_up_mission_callbacks_delegate = init_score_mission;
+			m_mission_descriptions_sorted[(int)MissionTypes.Score].set_up_mission_callbacks_delegate = init_score_mission;
 		}
 	}
 	
@@ -92,7 +92,7 @@ public class MissionSystemPaplinko : MissionSystemBase
 
 	private void update_ball_score_mission(float new_value)
 	{
-		MissionDescription mission = m_mission_descriptions_sorted[0];
+		MissionDescription mission = m_mission_descriptions_sorted[(int)MissionTypes.Ball_Score];
 
 		if (mission != null)
 		{
@@ -142,7 +142,7 @@ public class MissionSystemPaplinko : MissionSystemBase
 	
 	private void update_ball_hit_mission(int new_value)
 	{
-		MissionDescription mission = m_mission_descriptions_sorted[1];
+		MissionDescription mission = m_mission_descriptions_sorted[(int)MissionTypes.Ball_Hit];
 
 		if (mission != null)
 		{
@@ -189,12 +189,12 @@ public class MissionSystemPaplinko : MissionSystemBase
 	{
 		if (counts_for_mission)
 		{
-			if (increment_update_mission(m_mission_descriptions_sorted[2], amount_gained))
+			if (increment_update_mission(m_mission_descriptions_sorted[(int)MissionTypes.Coin], amount_gained))
 			{
 				finish_coin_mission();
 			}
 
-			m_mission_descriptions_sorted[2].save_instance_data(GameBase.get_scene_number_static());
+			m_mission_descriptions_sorted[(int)MissionTypes.Coin].save_instance_data(GameBase.get_scene_number_static());
 		}
 	}
 	
@@ -221,7 +221,7 @@ public class MissionSystemPaplinko : MissionSystemBase
 
 		if (game != null)
 		{
-			MissionDescription mission = m_mission_descriptions_sorted[3];
+			MissionDescription mission = m_mission_descriptions_sorted[(int)MissionTypes.Multiplier];
 
 			// A target already reached by the current multiplier is skipped instead of tracked.
 			if (game.get_current_score_multiplier() < mission.current_completion_amount)
@@ -254,7 +254,7 @@ public class MissionSystemPaplinko : MissionSystemBase
 	/// </summary>
 	private void update_multiplier_mission(float new_value)
 	{
-		MissionDescription mission = m_mission_descriptions_sorted[3];
+		MissionDescription mission = m_mission_descriptions_sorted[(int)MissionTypes.Multiplier];
 		GamePaplinko game = GamePaplinko.get_instance_paplinko();
 
 		if (game != null)
@@ -314,14 +314,14 @@ public class MissionSystemPaplinko : MissionSystemBase
 	/// </summary>
 	private void update_peg_mission()
 	{
-		if (increment_update_mission(m_mission_descriptions_sorted[4], 1))
+		if (increment_update_mission(m_mission_descriptions_sorted[(int)MissionTypes.Peg], 1))
 		{
 			finish_peg_mission();
 		}
 
-		if (m_mission_descriptions_sorted[4] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Peg] != null)
 		{	
-			m_mission_descriptions_sorted[4].save_instance_data(GameBase.get_scene_number_static());
+			m_mission_descriptions_sorted[(int)MissionTypes.Peg].save_instance_data(GameBase.get_scene_number_static());
 		}
 	}
 	
@@ -365,14 +365,14 @@ public class MissionSystemPaplinko : MissionSystemBase
 	/// </summary>
 	private void update_prize_mission()
 	{
-		if (increment_update_mission(m_mission_descriptions_sorted[5], 1))
+		if (increment_update_mission(m_mission_descriptions_sorted[(int)MissionTypes.Prize], 1))
 		{
 			finish_prize_mission();
 		}
 
-		if (m_mission_descriptions_sorted[5] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Prize] != null)
 		{
-			m_mission_descriptions_sorted[5].save_instance_data(GameBase.get_scene_number_static());
+			m_mission_descriptions_sorted[(int)MissionTypes.Prize].save_instance_data(GameBase.get_scene_number_static());
 		}
 	}
 	
@@ -415,14 +415,14 @@ public class MissionSystemPaplinko : MissionSystemBase
 	
 	private void update_points_mission(float value_added)
 	{
-		if (increment_update_mission(m_mission_descriptions_sorted[6], value_added))
+		if (increment_update_mission(m_mission_descriptions_sorted[(int)MissionTypes.Point], value_added))
 		{
 			finish_points_mission();
 		}
 
-		if (m_mission_descriptions_sorted[6] != null)
+		if (m_mission_descriptions_sorted[(int)MissionTypes.Point] != null)
 		{
-			m_mission_descriptions_sorted[6].save_instance_data(GameBase.get_scene_number_static());
+			m_mission_descriptions_sorted[(int)MissionTypes.Point].save_instance_data(GameBase.get_scene_number_static());
 		}
 	}
 	
@@ -447,7 +447,7 @@ public class MissionSystemPaplinko : MissionSystemBase
 		
 		if (game != null)
 		{
-			MissionDescription mission = m_mission_descriptions_sorted[7];
+			MissionDescription mission = m_mission_descriptions_sorted[(int)MissionTypes.Score];
 			
 			// A score already at the target is skipped instead of tracked.
 			if (game.get_current_score() < mission.current_completion_amount)
@@ -477,7 +477,7 @@ public class MissionSystemPaplinko : MissionSystemBase
 	/// </summary>
 	private void update_score_mission(float score_added)
 	{
-		MissionDescription mission = m_mission_descriptions_sorted[7];
+		MissionDescription mission = m_mission_descriptions_sorted[(int)MissionTypes.Score];
 		GamePaplinko game = GamePaplinko.get_instance_paplinko();
 		
 		if (game != null)

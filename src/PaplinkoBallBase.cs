@@ -108,12 +108,12 @@ public class PaplinkoBallBase : MonoBehaviour
 					{
 						m_face_sprites[i].animation_states[0] = animation_info_group.idle_animation;
 						m_face_sprites[i].animation_states[1] = animation_info_group.peggle_hit_animation;
-						m_face_sprites[i].animation_states[2] = animation_info_group.redeem_from_idle_animation;
-						m_face_sprites[i].animation_states[3] = animation_info_group.redeem_from_hit_animation;
-						m_face_sprites[i].animation_states[4] = animation_info_group.miss_from_idle_animation;
-						m_face_sprites[i].animation_states[5] = animation_info_group.miss_from_hit_animation;	
-						m_face_sprites[i].animation_states[6] = animation_info_group.leave_bucket_animation;
-						m_face_sprites[i].animation_states[7] = animation_info_group.leave_bucket_from_miss_animation;	
+						m_face_sprites[i].animation_states[REDEEM_START] = animation_info_group.redeem_from_idle_animation;
+						m_face_sprites[i].animation_states[REDEEM_START + 1] = animation_info_group.redeem_from_hit_animation;
+						m_face_sprites[i].animation_states[MISS_START] = animation_info_group.miss_from_idle_animation;
+						m_face_sprites[i].animation_states[MISS_START + 1] = animation_info_group.miss_from_hit_animation;	
+						m_face_sprites[i].animation_states[LEAVE_BUCKET] = animation_info_group.leave_bucket_animation;
+						m_face_sprites[i].animation_states[LEAVE_FROM_MISS] = animation_info_group.leave_bucket_from_miss_animation;	
 					}
 				}
 			}

@@ -988,7 +988,7 @@ public class StarManager : MonoBehaviour
   {
     ItemPaplinko paplinko_item = item as ItemPaplinko;
     // Item identifier 3 is treated as the rare prize here.
-    if( paplinko_item.get_item_identifier() == 3 )
+    if( paplinko_item.get_item_identifier() == (int)CollectionSetManager.RarityTypes.VERY_RARE )
     {
       Destinations destination = get_bucket_from_index( paplinko_item.get_paplinko_bucket() );
       if( destination != StarManager.Destinations.SIZE )
@@ -1061,7 +1061,7 @@ public class StarManager : MonoBehaviour
       // It's not going anywhere so we can say it's finished here.
       return true;
     }
-    else if( (int)destination > 4 || (int)m_current_location > 4 )
+    else if( destination > Destinations.BUCKET5 || m_current_location > Destinations.BUCKET5 )
     {
       return fly_to_destination( destination );
     }
