@@ -10,7 +10,7 @@ public class BonusItemPurpleSlimeReduction : BonusItem
 	[SerializeField] private float m_duration = 180;
 
 	private float m_timer = 0;
-	private float m_previous_ultiplier_to_keep = 0;
+	private float m_previous_multiplier_to_keep = 0;
 
 	protected override void activate_bonus_logic()
 	{
@@ -28,7 +28,7 @@ public class BonusItemPurpleSlimeReduction : BonusItem
 		GamePaplinko game_paplinko = GamePaplinko.get_instance_paplinko();
 		if (game_paplinko != null)
 		{
-			m_previous_ultiplier_to_keep = game_paplinko.get_multiplier_to_keep_after_a_miss();
+			m_previous_multiplier_to_keep = game_paplinko.get_multiplier_to_keep_after_a_miss();
 			// A reduction of 0.5 keeps half the multiplier after a miss; the clamp keeps it in 0
 			// to 1.
 			float multiplier_to_keep_percentage = Mathf.Clamp(1f - m_total_multiplier_reduction, 0f, 1f);
@@ -57,7 +57,7 @@ public class BonusItemPurpleSlimeReduction : BonusItem
 				GamePaplinko game_paplinko = GamePaplinko.get_instance_paplinko();
 				if (game_paplinko != null)
 				{
-					game_paplinko.set_multiplier_to_keep_after_a_miss(m_previous_ultiplier_to_keep);
+					game_paplinko.set_multiplier_to_keep_after_a_miss(m_previous_multiplier_to_keep);
 				}
 			}
 

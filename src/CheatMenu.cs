@@ -576,7 +576,7 @@ public class CheatMenu : MonoBehaviour
 
 	private void fake_save_file_corruption()
 	{
-		// This is the same key that GCProfilerScript names FIRST_RUN_TIME.
+		// This is the same key that GCProfilerScript names NUMBER_OF_RUNS_KEY.
 		PlayerPrefs.SetInt( "GameBase::number_of_runs", 0 );
 	}
 

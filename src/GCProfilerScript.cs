@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class GCProfilerScript : MonoBehaviour
 {
-	private const string FIRST_RUN_TIME = "GameBase::number_of_runs";
+	private const string NUMBER_OF_RUNS_KEY = "GameBase::number_of_runs";
 
 	[SerializeField]
 	private bool m_memory_profiling_enabled = false;

@@ -207,8 +207,8 @@ public class HelpScreen : MonoBehaviour
 			{
 				string page_name = m_page_buttons[i].name.Substring(3);
 				// A missing key reads as 0, so every page starts unread.
-				int val = SaveSystem.GetInt("s" + scene + "::HS::" + page_name + "_new", 0);
-				if (val != 0 && m_new_icons[i])
+				int page_read = SaveSystem.GetInt("s" + scene + "::HS::" + page_name + "_new", 0);
+				if (page_read != 0 && m_new_icons[i])
 				{
 					UnityHelper.set_renderer_recursively(m_new_icons[i].transform, false);
 					m_new_icons[i] = null;

@@ -126,14 +126,14 @@ public class OptionsScreen : MonoBehaviour
     /// </summary>
     public void toggle_sound_on_off()
     {
-        SoundManagerPaplinko s = SoundManagerPaplinko.get_instance();
+        SoundManagerPaplinko sound_manager = SoundManagerPaplinko.get_instance();
 
-        if(s == null)
+        if(sound_manager == null)
             return;
 
-        s.toggle_sound();
+        sound_manager.toggle_sound();
 
-        if(s.is_sound_on())
+        if(sound_manager.is_sound_on())
         {
             m_sound_switch.SetToggleState("On");
         }
@@ -167,12 +167,12 @@ public class OptionsScreen : MonoBehaviour
     /// </summary>
     public void toggle_music_on_off()
     {
-        SoundManagerPaplinko s = SoundManagerPaplinko.get_instance();
+        SoundManagerPaplinko sound_manager = SoundManagerPaplinko.get_instance();
 
-        if(s == null)
+        if(sound_manager == null)
             return;
 
-        s.toggle_music();
+        sound_manager.toggle_music();
     }
 
     /// <summary>

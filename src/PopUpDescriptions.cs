@@ -185,11 +185,11 @@ public abstract class PopUpDescriptions
                     m_curve_details = curve_details;
                     curve_details.displacement = m_displacement;
 
-                    Vector3 step_1 = Vector3.Normalize(m_displacement);
+                    Vector3 direction = Vector3.Normalize(m_displacement);
 
                     // The in-plane perpendicular to the path. A zero displacement normalizes to
                     // zero, so the path has no side bend.
-                    curve_details.normal_vector = Vector3.Cross(step_1, Vector3.back);
+                    curve_details.normal_vector = Vector3.Cross(direction, Vector3.back);
 
                     // 4 times the peak makes the parabola zero at t = 0 and t = 1 and equal to the
                     // peak at t = 0.5. With a peak of 2: -8*(0.25) + 2 = 0 at the ends.
@@ -206,8 +206,8 @@ public abstract class PopUpDescriptions
 
                     curve_details.b_spline_points = new Vector3[2];
 
-                    Vector3 step_1 = Vector3.Normalize(m_displacement);
-                    curve_details.normal_vector = Vector3.Cross(step_1, Vector3.back);
+                    Vector3 direction = Vector3.Normalize(m_displacement);
+                    curve_details.normal_vector = Vector3.Cross(direction, Vector3.back);
 
                     // Control points sit at a fraction of the way along the path, pushed sideways
                     // by the curve values. E.g. a max of 0.25 lies a quarter of the way.

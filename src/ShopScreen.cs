@@ -675,14 +675,14 @@ public class ShopScreen : MonoBehaviour
         // Hook up the icon
         if (m_confirm_purchase_item_screen)
         {
-            GameObject m_temp_icon = shop_item.get_main_icon();
-            if (m_temp_icon)
+            GameObject main_icon = shop_item.get_main_icon();
+            if (main_icon)
             {
                 if (m_currently_selected_icon)
                 {
                     GameObject.Destroy(m_currently_selected_icon);
                 }
-                m_currently_selected_icon = GameObject.Instantiate(m_temp_icon) as GameObject;
+                m_currently_selected_icon = GameObject.Instantiate(main_icon) as GameObject;
                 if (m_currently_selected_icon)
                 {
                     Vector3 original_icon_scale = m_currently_selected_icon.transform.localScale;

@@ -733,10 +733,10 @@ public abstract class SpawnerBase : MonoBehaviour
 		{
 			BinaryReader reader = new BinaryReader(File.Open(filename, FileMode.Open));
 
-			int file_number = reader.ReadInt32();
+			int file_version = reader.ReadInt32();
 
 			// A file with a different version is ignored entirely rather than partly read.
-			if (file_number != FILE_VERSION_NUMBER)
+			if (file_version != FILE_VERSION_NUMBER)
 			{
 				reader.Close();
 				return;

@@ -56,8 +56,8 @@ public class Stopper : MonoBehaviour
 			}
 				
 			// Pushes the ball away from the stopper's centre, harder the further off-centre it is.
-			float element = collision.transform.position.x - transform.position.x;
-			collision.gameObject.GetComponent<Rigidbody>().AddForce((element * m_horizontal_force_multiplier) * 300f, 0, 0); 
+			float offset_x = collision.transform.position.x - transform.position.x;
+			collision.gameObject.GetComponent<Rigidbody>().AddForce((offset_x * m_horizontal_force_multiplier) * 300f, 0, 0); 
 
 			if (m_stopper_sprite == null)
 			{
