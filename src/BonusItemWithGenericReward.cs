@@ -233,7 +233,7 @@ public class BonusItemWithGenericReward : BonusItem
 		{
 			return m_custom_description[tier];
 		}
-		return string.Empty.ToString();
+		return string.Empty;
 	}
 
 	public override string get_trade_in_text(int trade_in_tier)

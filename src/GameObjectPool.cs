@@ -46,7 +46,7 @@ public class GameObjectPool : MonoBehaviour
 		for( int i = 0; i < m_initial_count; ++i )
 		{
 			GameObject game_object = Instantiate( prefab ) as GameObject;
-			game_object.gameObject.SetActive( false );
+			game_object.SetActive( false );
 			if( m_parent != null )
 			{
 				game_object.transform.parent = m_parent;

@@ -25,7 +25,7 @@ public class ShopItemCollectionSet : ShopItemUnlockable
         {
             // Locked while the set's current trade-in level is below the requirement; no set means
             // no change.
-            m_trade_in_level_locked = (m_collection_set_to_check_trade_in_level_of.current_trade_in_level() < m_trade_in_level_item_unlocks) ? true : false;
+            m_trade_in_level_locked = (m_collection_set_to_check_trade_in_level_of.current_trade_in_level() < m_trade_in_level_item_unlocks);
         }
     }
 

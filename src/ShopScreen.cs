@@ -105,7 +105,7 @@ public class ShopScreen : MonoBehaviour
             m_cannot_afford_item_screen.init(this);
         }
 
-        if (((ABVariable<bool>)ABVariables.DEFAULT_TO_IAP_SHOP_SCREEN).Value)
+        if (ABVariables.DEFAULT_TO_IAP_SHOP_SCREEN.Value)
         {
             //Swap the first and last buttons around
             UIBtnChangePanel tempBtn = m_shop_tab_buttons[0];
