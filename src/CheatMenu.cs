@@ -421,7 +421,7 @@ public class CheatMenu : MonoBehaviour
 			// emptied before the new item spawns.
 			int id = Random.Range( 0, 5 );
 			SpawnerPaplinko.get_instance_paplinko().collect_item_in_bucket( id );
-			SpawnerPaplinko.get_instance_paplinko().spawn_item( ItemBase.ItemType.ITEM_BONUS, 0, 8, true, true, true );
+			SpawnerPaplinko.get_instance_paplinko().spawn_item( ItemBase.ItemType.ITEM_BONUS, 0, ItemPaplinko.MYSTERY_BOX_ITEM_IDENTIFIER, true, true, true );
 		}
 	}
 

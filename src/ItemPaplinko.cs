@@ -374,7 +374,7 @@ public class ItemPaplinko : ItemBase {
                 }
 
                 // Prize identifier 3 plays the rare prize sound; all others play the normal one.
-                if ( m_item_identifier == 3 ) {
+                if ( m_item_identifier == (int)CollectionSetManager.RarityTypes.VERY_RARE ) {
                     SoundManagerPaplinko.play_sound_static( SoundItemPaplinko.SoundEnum.SOUND_RARE_PRIZE_COLLECTED );
                 }
                 else {

@@ -52,7 +52,7 @@ public class ShopScreen : MonoBehaviour
     private ShopItemPurchasedDelegate m_shop_item_purchased_delegates;
 
 	//Member data
-    private uint128[]  m_saved_unlocks = new uint128[4];
+    private uint128[]  m_saved_unlocks = new uint128[(int)UnlockedShopItem.UnlockTypes.UNLOCK_SIZE];
 
     [SerializeField] private GameObject m_purchase_cancelled_popup;
     [SerializeField] private AudioSource m_purchase_cancelled_popup_sound;
@@ -803,7 +803,7 @@ public class ShopScreen : MonoBehaviour
     public void load_instance_data(int scene, bool ads_disabled)
     {
         //Clear out any previously loaded bit fields
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < (int)UnlockedShopItem.UnlockTypes.UNLOCK_SIZE; ++i)
         {
             m_saved_unlocks[i] = new uint128();
         }

@@ -57,7 +57,7 @@ public class ZoomManagerPaplinko : MonoBehaviour
 		// Identifier 3 marks the rare prize; a bucket item still in m_busy_items is skipped until
 		// its popup is destroyed.
 		if (item.get_item_type() == ItemBase.ItemType.ITEM_PRIZE 
-			&& ((ItemPaplinko)item).get_item_identifier() == 3 		// test for rare prize only 
+			&& ((ItemPaplinko)item).get_item_identifier() == (int)CollectionSetManager.RarityTypes.VERY_RARE 		// test for rare prize only 
 			&& !m_busy_items.Contains((item.gameObject)) )
 		{
 			m_balls.Add(ball);
