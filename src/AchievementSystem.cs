@@ -99,7 +99,7 @@ public class AchievementSystem : MonoBehaviour
 
 	private Dictionary<string, double> m_game_center_achievements = new Dictionary<string, double>();
 
-    static UnityEngine.GameObject m_active_popup;
+    static UnityEngine.GameObject s_active_popup;
 
     /// <summary>
     /// Builds one page container per page_number and stacks each achievement's prefab on its page.
@@ -183,12 +183,12 @@ public class AchievementSystem : MonoBehaviour
 	{
 		go_to_latest_achievement();
 
-		GameUIManagerPaplinko instance = GameUIManagerPaplinko.get_instance_paplinko();
+		GameUIManagerPaplinko ui_manager = GameUIManagerPaplinko.get_instance_paplinko();
 
-		if (instance)
+		if (ui_manager)
 		{
-            instance.destroy_active_popup(m_active_popup);
-			instance.BringIn("AchievementPanel");
+            ui_manager.destroy_active_popup(s_active_popup);
+			ui_manager.BringIn("AchievementPanel");
 		}
 	}
 
@@ -210,11 +210,11 @@ public class AchievementSystem : MonoBehaviour
                 s_instance.save_instance_data(0);
                 SceneManager.LoadScene("Achievement_Panel", LoadSceneMode.Additive);
 
-                GameUIManagerPaplinko instance = GameUIManagerPaplinko.get_instance_paplinko();
+                GameUIManagerPaplinko ui_manager = GameUIManagerPaplinko.get_instance_paplinko();
             
-                if (instance)
+                if (ui_manager)
                 {
-                    instance.register_panel_scene_loaded_delegate(s_instance.panel_scene_loaded);
+                    ui_manager.register_panel_scene_loaded_delegate(s_instance.panel_scene_loaded);
                 }
 
                 s_instance.achievement_panel_loaded = true;
@@ -236,11 +236,11 @@ public class AchievementSystem : MonoBehaviour
             s_instance.save_instance_data(0);
             SceneManager.LoadScene("Achievement_Panel", LoadSceneMode.Additive);
 
-            GameUIManagerPaplinko instance = GameUIManagerPaplinko.get_instance_paplinko ();
+            GameUIManagerPaplinko ui_manager = GameUIManagerPaplinko.get_instance_paplinko ();
             
-            if (instance)
+            if (ui_manager)
             {
-                instance.register_panel_scene_loaded_delegate( panel_scene_loaded );
+                ui_manager.register_panel_scene_loaded_delegate( panel_scene_loaded );
             }
 
             s_instance.achievement_panel_loaded = true;
@@ -266,11 +266,11 @@ public class AchievementSystem : MonoBehaviour
                 init();
                 s_instance.load_instance_data(0);
 
-				GameUIManagerPaplinko instance = GameUIManagerPaplinko.get_instance_paplinko ();
+				GameUIManagerPaplinko ui_manager = GameUIManagerPaplinko.get_instance_paplinko ();
             
-                if (instance)
+                if (ui_manager)
                 {
-                    instance.unregister_panel_scene_loaded_delegate( panel_scene_loaded );
+                    ui_manager.unregister_panel_scene_loaded_delegate( panel_scene_loaded );
                 }
             }        
 
@@ -401,13 +401,13 @@ public class AchievementSystem : MonoBehaviour
 
     private static void create_pop_up( string title_string )
     {
-        GameUIManagerPaplinko instance = GameUIManagerPaplinko.get_instance_paplinko();
+        GameUIManagerPaplinko ui_manager = GameUIManagerPaplinko.get_instance_paplinko();
         
-        if(instance)
+        if(ui_manager)
         {
-            UnityEngine.GameObject popup_instance = instance.popup_event( PopUpManager.PopUpEvent.Achievement_Unlock, null, s_instance.show_trophy_in_menu, SoundItemPaplinko.SoundEnum.SOUND_ACHIEVEMENT );
+            UnityEngine.GameObject popup_instance = ui_manager.popup_event( PopUpManager.PopUpEvent.Achievement_Unlock, null, s_instance.show_trophy_in_menu, SoundItemPaplinko.SoundEnum.SOUND_ACHIEVEMENT );
 
-            m_active_popup = popup_instance;
+            s_active_popup = popup_instance;
 
             if (popup_instance)
             {
@@ -472,11 +472,11 @@ public class AchievementSystem : MonoBehaviour
 
     private bool show_trophy_in_menu(UnityEngine.GameObject message)
     {
-        GameUIManagerPaplinko instance = GameUIManagerPaplinko.get_instance_paplinko();
+        GameUIManagerPaplinko ui_manager = GameUIManagerPaplinko.get_instance_paplinko();
         
-        if(instance)
+        if(ui_manager)
         {
-            instance.enable_menu_notification(PopOutMenu.PopOutMenuButtonType.ACHIEVEMENTS);
+            ui_manager.enable_menu_notification(PopOutMenu.PopOutMenuButtonType.ACHIEVEMENTS);
         }
 
         return true;

@@ -78,11 +78,11 @@ public class BonusItemBallSpill : BonusItem
                     game.pause_game();
                 }
 
-                PaplinkoManager gameScript = PaplinkoManager.get_instance();
+                PaplinkoManager paplinko_manager = PaplinkoManager.get_instance();
 
-                if (gameScript != null)
+                if (paplinko_manager != null)
                 {
-                    gameScript.turn_off_spawn_help_image();
+                    paplinko_manager.turn_off_spawn_help_image();
                 }
             }
         }

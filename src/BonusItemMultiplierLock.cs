@@ -85,11 +85,11 @@ public class BonusItemMultiplierLock : BonusItem
 	{
 		base.load_instance_data(scene);
 
-		string suffix = "s" + scene + "::bi_ml::";
+		string key_prefix = "s" + scene + "::bi_ml::";
 		// The current field values serve as defaults when a key is missing from the save.
-		m_timer = SaveSystem.GetFloat(suffix + "timer", m_timer);
-		m_current_minimum_multiplier = SaveSystem.GetFloat(suffix + "current_minimum_multiplier", m_current_minimum_multiplier);
-		m_previous_minimum_multiplier = SaveSystem.GetFloat(suffix + "previous_minimum_multiplier", m_previous_minimum_multiplier);
+		m_timer = SaveSystem.GetFloat(key_prefix + "timer", m_timer);
+		m_current_minimum_multiplier = SaveSystem.GetFloat(key_prefix + "current_minimum_multiplier", m_current_minimum_multiplier);
+		m_previous_minimum_multiplier = SaveSystem.GetFloat(key_prefix + "previous_minimum_multiplier", m_previous_minimum_multiplier);
 
 		if (m_timer > 0)
 		{
@@ -128,9 +128,9 @@ public class BonusItemMultiplierLock : BonusItem
 	{
 		base.save_instance_data(scene);
 
-		string suffix = "s" + scene + "::bi_ml::";
-		SaveSystem.SetFloat(suffix + "timer", m_timer);
-		SaveSystem.SetFloat(suffix + "current_minimum_multiplier", m_current_minimum_multiplier);
-		SaveSystem.SetFloat(suffix + "previous_minimum_multiplier", m_previous_minimum_multiplier);
+		string key_prefix = "s" + scene + "::bi_ml::";
+		SaveSystem.SetFloat(key_prefix + "timer", m_timer);
+		SaveSystem.SetFloat(key_prefix + "current_minimum_multiplier", m_current_minimum_multiplier);
+		SaveSystem.SetFloat(key_prefix + "previous_minimum_multiplier", m_previous_minimum_multiplier);
 	}
 }

@@ -58,7 +58,7 @@ public class BonusItemRandom : BonusItem
 	private const string DAILY_CAP_TIMES_COLLECTED_ID = "BonusItemRandom:TimesCollectedInDay";
 	
 	//help text related
-	private static bool m_is_first_bonus = false;
+	private static bool s_is_first_bonus = false;
 
 	public override void init(BonusManagerBase bonus_mgr)
 	{
@@ -72,14 +72,14 @@ public class BonusItemRandom : BonusItem
 		int help_shown = SaveSystem.GetInt("BonusItemRandom::is_first", 1);
 		if (help_shown == 1)//ok...we haven't seen the tutorial yet...
 		{
-			m_is_first_bonus = true;
+			s_is_first_bonus = true;
 			if (transform.parent)
 			{
 				// Parent names are expected to be six characters then a 1-based number, e.g.
 				// "Bucket3" gives 3 and maps to enum value 2; any other name makes int.Parse
 				// throw.
-				int num = int.Parse(transform.parent.gameObject.name.Substring(6));//get destination number
-				StarManager.Destinations dest = (StarManager.Destinations)(num - 1);
+				int bucket_number = int.Parse(transform.parent.gameObject.name.Substring(6));//get destination number
+				StarManager.Destinations dest = (StarManager.Destinations)(bucket_number - 1);
 				if (dest == StarManager.Destinations.BUCKET5)
 				{
 					dest = StarManager.Destinations.BUCKET4;//bucket 5 currently uses star manager value
@@ -172,7 +172,7 @@ public class BonusItemRandom : BonusItem
 				running_total += m_bonus_instances[i].m_percent_chance;
 			}
 			//ensure that our first bonus is a darvin spill
-			if (m_is_first_bonus == true)
+			if (s_is_first_bonus == true)
 			{
 				for (int i = 0; i < m_bonus_instances.Length; ++i)
 				{
@@ -182,7 +182,7 @@ public class BonusItemRandom : BonusItem
 						break;
 					}
 				}
-				m_is_first_bonus = false;
+				s_is_first_bonus = false;
 			}
 
 			GameUIManagerPaplinko ui_manager = GameUIManagerPaplinko.get_instance_paplinko();

@@ -54,7 +54,7 @@ public abstract class GameUIManager : UIPanelManager
     /// <summary>
     /// The depth applied to the no-connection popup so that it draws in front of the UI.
     /// </summary>
-    private const float m_no_internet_popup_depth = -9f;
+    private const float NO_INTERNET_POPUP_DEPTH = -9f;
     private const int INTERFACE_LAYER = 8;
     /// <summary>
     /// Entries are indexed by PanelChange and matched as substrings of the panel object names.
@@ -972,7 +972,7 @@ public abstract class GameUIManager : UIPanelManager
         {
             m_no_internet_connection_popup_instance = GameObject.Instantiate(m_no_internet_connection_popup_prefab) as GameObject;
             // The negative depth places the popup in front of the UI logo.
-            m_no_internet_connection_popup_instance.transform.localPosition = new Vector3(0.0f, 0.0f, m_no_internet_popup_depth);      // make this appear in front of the ui logo
+            m_no_internet_connection_popup_instance.transform.localPosition = new Vector3(0.0f, 0.0f, NO_INTERNET_POPUP_DEPTH);      // make this appear in front of the ui logo
 
             // hook up the button audio
             var btn = m_no_internet_connection_popup_instance.GetComponentInChildren<UIButton>();

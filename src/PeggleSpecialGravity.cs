@@ -31,9 +31,9 @@ public class PeggleSpecialGravity : PeggleSpecialBase
 					Vector3 force = transform.position - ball.position;
 					// Raises squared distance to the 1.25 power, so force falls as distance^-2.5;
 					// at distance 2 that is 200/5.66, about 35.
-					float distance_sq = Mathf.Pow(force.sqrMagnitude, m_distance_magnitude_exponential_factor);
+					float distance_falloff = Mathf.Pow(force.sqrMagnitude, m_distance_magnitude_exponential_factor);
 					force.Normalize();
-					force *= m_gravitational_force_sq / distance_sq;
+					force *= m_gravitational_force_sq / distance_falloff;
 					ball.GetComponent<Rigidbody>().AddForce(force);
 				}
 			}

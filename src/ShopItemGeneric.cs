@@ -289,19 +289,19 @@ public abstract class ShopItemGeneric : ShopItemBase
     protected GameObject instantiate_object(GameObject target_obj, GameObject parent)
     {
 
-        GameObject instnatiated_gameobject = (GameObject)GameObject.Instantiate(target_obj);
+        GameObject instantiated_gameobject = (GameObject)GameObject.Instantiate(target_obj);
 
-        Vector3 original_scale = instnatiated_gameobject.transform.localScale;
-        Quaternion original_rotation = instnatiated_gameobject.transform.localRotation;
+        Vector3 original_scale = instantiated_gameobject.transform.localScale;
+        Quaternion original_rotation = instantiated_gameobject.transform.localRotation;
 
         // Reparenting through transform.parent keeps the world transform, so the local scale and
         // rotation are put back right after.
-        instnatiated_gameobject.transform.parent = parent.transform;
-        instnatiated_gameobject.transform.localScale = original_scale;
-        instnatiated_gameobject.transform.localPosition = Vector3.up * m_lock_item_displacement + Vector3.forward * m_lock_item_depth;
-        instnatiated_gameobject.transform.localRotation = original_rotation;
+        instantiated_gameobject.transform.parent = parent.transform;
+        instantiated_gameobject.transform.localScale = original_scale;
+        instantiated_gameobject.transform.localPosition = Vector3.up * m_lock_item_displacement + Vector3.forward * m_lock_item_depth;
+        instantiated_gameobject.transform.localRotation = original_rotation;
 
-        return instnatiated_gameobject;
+        return instantiated_gameobject;
     }
 
     /// <summary>

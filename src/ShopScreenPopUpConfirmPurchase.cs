@@ -143,12 +143,12 @@ public class ShopScreenPopUpConfirmPurchase : ShopScreenPopUpBase {
 		MetricsManager metrics_mgr = Singleton<MetricsManager>.Instance;
 
 		string event_type = "Spent";
-		string currency_type = "Resources";
+		string event_category = "Resources";
 
 		Dictionary<string, string> event_data = new Dictionary<string, string>();
 		event_data.Add("Source", spend_source);
 		event_data.Add("Name", UnityHelper.remove_whitespace(product_name));
-		metrics_mgr.track_event(new MetricEventData(event_type, currency_type, resource_subtype, event_data, currency_cost), MetricsLevel.Powerup);
+		metrics_mgr.track_event(new MetricEventData(event_type, event_category, resource_subtype, event_data, currency_cost), MetricsLevel.Powerup);
 	}
 
 

@@ -202,9 +202,9 @@ public class SpawnerPaplinko : SpawnerBase
                 m_current_consumables < m_max_consumables &&
                 (!decrement_consumable || player.has_consumables())))
             {
-                PaplinkoBallBase obj = m_ball_pool.get_component<PaplinkoBallBase>();
-                obj.transform.parent = m_consumable_parent;
-                obj.transform.position = position;
+                PaplinkoBallBase ball = m_ball_pool.get_component<PaplinkoBallBase>();
+                ball.transform.parent = m_consumable_parent;
+                ball.transform.position = position;
 
                 // increment the amount of consumables in the scene
                 m_current_consumables++;
@@ -215,27 +215,27 @@ public class SpawnerPaplinko : SpawnerBase
                     player.decrement_current_consumable(1);
                 }
 
-                // Listeners run before obj.init(), so they see the ball before it is reset for
+                // Listeners run before ball.init(), so they see the ball before it is reset for
                 // this drop.
                 if (on_consumable_spawned_event != null)
                 {
-                    on_consumable_spawned_event.Invoke(obj);
+                    on_consumable_spawned_event.Invoke(ball);
                 }
 
-                obj.init();
+                ball.init();
 
                 // The collider is on only for balls that count as already dropped. Others wait for
                 // their drop to turn it on.
-                obj.set_collider_enabled(set_has_dropped);
-                obj.register_on_trigger_enter_delegate(on_ball_enter_bucket);
-                obj.register_on_trigger_exit_delegate(on_ball_leave_bucket);
+                ball.set_collider_enabled(set_has_dropped);
+                ball.register_on_trigger_enter_delegate(on_ball_enter_bucket);
+                ball.register_on_trigger_exit_delegate(on_ball_leave_bucket);
 
                 if (set_has_dropped)
                 {
-                    obj.set_has_dropped();
+                    ball.set_has_dropped();
                 }
 
-                return obj;
+                return ball;
             }
         }
         // Reached whenever no ball was spawned. The sound plays only when the player has run out.
@@ -1045,12 +1045,12 @@ public class SpawnerPaplinko : SpawnerBase
         }
 
         // PAPLINKO SPECIFIC
-        string fetch = SaveSystem.GetString("SP::bucket_has_ball", string.Empty);
+        string saved_ball_data = SaveSystem.GetString("SP::bucket_has_ball", string.Empty);
         // check to see if it's a list or not
-        if (fetch.IndexOf(',') >= 0)
+        if (saved_ball_data.IndexOf(',') >= 0)
         {
             // it's a list
-            string[] entries = fetch.Split(',');
+            string[] entries = saved_ball_data.Split(',');
 
             // Splitting on the trailing comma leaves a final empty entry, which the length check
             // below skips.
@@ -1083,12 +1083,12 @@ public class SpawnerPaplinko : SpawnerBase
         else
         {
             // the old copy/paste
-            for (int i = 0; i < fetch.Length; i++)
+            for (int i = 0; i < saved_ball_data.Length; i++)
             {
                 // 'o' represents an empty bucket
-                if (fetch[i] != 'o')
+                if (saved_ball_data[i] != 'o')
                 {
-                    create_ball(i, fetch[i] == '1', 0);
+                    create_ball(i, saved_ball_data[i] == '1', 0);
                 }
             }
         }
@@ -1271,8 +1271,8 @@ public class SpawnerPaplinko : SpawnerBase
         List<GameObject> return_list = new List<GameObject>();
         for (int i = 0; i < m_spawning_locations.Length; ++i)
         {
-            ItemBase temp_bonus = m_spawning_locations[i].get_item();
-            if (temp_bonus && temp_bonus.GetComponent<BonusType>() != null)
+            ItemBase item = m_spawning_locations[i].get_item();
+            if (item && item.GetComponent<BonusType>() != null)
             {
                 return_list.Add(m_spawning_locations[i].gameObject);
             }
