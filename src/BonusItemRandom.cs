@@ -290,7 +290,7 @@ public class BonusItemRandom : BonusItem
 		}
 		
 		//show the popup completion of the mystery box and bonus
-		BonusManagerPaplinko bonus_manager_paplinko = (BonusManagerPaplinko)BonusManagerPaplinko.get_instance_paplinko();
+		BonusManagerPaplinko bonus_manager_paplinko = BonusManagerPaplinko.get_instance_paplinko();
 		if (bonus_manager_paplinko != null)
 		{
 			PopUpDescriptions.DestinationLocations destination = PopUpDescriptions.DestinationLocations.CENTER;

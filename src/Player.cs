@@ -233,7 +233,7 @@ public class Player : MonoBehaviour
 		if( update_display )
 		{
 			// Gains above one are animated; a gain of one is shown right away.
-			if( amount > Mathf.Abs( 1 ) )
+			if( amount > 1 )
 			{
 				StartCoroutine( change_consumable_amount( m_current_consumables_count ) );
 			}
@@ -270,7 +270,7 @@ public class Player : MonoBehaviour
 					on_balls_gained_event( amount );
 				}
 				
-				if( amount > Mathf.Abs( 1 ) )
+				if( amount > 1 )
 				{
 					StartCoroutine( change_consumable_amount( m_current_consumables_count ) );
 				}
@@ -459,7 +459,7 @@ public class Player : MonoBehaviour
 		float exp_to_next = get_xp_to_next();
 		if( exp_to_next == 0 )
 			return 0f;
-		return (float)get_current_xp() / exp_to_next;
+		return get_current_xp() / exp_to_next;
 	}
 
 	public void register_level_gain_handler( Action< int > cb )

@@ -47,7 +47,7 @@ public class ShopScreenPopUpConfirmPurchase : ShopScreenPopUpBase {
 				icon.transform.parent = m_icon_location.transform;
 				icon.transform.localPosition = Vector3.zero;
 				foreach (Transform t in icon.transform) {
-					TextMesh tm = t.gameObject.GetComponent<TextMesh>() as TextMesh;
+					TextMesh tm = t.gameObject.GetComponent<TextMesh>();
 					if (tm != null) {
 						// Pulls each text child 1 unit nearer the camera so it draws in front of
 						// the pop-up.

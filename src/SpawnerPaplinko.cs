@@ -877,7 +877,7 @@ public class SpawnerPaplinko : SpawnerBase
         BinaryWriter writer = new BinaryWriter(File.Create(filename));
 
         // version info
-        writer.Write((int)1);
+        writer.Write(1);
 
         // BASE CLASS INFORMATION
 

@@ -18,11 +18,11 @@ public class uint128
 		
 		if (on_off == true)
 		{
-			value_array[array_index] |= (uint)((uint)1 << (array_bit_index & 31));
+			value_array[array_index] |= ((uint)1 << (array_bit_index & 31));
 		}
 		else
 		{
-			value_array[array_index] &= ~(uint)((uint)1 << (array_bit_index & 31));
+			value_array[array_index] &= ~((uint)1 << (array_bit_index & 31));
 		}
 	}
 
