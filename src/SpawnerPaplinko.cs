@@ -903,7 +903,7 @@ public class SpawnerPaplinko : SpawnerBase
             else
             {
                 // just store that this bucket was empty
-                writer.Write((int)-1);
+                writer.Write((int)ItemBase.ItemType.ITEM_NONE);
             }
         }
 
