@@ -97,10 +97,10 @@ public class BonusItemScoreLock : BonusItem
 	{
 		base.load_instance_data(scene);
 
-		string suffix = "s" + scene + "::bi_sl::";
-		m_timer = SaveSystem.GetFloat(suffix + "timer", m_timer);
-		m_current_minimum = SaveSystem.GetFloat(suffix + "current_minimum", m_current_minimum);
-		m_previous_minimum = SaveSystem.GetFloat(suffix + "previous_minimum", m_previous_minimum);
+		string key_prefix = "s" + scene + "::bi_sl::";
+		m_timer = SaveSystem.GetFloat(key_prefix + "timer", m_timer);
+		m_current_minimum = SaveSystem.GetFloat(key_prefix + "current_minimum", m_current_minimum);
+		m_previous_minimum = SaveSystem.GetFloat(key_prefix + "previous_minimum", m_previous_minimum);
 
 		// Zero or less means expired or never active, so the item stays visible and nothing is
 		// applied.
@@ -137,9 +137,9 @@ public class BonusItemScoreLock : BonusItem
 		// Saving the previous minimum lets the expiry restore it after a reload.
 		base.save_instance_data(scene);
 
-		string suffix = "s" + scene + "::bi_sl::";
-		SaveSystem.SetFloat(suffix + "timer", m_timer);
-		SaveSystem.SetFloat(suffix + "current_minimum", m_current_minimum);
-		SaveSystem.SetFloat(suffix + "previous_minimum", m_previous_minimum);
+		string key_prefix = "s" + scene + "::bi_sl::";
+		SaveSystem.SetFloat(key_prefix + "timer", m_timer);
+		SaveSystem.SetFloat(key_prefix + "current_minimum", m_current_minimum);
+		SaveSystem.SetFloat(key_prefix + "previous_minimum", m_previous_minimum);
 	}
 }

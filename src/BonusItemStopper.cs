@@ -210,9 +210,9 @@ public class BonusItemStopper : BonusItem
 		return bucket.gameObject;
 	}
 
-	protected int get_bucket_idx(GameObject obj)
+	protected int get_bucket_idx(GameObject bucket_object)
 	{
-		Bucket bucket = obj.GetComponent<Bucket>();
+		Bucket bucket = bucket_object.GetComponent<Bucket>();
 		if (bucket == null)
 		{
 			return -1;
@@ -361,13 +361,13 @@ public class BonusItemStopper : BonusItem
 		// add a bonus item from the resources folder to the scene to set the bonus item to active again
 		if (s_num_stored_stoppers > 0 || s_saved_buckets != null)
 		{
-			UnityEngine.Object obj = UnityEngine.Resources.Load(STOPPER_ASSET_PATH);
-			if (obj == null)
+			UnityEngine.Object loader_prefab = UnityEngine.Resources.Load(STOPPER_ASSET_PATH);
+			if (loader_prefab == null)
 			{
 				return;
 			}
 
-			GameObject stopper_bonus_item_loader = (GameObject)((UnityEngine.Object)UnityEngine.Object.Instantiate(obj));
+			GameObject stopper_bonus_item_loader = (GameObject)((UnityEngine.Object)UnityEngine.Object.Instantiate(loader_prefab));
 			if (stopper_bonus_item_loader == null)
 			{
 				return;
@@ -384,11 +384,11 @@ public class BonusItemStopper : BonusItem
 	/// <summary>
 	/// Called from Stopper.OnDestroy so a destroyed stopper is not written into the next save.
 	/// </summary>
-	public static void remove_stopper(GameObject remove)
+	public static void remove_stopper(GameObject stopper)
 	{
-		if (s_active_stoppers.IndexOf(remove) >= 0)
+		if (s_active_stoppers.IndexOf(stopper) >= 0)
 		{
-			s_active_stoppers.Remove(remove);
+			s_active_stoppers.Remove(stopper);
 		}
 	}
 }

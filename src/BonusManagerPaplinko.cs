@@ -54,7 +54,7 @@ public class BonusManagerPaplinko : BonusManagerBase
 	{
 		// Paplinko checks can no longer be performed here - There are times when a bonus should not be activatable if you target it via touch, but should be via some other means. Tying it to this function
 		// would be a problem because then we would not be able to target one with touch when this flag is false
-		// ie - 2 Bonu Buckets Per Cycle is only clickable on the main screen, but should be deployable after the character dies - SEE OMURES2344 
+		// ie - 2 Bonu Buckets Per Cycle is only clickable on the main screen, but should be deployable after the character dies
 		return true;
 	}
 
@@ -65,13 +65,13 @@ public class BonusManagerPaplinko : BonusManagerBase
 		{
 			MetricsManager metrics_manager = Singleton<MetricsManager>.Instance;
 
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			Dictionary<string, string> event_params = new Dictionary<string, string>();
 
 			// A null name is logged as empty, because a null dictionary value would make the event
 			// data unreliable.
-			dictionary.Add("Name", bonus_item.get_name() ?? string.Empty);
+			event_params.Add("Name", bonus_item.get_name() ?? string.Empty);
 
-			metrics_manager.track_event(new MetricEventData("Used", "Power", dictionary), MetricsLevel.BONUS);
+			metrics_manager.track_event(new MetricEventData("Used", "Power", event_params), MetricsLevel.BONUS);
 		}
 
 		// Passes false for the power check, so only the logging is added here.

@@ -283,10 +283,10 @@ public class CollectionSetManager : MonoBehaviour
             return null;
         }
 
-        int chosen_set = UnityEngine.Random.Range(0, valid_set.Count);
-        if (valid_set[chosen_set] != null)
+        int chosen_index = UnityEngine.Random.Range(0, valid_set.Count);
+        if (valid_set[chosen_index] != null)
         {
-            return valid_set[chosen_set];
+            return valid_set[chosen_index];
         }
         else
         {

@@ -218,11 +218,11 @@ public class LoadingScreen : MonoBehaviour
 		while(!s_call_finished)
 		{
 			DateTime now = DateTime.UtcNow;
-			TimeSpan seconds = now.Subtract(s_started_at);
+			TimeSpan elapsed = now.Subtract(s_started_at);
 
 			// Checked once per second, so the timeout can fire up to about a second after
 			// m_var_loaded_timeout.
-			if(seconds.TotalSeconds > m_var_loaded_timeout)
+			if(elapsed.TotalSeconds > m_var_loaded_timeout)
 			{
 				s_ended_at = now;
 				s_timeout_called = true;
@@ -235,7 +235,7 @@ public class LoadingScreen : MonoBehaviour
 											"Plugins",
 											"Leanplum",
 											new Dictionary<string, string>() {
-												{ PARAM_TIMEOUT, seconds.TotalSeconds.ToString() },
+												{ PARAM_TIMEOUT, elapsed.TotalSeconds.ToString() },
 											}),
 											MetricsLevel.Normal);
 
@@ -255,25 +255,25 @@ public class LoadingScreen : MonoBehaviour
 	string FormatString(string str)
 	{
 		int index = 0;
-		int s = 0;
+		int line_length = 0;
 		string new_str = string.Empty;
 
 		for(int i = 0; i < str.Length; ++i)
 		{
 			if(str[i] == ' ')
 			{
-				if(s > m_max_line_length)
+				if(line_length > m_max_line_length)
 				{
 					new_str += '\n';
-					s = i - ++index;
+					line_length = i - ++index;
 				}
 				new_str += str.Substring(index, i - index);
 				index = i;
 			}
-			++s;
+			++line_length;
 		}
 
-		if(s > m_max_line_length)
+		if(line_length > m_max_line_length)
 		{
 			new_str += '\n';
 			++index;

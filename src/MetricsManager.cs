@@ -807,12 +807,12 @@ public class MetricsManager : Singleton<MetricsManager>
 			return;
 		}
 
-		Dictionary<string, string> json_data = new Dictionary<string, string>();
-		// This lambda only fills json_data. The single track_event call at the end sends it.
-		Action<string, string> append_data_and_track = (button_name, location) =>
+		Dictionary<string, string> button_data = new Dictionary<string, string>();
+		// This lambda only fills button_data. The single track_event call at the end sends it.
+		Action<string, string> set_button_data = (button_name, location) =>
 		                                               {
-			                                               json_data[PARAM_BUTTON_NAME] = button_name;
-			                                               json_data[PARAM_LOCATION] = location;
+			                                               button_data[PARAM_BUTTON_NAME] = button_name;
+			                                               button_data[PARAM_LOCATION] = location;
 		                                               };
 
 		// This substring test runs before the exact-name checks, so any name containing
@@ -824,23 +824,23 @@ public class MetricsManager : Singleton<MetricsManager>
 			// changes which buttons match.
 			if (button.name.Contains(CATEGORY_ACHIEVEMENTS))
 			{
-				append_data_and_track("AchievementsContextButton", "HUD");
+				set_button_data("AchievementsContextButton", "HUD");
 			}
 			else if (button.name.Contains("Prizes"))
 			{
-				append_data_and_track("PrizesContextButton", "HUD");
+				set_button_data("PrizesContextButton", "HUD");
 			}
 			else if (button.name.Contains("MoreGames"))
 			{
-				append_data_and_track("MoreGamesContextButton", "HUD");
+				set_button_data("MoreGamesContextButton", "HUD");
 			}
 			else if (button.name.Contains("FreeBalls"))
 			{
-				append_data_and_track("FreeBallsContextButton", "HUD");
+				set_button_data("FreeBallsContextButton", "HUD");
 			}
 			else if (button.name.Contains("Puzzle"))
 			{
-				append_data_and_track("PuzzleContextButton", "HUD");
+				set_button_data("PuzzleContextButton", "HUD");
 			}
 			else
 			{
@@ -849,63 +849,63 @@ public class MetricsManager : Singleton<MetricsManager>
 		}
 		else if (button.name == "AchievementButton")
 		{
-			append_data_and_track("AchievementsButton", "Popup");
+			set_button_data("AchievementsButton", "Popup");
 		}
 		else if (button.name == CATEGORY_ACHIEVEMENTS)
 		{
-			append_data_and_track("AchievementsButton", "HUD");
+			set_button_data("AchievementsButton", "HUD");
 		}
 		else if (button.name == "Shop")
 		{
-			append_data_and_track("ShopButton", "HUD");
+			set_button_data("ShopButton", "HUD");
 		}
 		else if (button.name == "RespawnFreeBallsButton")
 		{
-			append_data_and_track("FreeBallsButton", "OhNoScreen");
+			set_button_data("FreeBallsButton", "OhNoScreen");
 		}
 		else if (button.name == "FREEConsumables")
 		{
-			append_data_and_track("FreeBallsButton", "ShopScreen");
+			set_button_data("FreeBallsButton", "ShopScreen");
 		}
 		else if (button.name == "Menu")
 		{
-			append_data_and_track("MenuButton", "HUD");
+			set_button_data("MenuButton", "HUD");
 		}
 		else if (button.name == "OptionsButton")
 		{
-			append_data_and_track("OptionsButton", "HUD");
+			set_button_data("OptionsButton", "HUD");
 		}
 		else if (button.name == "PrizesButton")
 		{
-			append_data_and_track("PrizesButton", "HUD");
+			set_button_data("PrizesButton", "HUD");
 		}
 		else if (button.name == "PuzzleButton")
 		{
-			append_data_and_track("PuzzleButton", "HUD");
+			set_button_data("PuzzleButton", "HUD");
 		}
 		else if (button.name == "HelpButton")
 		{
-			append_data_and_track("HelpButton", "HUD");
+			set_button_data("HelpButton", "HUD");
 		}
 		else if (button.name == "Tab_07Effects")
 		{
-			append_data_and_track("PowerButton", "HUD");
+			set_button_data("PowerButton", "HUD");
 		}
 		else if (button.name == "HelpMenuButton")
 		{
-			append_data_and_track("HelpMenuButton", "Popup");
+			set_button_data("HelpMenuButton", "Popup");
 		}
 		else if (button.name == CATEGORY_MISSION)
 		{
-			append_data_and_track("MissionButton", "HUD");
+			set_button_data("MissionButton", "HUD");
 		}
 		else if (button.name == "MissionButton")
 		{
-			append_data_and_track("MissionButton", "Popup");
+			set_button_data("MissionButton", "Popup");
 		}
 		else if (button.name == "PrizeLineButton")
 		{
-			append_data_and_track("PrizeLineButton", "Popup");
+			set_button_data("PrizeLineButton", "Popup");
 		}
 		else if (button.name == "ItemButton")
 		{
@@ -915,11 +915,11 @@ public class MetricsManager : Singleton<MetricsManager>
 			{
 				if (child.name.Contains("BackgroundIcon") )
 				{
-					append_data_and_track("BackgroundUnlocked", "Popup");
+					set_button_data("BackgroundUnlocked", "Popup");
 				}
 				else if (child.name.Contains("BallIcon"))
 				{
-					append_data_and_track("BallCharacterUnlocked", "Popup");
+					set_button_data("BallCharacterUnlocked", "Popup");
 				}
 			}
 		}
@@ -928,7 +928,7 @@ public class MetricsManager : Singleton<MetricsManager>
 			return;
 		}
 
-		track_event(new MetricEventData("ButtonPressed", CATEGORY_UI, json_data));
+		track_event(new MetricEventData("ButtonPressed", CATEGORY_UI, button_data));
 	}
 
 	/// <summary>

@@ -78,9 +78,9 @@ public class PeggleBoard : MonoBehaviour {
         // list. With fewer available spots than that, seeding stops once the list is empty.
         for(int i = 0; i < m_do_not_spawn_buffer_size && m_available_peggle_locations != null && m_available_peggle_locations.Count > 0; ++i)
         {
-            int tmp = UnityEngine.Random.Range(0, m_available_peggle_locations.Count);
-            m_do_not_spawn_buffer.Enqueue(m_available_peggle_locations[tmp]);
-            m_available_peggle_locations.RemoveAt(tmp);
+            int rand_idx = UnityEngine.Random.Range(0, m_available_peggle_locations.Count);
+            m_do_not_spawn_buffer.Enqueue(m_available_peggle_locations[rand_idx]);
+            m_available_peggle_locations.RemoveAt(rand_idx);
         }
     }
 

@@ -297,14 +297,14 @@ public class PrizesScreenComponent : MonoBehaviour
 		    }
 			
 			// Counts how many prizes have at least one collected, not how many items in total.
-			int traded_in_prizelines = 0;
+			int collected_prize_count = 0;
 			
 			for(int prize_index = 0; prize_index < m_prize_text_meshes.Length; ++prize_index)
 			{
 				Prize prize = m_collection_set.get_prize_script_by_index(prize_index);
 				if(prize && m_prize_text_meshes[prize_index] != null)
 				{
-					traded_in_prizelines += (prize.get_num_collected() > 0) ? 1 : 0;
+					collected_prize_count += (prize.get_num_collected() > 0) ? 1 : 0;
 					if(m_prize_text_meshes[prize_index].m_text_mesh)
 					{
 						m_prize_text_meshes[prize_index].m_text_mesh.text = m_text_mesh_prefix + prize.get_num_collected();
@@ -326,7 +326,7 @@ public class PrizesScreenComponent : MonoBehaviour
 			
 			// The trade button lights up only when exactly four prizes have been collected; any
 			// other count fades it out.
-			if(traded_in_prizelines == 4)
+			if(collected_prize_count == 4)
 			{
 				if(m_trade_button_description.m_arrow)
 				{

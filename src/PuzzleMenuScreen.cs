@@ -26,29 +26,29 @@ public class PuzzleMenuScreen : MonoBehaviour
 		m_puzzle_manager.register_delegate_puzzle_progress_changed(puzzle_progress_changed);
 		if (m_puzzle_menu_scroll_list != null)
 		{
-			List<UIListItemContainer> list = new List<UIListItemContainer>();
+			List<UIListItemContainer> pages = new List<UIListItemContainer>();
 			int puzzle_story_count = m_puzzle_manager.get_puzzle_story_count();
 			// Three stories per page; for example, 7 stories make 3 pages and 9 slots.
-			int num = Mathf.CeilToInt((float)puzzle_story_count / 3f);
-			m_menu_components = new PuzzleMenuUIComponent[num * 3];
-			for (int i = 0; i < num; i++)
+			int page_count = Mathf.CeilToInt((float)puzzle_story_count / 3f);
+			m_menu_components = new PuzzleMenuUIComponent[page_count * 3];
+			for (int i = 0; i < page_count; i++)
 			{
-				UIListItemContainer uIListItemContainer = Object.Instantiate(m_page_prefab);
+				UIListItemContainer page = Object.Instantiate(m_page_prefab);
 				for (int j = 0; j < 3; j++)
 				{
-					PuzzleMenuUIComponent puzzleMenuUIComponent = Object.Instantiate(m_menu_component_prefab);
-					puzzleMenuUIComponent.transform.parent = uIListItemContainer.transform;
-					puzzleMenuUIComponent.transform.localPosition = new Vector3(0f, m_component_spacing, 0f) - Vector3.up * j * m_component_spacing;
+					PuzzleMenuUIComponent menu_component = Object.Instantiate(m_menu_component_prefab);
+					menu_component.transform.parent = page.transform;
+					menu_component.transform.localPosition = new Vector3(0f, m_component_spacing, 0f) - Vector3.up * j * m_component_spacing;
 					// Story numbers start at 1. Slots past the story count still get a component,
 					// asking for a story number beyond the last.
-					puzzleMenuUIComponent.init(m_puzzle_manager.get_puzzles_in_story(i * 3 + j + 1), m_puzzle_manager, this);
-					m_menu_components[i * 3 + j] = puzzleMenuUIComponent;
+					menu_component.init(m_puzzle_manager.get_puzzles_in_story(i * 3 + j + 1), m_puzzle_manager, this);
+					m_menu_components[i * 3 + j] = menu_component;
 				}
-				list.Add(uIListItemContainer);
+				pages.Add(page);
 			}
-			for (int k = 0; k < list.Count; k++)
+			for (int k = 0; k < pages.Count; k++)
 			{
-				m_puzzle_menu_scroll_list.AddItem(list[k]);
+				m_puzzle_menu_scroll_list.AddItem(pages[k]);
 			}
 		}
 	}

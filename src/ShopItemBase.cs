@@ -40,7 +40,7 @@ public abstract class ShopItemBase : MonoBehaviour
     /// Subclasses that override this must call the base, which fetches the button and caches the
     /// scale used by the shrink effect.
     /// </summary>
-    public virtual void init(bool unlocked, LevelManager level_manager, ShopScreen shop_item)
+    public virtual void init(bool unlocked, LevelManager level_manager, ShopScreen shop_screen)
     {
         m_shop_button = gameObject.GetComponent<UIButton>();
 

@@ -265,11 +265,11 @@ public class WelcomeScreen : MonoBehaviour
         unhook_version_user_callback_events();
     }
 
-    private void track_version_check_user_metrics(string event_data, string version)
+    private void track_version_check_user_metrics(string user_response, string version)
     {
-        System.Collections.Generic.Dictionary<string, string> d = new System.Collections.Generic.Dictionary<string, string>() 
+        System.Collections.Generic.Dictionary<string, string> user_response_data = new System.Collections.Generic.Dictionary<string, string>() 
         { 
-            {"UserResponse", event_data},
+            {"UserResponse", user_response},
             {"VersionInfo", version}
         };
 
@@ -277,7 +277,7 @@ public class WelcomeScreen : MonoBehaviour
         // "AdditionalData" key.
         Singleton<MetricsManager>.Instance.track_event(new MetricEventData("NewVersionPopup", 
                                                         new System.Collections.Generic.Dictionary<string, string>() 
-                                                           { {"AdditionalData", MiniJsonExtensions.to_json(d)} }
+                                                           { {"AdditionalData", MiniJsonExtensions.to_json(user_response_data)} }
                                                       ));
     }
 
