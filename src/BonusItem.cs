@@ -197,7 +197,7 @@ public class BonusItem : MonoBehaviour
         }
 
         // Out-of-range tiers get an empty string, not an exception.
-        return string.Empty.ToString();
+        return string.Empty;
     }
 
 	public BonusManagerBase.BonusTypes get_bonus_type()

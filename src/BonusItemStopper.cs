@@ -367,7 +367,7 @@ public class BonusItemStopper : BonusItem
 				return;
 			}
 
-			GameObject stopper_bonus_item_loader = (GameObject)((UnityEngine.Object)UnityEngine.Object.Instantiate(loader_prefab));
+			GameObject stopper_bonus_item_loader = (GameObject)UnityEngine.Object.Instantiate(loader_prefab);
 			if (stopper_bonus_item_loader == null)
 			{
 				return;

@@ -308,8 +308,7 @@ public class CollectionSetManager : MonoBehaviour
         CollectionSet collection_script = find_collection_set(collection_set_id);
         if (collection_script)
         {
-            int tier = collection_script.current_tier();
-            return tier;
+            return collection_script.current_tier();
         }
         else
         {

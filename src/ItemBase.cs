@@ -60,7 +60,7 @@ public abstract class ItemBase : MonoBehaviour
 			// Packs type into the top bits and collection id from bit 12, e.g. type 1, cid 2, id 3
 			// gives 16777216 + 8192 + 3 = 16785411. Ids of 4096 or more overlap the neighbouring
 			// field.
-			return (int)(((int)this.item_type << 24) + (this.collection_identifier << 12) + this.item_identifier).GetHashCode();
+			return (((int)this.item_type << 24) + (this.collection_identifier << 12) + this.item_identifier).GetHashCode();
 		}
     };
     public enum DestroyBehavior

@@ -35,8 +35,7 @@ public class ObjectPool< T > where T : class, new()
 			}
 			else
 			{
-				T item = m_pool.Pop();
-				return item;
+				return m_pool.Pop();
 			}
 		}
 	}

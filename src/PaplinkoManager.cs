@@ -182,7 +182,7 @@ public class PaplinkoManager : MonoBehaviour
 					m_current_drop_time = 0.0f;
 					// Range(1,50) with int arguments yields 1..49, so the next delay is 0.1 to 4.9
 					// seconds in 0.1 steps.
-					m_drop_time = (float)UnityEngine.Random.Range(1,50) * APPROXIMATION_VARIANCE;
+					m_drop_time = UnityEngine.Random.Range(1,50) * APPROXIMATION_VARIANCE;
 					handle_automation();
 				}
 			}
@@ -505,7 +505,7 @@ public class PaplinkoManager : MonoBehaviour
 			float dot = Vector3.Dot(normalized_direction, Vector3.down);
 			// Angle from straight down, shifted by 180: a drag straight down gives -180, straight
 			// up gives 0.
-			float rotation_angle = (float)(Mathf.Rad2Deg * Mathf.Acos(dot)) - 180.0f;
+			float rotation_angle = (Mathf.Rad2Deg * Mathf.Acos(dot)) - 180.0f;
 
 			// Acos only returns 0..180, so the sign is restored from the x direction.
 			if (normalized_direction.x < 0.0f)
@@ -746,8 +746,7 @@ public class PaplinkoManager : MonoBehaviour
 		// Predicted position is start + force * (fixedDeltaTime + 0.01) * t + gravity * t². With
 		// fixedDeltaTime 0.02 and force (0,450,0), at t = 0.1 the vertical rise is 450 * 0.03 *
 		// 0.1 = 1.35 plus gravity * 0.01.
-		Vector3 point = m_start_drag_position + (m_ball_shoot_force * (Time.fixedDeltaTime + PATH_DELTA_TIME_ADJUSTMENT) * time) + (Physics.gravity * time * time);
-		return point;
+		return m_start_drag_position + (m_ball_shoot_force * (Time.fixedDeltaTime + PATH_DELTA_TIME_ADJUSTMENT) * time) + (Physics.gravity * time * time);
 	}
 
 	void set_path_nodes_enabled (bool enabled)
@@ -784,7 +783,7 @@ public class PaplinkoManager : MonoBehaviour
 		{
 			// Random horizontal aim between -1.00 and 0.99; the ball is pulled the opposite way
 			// from the drop point.
-			m_launch_direction.x = (float)UnityEngine.Random.Range(-100,100) * .01f;
+			m_launch_direction.x = UnityEngine.Random.Range(-100,100) * .01f;
 			// get the spawner
 			SpawnerPaplinko spawner = SpawnerPaplinko.get_instance_paplinko();
 			if (spawner)

@@ -165,7 +165,7 @@ public class PrizesScreenComponent : MonoBehaviour
             m_item_icons = new ItemBase[m_prize_text_meshes.Length];
 			for(int prize_index = 0; prize_index < m_prize_text_meshes.Length; ++prize_index)
 			{
-				((AutoSpriteControlBase)m_prize_text_meshes[prize_index].m_button_parent).AddInputDelegate(trade_in_individual_prize);
+				m_prize_text_meshes[prize_index].m_button_parent.AddInputDelegate(trade_in_individual_prize);
 				
 				if(sound_manager)
 				{

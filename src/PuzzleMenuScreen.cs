@@ -29,7 +29,7 @@ public class PuzzleMenuScreen : MonoBehaviour
 			List<UIListItemContainer> pages = new List<UIListItemContainer>();
 			int puzzle_story_count = m_puzzle_manager.get_puzzle_story_count();
 			// Three stories per page; for example, 7 stories make 3 pages and 9 slots.
-			int page_count = Mathf.CeilToInt((float)puzzle_story_count / 3f);
+			int page_count = Mathf.CeilToInt(puzzle_story_count / 3f);
 			m_menu_components = new PuzzleMenuUIComponent[page_count * 3];
 			for (int i = 0; i < page_count; i++)
 			{

@@ -80,7 +80,7 @@ public class ShopPanelMain : MonoBehaviour
 				// Buttons that already have a panel manager set in the inspector keep it; only the
 				// empty ones are pointed at the GUI manager.
 				if(current_item.panelManager == null)
-					current_item.panelManager = (UIPanelManager)gui_mgr;
+					current_item.panelManager = gui_mgr;
 			}
 			
 			//hook sounds to the assets we use on this scene that we didn't place in the

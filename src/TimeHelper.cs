@@ -103,9 +103,9 @@ public class TimeHelper : MonoBehaviour
 	/// </summary>
 	public static string format_time( int in_seconds )
 	{
-		int session_h = Mathf.FloorToInt( ( ( float )in_seconds / (float)( 3600 ) ) );
-		int session_m = Mathf.FloorToInt( ( ( float )( in_seconds - ( 3600 * session_h ) ) / (float)( 60 ) ) );
-		int session_s = Mathf.FloorToInt( ( int )( in_seconds - ( 3600 * session_h ) - 60 * session_m ) );
+		int session_h = Mathf.FloorToInt( ( ( float )in_seconds / 3600 ) );
+		int session_m = Mathf.FloorToInt( ( ( float )( in_seconds - ( 3600 * session_h ) ) / 60 ) );
+		int session_s = Mathf.FloorToInt( ( in_seconds - ( 3600 * session_h ) - 60 * session_m ) );
 		return session_h + ":" + session_m + ":" + session_s;
 	}
 
