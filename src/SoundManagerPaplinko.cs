@@ -51,7 +51,7 @@ public class SoundManagerPaplinko : MonoBehaviour
     public void init()
     {
         //setup the array of AudioClips - used for audio playback for the SoundItem's respective index
-        m_sound_array = new SoundItemPaplinko[40];
+        m_sound_array = new SoundItemPaplinko[(int)SoundItemPaplinko.SoundEnum.SOUNDS_SIZE];
         SoundItemPaplinko[] sounds = base.gameObject.GetComponentsInChildren<SoundItemPaplinko>();
 
         foreach (SoundItemPaplinko item in sounds)
@@ -105,7 +105,7 @@ public class SoundManagerPaplinko : MonoBehaviour
         }
 
         //if the SoundItems haven't been setup in the awake, and we have a valid play event, return
-        if (m_sound_array == null || (m_sound_array.Length == 0 && MathHelper.within((int)play_event, 0, 40)))
+        if (m_sound_array == null || (m_sound_array.Length == 0 && MathHelper.within((int)play_event, 0, (int)SoundItemPaplinko.SoundEnum.SOUNDS_SIZE)))
         {
             return;
         }
