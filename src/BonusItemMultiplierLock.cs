@@ -15,6 +15,8 @@ public class BonusItemMultiplierLock : BonusItem
 
 	protected override void activate_bonus_logic()
 	{
+		// A lock taken again while it runs keeps the floor from before it was first taken.
+		bool already_active = m_bonus_active;
 		m_bonus_active = true;
 
 		GetComponent<Renderer>().enabled = false;
@@ -29,7 +31,10 @@ public class BonusItemMultiplierLock : BonusItem
 		GamePaplinko game_paplinko = GamePaplinko.get_instance_paplinko();
 		if (game_paplinko != null)
 		{
-			m_previous_minimum_multiplier = game_paplinko.get_minimum_score_multipler();
+			if (!already_active)
+			{
+				m_previous_minimum_multiplier = game_paplinko.get_minimum_score_multipler();
+			}
 			float current_score_multiplier = game_paplinko.get_current_score_multiplier();
 			// Floor is a percentage of the current multiplier, e.g. 4x at 100% gives a floor of 4;
 			// never below 1.
@@ -64,8 +69,19 @@ public class BonusItemMultiplierLock : BonusItem
 				GamePaplinko game_paplinko = GamePaplinko.get_instance_paplinko();
 				if (game_paplinko != null)
 				{
-					// Puts back the floor that was in place before pickup.
-					game_paplinko.set_minimum_score_multiplier(m_previous_minimum_multiplier);
+					// Hands the floor from before pickup on to any lock taken while this one was active.
+					foreach (BonusItemMultiplierLock other in FindObjectsOfType<BonusItemMultiplierLock>())
+					{
+						if (other != this && other.m_bonus_active && other.m_previous_minimum_multiplier == m_current_minimum_multiplier)
+						{
+							other.m_previous_minimum_multiplier = m_previous_minimum_multiplier;
+						}
+					}
+					// Puts back the floor that was in place before pickup, unless a later lock holds it now.
+					if (game_paplinko.get_minimum_score_multipler() == m_current_minimum_multiplier)
+					{
+						game_paplinko.set_minimum_score_multiplier(m_previous_minimum_multiplier);
+					}
 				}
 			}
 

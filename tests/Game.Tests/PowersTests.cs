@@ -134,6 +134,34 @@ public class PowersTests : GameTest
 	}
 
 	[Fact]
+	public void a_multiplier_lock_taken_again_while_it_runs_leaves_no_floor_when_both_end()
+	{
+		start();
+		GamePaplinko game = GamePaplinko.get_instance_paplinko();
+		float minimum = game.get_minimum_score_multipler();
+		BonusManagerPaplinko bonuses = BonusManagerPaplinko.get_instance_paplinko();
+		BonusItem button_lock = bonuses.get_bonus_from_prefab(GameObject.Find("Power11").GetComponent<BonusItemMultiplierLock>());
+		Player.get_instance().change_current_premium_currency(30, true);
+		foreach (bool first_from_bucket in new bool[] { true, false })
+		{
+			if (first_from_bucket)
+			{
+				collect(ScenePowers.FIRST_BONUS_IDENTIFIER + 11);
+			}
+			else
+			{
+				bonuses.activate_bonus(button_lock);
+			}
+			game.add_to_score_multiplier(2f, true);
+			EngineLoop.run_seconds(3f);
+			bonuses.activate_bonus(button_lock);
+			Assert.Equal(game.get_current_score_multiplier(), game.get_minimum_score_multipler());
+			EngineLoop.run_seconds(70f);
+			Assert.Equal(minimum, game.get_minimum_score_multipler());
+		}
+	}
+
+	[Fact]
 	public void spawn_next_forces_a_puzzle_piece_next()
 	{
 		start();
