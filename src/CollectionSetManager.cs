@@ -438,8 +438,8 @@ public class CollectionSetManager : MonoBehaviour
 
     public void save_instance_data(int scene_number)
     {
-        // Sets are only saved after a load, so the zeroed counts of a fresh instance can't
-        // overwrite stored progress; the achievement and counter keys are always written.
+        // Nothing is saved before a load, so the zeroed counts of a fresh instance can't
+        // overwrite stored progress.
         if (m_has_loaded)
         {
             foreach (var collection_set in m_collection_sets)
@@ -449,12 +449,12 @@ public class CollectionSetManager : MonoBehaviour
                     collection_set.save_instance_data(scene_number);
                 }
             }
+            m_prizes_collected_achievements.save_instance_data("CSM::przs_coll");
+            m_prizelines_traded_achievements.save_instance_data("CSM::prln_trd");
+            m_prizes_traded_achievements.save_instance_data("CSM::przs_trd");
+            m_collection_tier_maxed_achievements.save_instance_data("CSM::prln_mxd");
+            SaveSystem.SetInt("CSM::tms_opnd", m_times_gone_to_prize_screen);
         }
-        m_prizes_collected_achievements.save_instance_data("CSM::przs_coll");
-        m_prizelines_traded_achievements.save_instance_data("CSM::prln_trd");
-        m_prizes_traded_achievements.save_instance_data("CSM::przs_trd");
-        m_collection_tier_maxed_achievements.save_instance_data("CSM::prln_mxd");
-        SaveSystem.SetInt("CSM::tms_opnd", m_times_gone_to_prize_screen);
     }
 
     public void load_instance_data(int scene_number)
